@@ -14,6 +14,13 @@ public partial class COPanelList : MonoBehaviour {
     [SerializeField]
     private GameObject effectsCurtain;
     Image imageCurtain = null;
+    [SerializeField]
+    private GameObject[] leaf;
+    private List<GameObject> leavesInTitle = new List<GameObject>();
+    [SerializeField]
+    private List<GameObject> checkLayerList_Show;
+    [SerializeField]
+    private List<GameObject> checkLayerList_Hide;
     //btns in title
     [SerializeField]
     private GameObject btn_newGame;
@@ -23,6 +30,9 @@ public partial class COPanelList : MonoBehaviour {
     [SerializeField]
     private GameObject pauseBack;
     private Image pauseBackImage;
+    [SerializeField]
+    private GameObject[] btnsPause;
+    private Vector3[] btnsPausePosition = new Vector3[7];
     [SerializeField]
     private GameObject defaultReadSpeedStr;
     private Text defaultReadSpeedStrText;
@@ -39,6 +49,9 @@ public partial class COPanelList : MonoBehaviour {
     private GameObject pause_abyss_back;
     Image pause_abyss_back_image = null;
     [SerializeField]
+    private GameObject[] btnsAbyssPause;
+    private Vector3[] btnsAbyssPausePosition = new Vector3[3];
+    [SerializeField]
     private GameObject saveLoadExitBtn;
 
     [SerializeField]
@@ -54,6 +67,18 @@ public partial class COPanelList : MonoBehaviour {
     [SerializeField]
     private GameObject saveAndLoadWhiteMask;
     Image saveAndLoadWhiteMaskImage;
+    [SerializeField]
+    private GameObject[] btnSaveLoadSlot;
+    private Vector3[] btnLoadSlotStartPosition = new Vector3[8];
+    private Vector3[] btnLoadSlotEndPosition = new Vector3[8];
+    private Vector3[] btnSaveSlotStartPosition = new Vector3[8];
+    private Vector3[] btnSaveSlotEndPosition = new Vector3[8];
+    [SerializeField]
+    private GameObject[] btnSaveLoadSlotBrief;
+    [SerializeField]
+    private GameObject[] btnSaveLoadSlotId;
+    private Text[] btnSaveLoadSlotBriefText = new Text[7];
+    private Text[] btnSaveLoadSlotIdText = new Text[7];
 
     [SerializeField]
     private GameObject historySentenceLayer;
@@ -85,11 +110,20 @@ public partial class COPanelList : MonoBehaviour {
     private GameObject endingListExitBtn;
     [SerializeField]
     private GameObject endingListMoreInfo;
+    [SerializeField]
+    private Vector3 endingListMoreInfoStartPosition;
+    [SerializeField]
+    private Vector3 endingListMoreInfoEndPosition;
 
     private COItemBoard bagCellBoardCanvas;
 
     [SerializeField]
     private GameObject bagCellBoard;
+    [SerializeField]
+    private List<GameObject> dragHint;
+    [SerializeField]
+    private List<GameObject> dragHintBack;
+    private List<Text> dragHintText = new List<Text>();
 
     [SerializeField]
     private GameObject readRushHint;
@@ -120,6 +154,13 @@ public partial class COPanelList : MonoBehaviour {
 
     [SerializeField]
     private GameObject itemInfoPanel;
+    [SerializeField]
+    private float info_panel_trans_speed1;
+    [SerializeField]
+    private float bar_trans_speed;
+    [SerializeField]
+    private float transTime;
+    private bool firstOpenInfoPanel = true;
     [SerializeField]
     private GameObject infoPanel;
     [SerializeField]
@@ -160,6 +201,9 @@ public partial class COPanelList : MonoBehaviour {
     private GameObject autoDissolveTargetLvStr;
     private InputField autoForgeTargetLvStrText;
     private InputField autoDissolveTargetLvStrText;
+    [SerializeField]
+    private GameObject[] autoForgeTitle;
+    private Text[] autoForgeTitleText = new Text[4];
 
     [SerializeField]
     private GameObject itemName;
@@ -225,6 +269,8 @@ public partial class COPanelList : MonoBehaviour {
     private GameObject storyParagraphBackLayer;
     private GameObject storyParaBack;
     [SerializeField]
+    private GameObject[] storyParaBackPrefab;
+    [SerializeField]
     private GameObject storyAccHint;
 
 
@@ -264,6 +310,14 @@ public partial class COPanelList : MonoBehaviour {
     private GameObject chapterBackPrefab;
     [SerializeField]
     private GameObject chapterStageLayer;
+    [SerializeField]
+    private GameObject[] bubblePrefab;
+    [SerializeField]
+    private Vector3[] startBubblePosition;
+    private GameObject[] bubbleArray = new GameObject[6];
+    private SpeakBubbleUnit[] bubbleUnitArray = new SpeakBubbleUnit[6];
+    private List<GameObject> newBubbleList = new List<GameObject>();
+    private List<SpeakBubbleUnit> bubbleUnitList = new List<SpeakBubbleUnit>();
     
     
     [SerializeField]
@@ -283,6 +337,14 @@ public partial class COPanelList : MonoBehaviour {
     private GameObject btn_otherModeList;
     [SerializeField]
     private GameObject panel_otherFunctionList;
+    [SerializeField]
+    private Vector3 catShowPosition;
+    [SerializeField]
+    private Vector3 catHidePosition;
+    [SerializeField]
+    private Vector3 otherFunctionPanelShowPosition;
+    [SerializeField]
+    private Vector3 otherFunctionPanelHidePosition;
     [SerializeField]
     private GameObject abyss_chooseList_panel;
     [SerializeField]
@@ -316,6 +378,8 @@ public partial class COPanelList : MonoBehaviour {
     private GameObject abyssSceneBackPic;
     Image abyssSceneBackPicImage = null;
     [SerializeField]
+    private Texture2D[] abyssScenePrefab;
+    [SerializeField]
     private GameObject abyss_countDown;
     Text abyss_countDown_text = null;
     [SerializeField]
@@ -337,6 +401,42 @@ public partial class COPanelList : MonoBehaviour {
     private GameObject monsterErosionDefLv;
     Text heroErosionDefLvText = null;
     Text monsterErosionDefLvText = null;
+    [SerializeField]
+    private GameObject[] heroDebuffs;
+    [SerializeField]
+    private GameObject[] heroDebuffsLv;
+    [SerializeField]
+    private GameObject[] heroDebuffsBar;
+    [SerializeField]
+    private GameObject[] monsterDebuffs;
+    [SerializeField]
+    private GameObject[] monsterDebuffsLv;
+    [SerializeField]
+    private GameObject[] monsterDebuffsBar;
+    Text[] heroDebuffsLvText = new Text[2];
+    Text[] monsterDebuffsLvText = new Text[2];
+    [SerializeField]
+    private GameObject[] heroBuffs;
+    [SerializeField]
+    private GameObject[] heroBuffsLv;
+    [SerializeField]
+    private GameObject[] heroBuffsIcon;
+    [SerializeField]
+    private GameObject[] heroBuffsBar;
+    [SerializeField]
+    private GameObject[] monsterBuffs;
+    [SerializeField]
+    private GameObject[] monsterBuffsLv;
+    [SerializeField]
+    private GameObject[] monsterBuffsIcon;
+    [SerializeField]
+    private GameObject[] monsterBuffsBar;
+    Text[] heroBuffsLvText = new Text[3];
+    Text[] monsterBuffsLvText = new Text[3];
+    Image[] heroBuffsIconImage = new Image[3];
+    Image[] monsterBuffsIconImage = new Image[3];
+    Image[] heroBuffsBarImage = new Image[3];
+    Image[] monsterBuffsBarImage = new Image[3];
 
     [SerializeField]
     private GameObject abyss_hero_info_panel;
@@ -418,13 +518,35 @@ public partial class COPanelList : MonoBehaviour {
     private GameObject surveyBtnNext;
     [SerializeField]
     private GameObject surveyBtnComplete;
+    [SerializeField]
+    private GameObject[] surveyChoiceStr;
+    Text[] surveyChoiceStrText = new Text[9];
     Color std_color_1;
     Color std_color_2;
+    [SerializeField]
+    private string std_color_str_1;
+    [SerializeField]
+    private string std_color_str_2;
 
     [SerializeField]
     private GameObject btn_combine_panel;
     [SerializeField]
+    private GameObject[] btn_combine_mode;
+    [SerializeField]
+    private GameObject[] btn_combine_mode_str;
+    Image[] btn_combine_mode_image = new Image[3];
+    Text[] btn_combine_mode_str_text = new Text[3];
+    [SerializeField]
     private GameObject shopTotalPanel;
+    [SerializeField]
+    private GameObject[] shopBtn;
+    [SerializeField]
+    private GameObject[] shopBtnIcon;
+    [SerializeField]
+    private GameObject[] shopBtnStr;
+    Image[] shopBtnImage = new Image[2];
+    Image[] shopBtnIconImage = new Image[2];
+    Text[] shopBtnStrText = new Text[2];
     [SerializeField]
     private GameObject shopMainPanel;
     [SerializeField]
@@ -464,6 +586,8 @@ public partial class COPanelList : MonoBehaviour {
     [SerializeField]
     private GameObject playingBackLayer_mask;
     Image playingBackLayer_mask_image = null;
+    [SerializeField]
+    private List<GameObject> playingBackLayer_list;
 
     int preSceneBackId = 0;
     bool isSwitchingPlayingBackCR = false;
@@ -479,6 +603,8 @@ public partial class COPanelList : MonoBehaviour {
     bool IsTouchedInEndingList = false;
     float startTouchDistanceInEndingList = 0;
     Vector3 pre_zoomingEndingTree_scale = new Vector3(1.0f,1.0f,1.0f);
+    Vector3 endingTreeTargetPositionBeforeZoom;
+    Touch[] startTouchInEndingList = new Touch[2];
 
     [SerializeField]
     private List<GameObject> otherModePanel;

@@ -1113,11 +1113,11 @@ public class GameSlot {
 				if (r.Count == 4) {
 					abyssRecordList[i1 - 1].Add(new AbyssResult(int.Parse(r[0]), int.Parse(r[1]), int.Parse(r[2]), 0, float.Parse(r[3]), 1354, 1354, ""));
 				} else if (r.Count == 5) {
-					abyssRecordList[i1 - 1].Add(new AbyssResult(int.Parse(r[0]), int.Parse(r[1]), int.Parse(r[2]), 0, float.Parse(r[3]), int.Parse(r[4]), int.Parse(r[4])));
+					abyssRecordList[i1 - 1].Add(new AbyssResult(int.Parse(r[0]), int.Parse(r[1]), int.Parse(r[2]), 0, float.Parse(r[3]), int.Parse(r[4]), int.Parse(r[4]), ""));
 				} else if (r.Count == 6) {
-					abyssRecordList[i1 - 1].Add(new AbyssResult(int.Parse(r[0]), int.Parse(r[1]), int.Parse(r[2]), int.Parse(r[3]), float.Parse(r[4]), int.Parse(r[5]), int.Parse(r[5])));
+					abyssRecordList[i1 - 1].Add(new AbyssResult(int.Parse(r[0]), int.Parse(r[1]), int.Parse(r[2]), int.Parse(r[3]), float.Parse(r[4]), int.Parse(r[5]), int.Parse(r[5]), ""));
 				} else if (r.Count == 7) {//不带backupStr
-					abyssRecordList[i1 - 1].Add(new AbyssResult(int.Parse(r[0]), int.Parse(r[1]), int.Parse(r[2]), int.Parse(r[3]), float.Parse(r[4]), int.Parse(r[5]), int.Parse(r[6])));
+					abyssRecordList[i1 - 1].Add(new AbyssResult(int.Parse(r[0]), int.Parse(r[1]), int.Parse(r[2]), int.Parse(r[3]), float.Parse(r[4]), int.Parse(r[5]), int.Parse(r[6]), ""));
 				} else {//带backupStr
 					abyssRecordList[i1 - 1].Add(new AbyssResult(int.Parse(r[0]), int.Parse(r[1]), int.Parse(r[2]), int.Parse(r[3]), float.Parse(r[4]), int.Parse(r[5]), int.Parse(r[6]), r[7]));
 				}
@@ -1764,6 +1764,15 @@ public class GameSlot {
 			}
 			return current_mss.ThrowLevel;
 		}
+	}
+	public static bool IsInWaterWeather {
+		get { return IsInWeather(SceneWeatherType.water); }
+	}
+	public static bool IsInSnowWeather {
+		get { return IsInWeather(SceneWeatherType.cold); }
+	}
+	public static bool IsInHotWeather {
+		get { return IsInWeather(SceneWeatherType.hot); }
 	}
 	public static bool IsInWeather(SceneWeatherType type1) {
 		if (GameStatus.IsInPlayingSceneList) {
@@ -2479,6 +2488,7 @@ public class GameSlot {
 
 	public static bool preIsManualReadState = true;
 	public static bool hasClickManualComplete = false;
+	public static bool toCompleteBubbleInManual = false;
 	public static List<int> cheatCodeList = new List<int>();
 
 	public static bool abyssHasCheat = false;
@@ -2504,6 +2514,7 @@ public class GameSlot {
 	public static float showParagraphTime = 0f;
 	public static Vector3Int tempJumpFrom = Vector3Int.zero;
 	public static List<MapStorySentence> toShowMissionList = new List<MapStorySentence>();
+	public static List<MapStorySentence> toShowSpeakList = new List<MapStorySentence>();
 	public static SceneState currentStoryState = SceneState.playing;
 	public static SceneState nextStoryState = SceneState.playing;
 	public static int preStoryBackId = 0;

@@ -144,6 +144,26 @@ public partial class COPanelList : MonoBehaviour
 		}
 	}
 
+	private void AbyssOpenShop()
+	{
+	}
+
+	private void UpdateShopItemInfo()
+	{
+	}
+
+	private void ClearShopItemInfo()
+	{
+	}
+
+	public void ClickYesInShop()
+	{
+	}
+
+	private void PayToRefreshShopItems()
+	{
+	}
+
 	private void ConfirmThrowItem()
 	{
 		int toConfirmThrowItemOrderId = GameSlot.ToConfirmThrowItemOrderId;

@@ -1,4 +1,4 @@
-public enum AbyssSceneAttributeType
+public enum SceneWeatherType
 {
 	none,
 	hot,
@@ -6,6 +6,7 @@ public enum AbyssSceneAttributeType
 	stone,
 	water,
 	insect,
+	worm = insect,
 	reverse,
 	dark,
 	illusion,

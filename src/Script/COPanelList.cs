@@ -12,6 +12,7 @@ public partial class COPanelList : MonoBehaviour
 		this.btnReadModeText = this.btnReadMode.GetComponent<Text>();
 		this.missionCountDownTimeText = this.missionCountDownTime.GetComponent<Text>();
 		this.endingListMoreInfoBtnPositionBeforeZoom = this.endingListMoreInfoBtn.transform.localPosition;
+		COZoomingEndingTree.tree = this.zoomingEndingTree;
 		for (int i = 1; i <= this.otherModePanel.Count; i++)
 		{
 			this.otherModePanel[i - 1].transform.localPosition = this.otherModePanelHidePosition[i - 1];
@@ -400,7 +401,7 @@ public partial class COPanelList : MonoBehaviour
 			if (GameStatus.stateReadyShowCount <= 2)
 			{
 				SuperTextBulletType type = SuperTextBulletType.rise;
-				SuperTextBullet item = new SuperTextBullet(SentenceBank.GetStr("ready_count_down", "$n", "1"), 32, new Color(0.7f, 0.2f, 0.2f), new Vector3(0f, -150f, 0f), "", 0.5f, false, 0, type);
+				SuperTextBullet item = new SuperTextBullet(type, SentenceBank.GetStr("ready_count_down", "$n", "1"), 32, new Color(0.7f, 0.2f, 0.2f), new Vector3(0f, -150f, 0f), "", 0.5f, false, 0);
 				SuperTextBullet.superTextBulletList.Add(item);
 				GameStatus.stateReadyShowCount++;
 				return;
@@ -409,7 +410,7 @@ public partial class COPanelList : MonoBehaviour
 		else if (GameStatus.stateReadyCDTime <= 2f && GameStatus.stateReadyShowCount <= 1)
 		{
 			SuperTextBulletType type = SuperTextBulletType.rise;
-			SuperTextBullet item2 = new SuperTextBullet(SentenceBank.GetStr("ready_count_down", "$n", "2"), 32, new Color(0.7f, 0.2f, 0.2f), new Vector3(0f, -150f, 0f), "", 0.5f, false, 0, type);
+			SuperTextBullet item2 = new SuperTextBullet(type, SentenceBank.GetStr("ready_count_down", "$n", "2"), 32, new Color(0.7f, 0.2f, 0.2f), new Vector3(0f, -150f, 0f), "", 0.5f, false, 0);
 			SuperTextBullet.superTextBulletList.Add(item2);
 			GameStatus.stateReadyShowCount++;
 		}
@@ -418,7 +419,7 @@ public partial class COPanelList : MonoBehaviour
 	private void EndAbyssContinueCountDown()
 	{
 		SuperTextBulletType type = SuperTextBulletType.rise;
-		SuperTextBullet item = new SuperTextBullet(SentenceBank.GetStr("ready_start", "", ""), 32, new Color(0.7f, 0.2f, 0.2f), new Vector3(0f, -150f, 0f), "", 0.5f, false, 0, type);
+		SuperTextBullet item = new SuperTextBullet(type, SentenceBank.GetStr("ready_start", "", ""), 32, new Color(0.7f, 0.2f, 0.2f), new Vector3(0f, -150f, 0f), "", 0.5f, false, 0);
 		SuperTextBullet.superTextBulletList.Add(item);
 		GameStatus.CurrentSceneState = SceneState.playing;
 		GameStatus.stateReadyShowCount = 0;

@@ -188,7 +188,7 @@ public partial class COPanelList : MonoBehaviour
         else
         {
             //提示不能保存
-            COMsgbox.newMsgBoxList.Add(new MsgBox(SentenceBank.GetStr("error"), SentenceBank.GetStr("cannot_save_in_this_slot")));
+            COMsgbox.newMsgBoxList.Add(new MsgBox(SentenceBank.GetStr("error"), SentenceBank.GetStr("cannot_save_in_this_slot"), SystemFunctionType.none));
         }
     }
     void TryLoadInSlot(int id = 0)
@@ -219,6 +219,12 @@ public partial class COPanelList : MonoBehaviour
             }
         }
     }
+    void AbyssStartLayoutSave(int id)
+    {
+    }
+    void AbyssStartLayoutLoad(int id)
+    {
+    }
 
     public void TryDeleteSlot(int id = 0)
     {
@@ -236,7 +242,7 @@ public partial class COPanelList : MonoBehaviour
             PlayerPrefs.DeleteKey("abyss_start_layout_" + idNew);
         }
         UpdateSaveLoadSlotBriefText();
-        COMsgbox.newMsgBoxList.Add(new MsgBox(SentenceBank.GetStr("complete"), SentenceBank.GetStr("has_delete_slot")));
+        COMsgbox.newMsgBoxList.Add(new MsgBox(SentenceBank.GetStr("complete"), SentenceBank.GetStr("has_delete_slot"), SystemFunctionType.none));
     }
 
     public void OpenSaveMenuInPlaying()
@@ -254,7 +260,7 @@ public partial class COPanelList : MonoBehaviour
             }
             else
             {
-                COMsgbox.newMsgBoxList.Add(new MsgBox(SentenceBank.GetStr("error"), SentenceBank.GetStr("cannot_save_in_changing")));
+                COMsgbox.newMsgBoxList.Add(new MsgBox(SentenceBank.GetStr("error"), SentenceBank.GetStr("cannot_save_in_changing"), SystemFunctionType.none));
             }
 
         }
@@ -648,7 +654,7 @@ public partial class COPanelList : MonoBehaviour
             //测试模式下，此条目处于未解锁状态
             if (MapDataLib.mdTestSetting.isTestMode && !MapDataLib.mdTestSetting.openStoryKnotList.Contains(new Vector2Int(idX, idY)))
             {
-                COMsgbox.newMsgBoxList.Add(new MsgBox(SentenceBank.GetStr("error"), SentenceBank.GetStr("knot_not_in_free_mode")));
+                COMsgbox.newMsgBoxList.Add(new MsgBox(SentenceBank.GetStr("error"), SentenceBank.GetStr("knot_not_in_free_mode"), SystemFunctionType.none));
             }
             else {
                 if (MapDataLib.storyKnots.endingType[idX - 1][idY - 1] >= 1 && MapDataLib.storyKnots.endingType[idX - 1][idY - 1] <= 3) 

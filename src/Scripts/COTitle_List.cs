@@ -253,7 +253,6 @@ public partial class COPanelList : MonoBehaviour
 
 
 
-    bool IsEndingListZoomOut { get { return zoomingEndingTree.transform.localScale.x > 0.9f ? false : true; } }
     // 缩放大树
     void CheckKeyboardZoomingEndingList()
     {

@@ -44,15 +44,15 @@ public class MainGame : MonoBehaviour
 
 	private void ShowBullet()
 	{
-	    if (GameStatus.textBulletList.Count <= 0) return;
+	    if (TextBullet.textBulletList.Count <= 0) return;
 	    this.fontBullet.normal.textColor = new Color(0.2f + Mathf.Cos(Time.time * 32f + 1.56f) * 0.8f, 0.2f + Mathf.Cos(Time.time * 32f + 2.34f) * 0.8f, 0.2f + Mathf.Cos(Time.time * 32f) * 0.8f, 0.8f);
-	    for (int num = GameStatus.textBulletList.Count; num >= 1; num--)
+	    for (int num = TextBullet.textBulletList.Count; num >= 1; num--)
 	    {
-	        GUI.Label(GameStatus.textBulletList[num - 1].position, GameStatus.textBulletList[num - 1].text, this.fontBullet);
-	        GameStatus.textBulletList[num - 1].position.x -= GameStatus.textBulletList[num - 1].speed * Time.deltaTime;
-	        if (GameStatus.textBulletList[num - 1].position.x + (float)GameStatus.textBulletList[num - 1].text.Length * 24f <= 0f)
+	        GUI.Label(TextBullet.textBulletList[num - 1].position, TextBullet.textBulletList[num - 1].text, this.fontBullet);
+	        TextBullet.textBulletList[num - 1].position.x -= TextBullet.textBulletList[num - 1].speed * Time.deltaTime;
+	        if (TextBullet.textBulletList[num - 1].position.x + (float)TextBullet.textBulletList[num - 1].text.Length * 24f <= 0f)
 	        {
-	            GameStatus.textBulletList.RemoveAt(num - 1);
+	            TextBullet.textBulletList.RemoveAt(num - 1);
 	        }
 	    }
 	}

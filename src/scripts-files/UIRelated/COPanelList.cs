@@ -152,6 +152,38 @@ public partial class COPanelList : MonoBehaviour
         }
         monsterErosionDef.transform.localScale = Vector3.zero;
     }
+    private void UpdateAbyssBasicValue()
+    {
+        abyss_name_self_text.text = GameSlot.dataBag.hero.NameWithLv;
+        abyss_hp_self_text.text = GameSlot.dataBag.hero.hp + "/" + GameSlot.dataBag.hero.HPMaxWithEquipment;
+        abyss_atk_self_text.text = GameSlot.dataBag.hero.ATKWithLowHPBonus.ToString();
+        abyss_expbar_self.transform.localScale = new Vector3(GameSlot.dataBag.hero.ExpPct, 1, 1);
+        UpdateAbyssHeroBuffs();
+        if (GameSlot.dataBag.monsterWaitCD <= 0)
+        {
+            abyss_name_enemy_text.text = GameSlot.dataBag.monster.NameWithLv;
+            abyss_hp_enemy_text.text = GameSlot.dataBag.monster.hp + "/" + GameSlot.dataBag.monster.HPMaxWithEquipment;
+            abyss_atk_enemy_text.text = GameSlot.dataBag.monster.ATKWithLowHPBonus.ToString();
+            UpdateAbyssMonsterBuffs();
+        }
+        else
+        {
+            abyss_name_enemy_text.text = "";
+            abyss_hp_enemy_text.text = "";
+            abyss_atk_enemy_text.text = "";
+            ClearMonsterBuffsIcon();
+        }
+    }
+    private void UpdateAbyssFight()
+    {
+        GameSlot.dataBag.UpdateAbyssFight();
+    }
+    private void UpdateAbyssTimeHint()
+    {
+    }
+    private void UpdateAbyssRoleCDBar()
+    {
+    }
 
     private void CheckShakeSuckWater()
     {
@@ -173,7 +205,7 @@ public partial class COPanelList : MonoBehaviour
 
                             int theSuck = Mathf.Min(Mathf.RoundToInt(COWeather.rainPoolTargetLevel), GameSlot.dataBag.bagLevel * 10);
                             COWeather.rainPoolTargetLevel -= theSuck;
-                            GameSlot.dataBag.AddNewItem(36, theSuck);
+                            GameSlot.dataBag.AddNewItem(36, theSuck, 0);
                         }
                         else
                         {
@@ -317,6 +349,12 @@ public partial class COPanelList : MonoBehaviour
         pause_abyss_back_image.transform.localScale = Vector3.zero;
         ResetPauseBtnsPosition(0);
     }
+    public void AbyssOpenHeroInfoPanel()
+    {
+    }
+    public void AbyssCloseHeroInfoPanel()
+    {
+    }
 
     public void RestartAbyss()
     {
@@ -345,6 +383,30 @@ public partial class COPanelList : MonoBehaviour
         StopCoroutine("StartNewAbyssGameCR");
         StartCoroutine("StartNewAbyssGameCR");
 
+    }
+    private void AbyssNextStage()
+    {
+    }
+    private void AbyssNextMonster()
+    {
+    }
+    private void SystemDropNewItem(int id, int lv, int exp, bool flag)
+    {
+    }
+    private void GetResultBeforeExitAbyss()
+    {
+    }
+    private void ExitAbyssAfterSaved()
+    {
+    }
+    private void PauseAbyssAndReturnTitle()
+    {
+    }
+    private void GiveUpToExitAbyss()
+    {
+    }
+    private void UpdateAbyssSettingText()
+    {
     }
     public void TryEnterAbyssModeChooseList()
     {
@@ -422,6 +484,9 @@ public partial class COPanelList : MonoBehaviour
 
         GameStatus.CurrentSceneState = SceneState.title;
     }
+    private void StartSurvey()
+    {
+    }
     private void ContinueAbyssGame(bool isShareCode = false)
     {
         if (GameStatus.CurrentSceneState == SceneState.title_modeList)
@@ -491,6 +556,14 @@ public partial class COPanelList : MonoBehaviour
 
         StopCoroutine("ContinueAbyssGameCR");
         StartCoroutine("ContinueAbyssGameCR");
+    }
+    private IEnumerator CloseAbyssRankingListCR()
+    {
+        for (float t = 0f; t <= 1f; t += Time.deltaTime)
+        {
+            yield return 0;
+        }
+        abyss_rankinglist_panel.transform.localPosition = new Vector3(3000, 0, 0);
     }
     private void LoadNextMonsterForPreview()
     {

@@ -179,7 +179,7 @@ public partial class COPanelList : MonoBehaviour {
         else if (Input.GetKeyUp(KeyCode.F2)) {
             if (GameStatus.CurrentSceneState == SceneState.playing) {
                 for (int j = 1; j <= MapDataAbyss.cheatCodeGiveItem.Count; j++) {
-                    GameSlot.dataBag.AddNewItem(MapDataAbyss.cheatCodeGiveItem[j - 1].x, MapDataAbyss.cheatCodeGiveItem[j - 1].y);
+                    GameSlot.dataBag.AddNewItem(MapDataAbyss.cheatCodeGiveItem[j - 1].x, MapDataAbyss.cheatCodeGiveItem[j - 1].y, 0);
                 }
                 GameSlot.dataBag.bagLevel = 30;
                 GameSlot.abyssHasCheat2 = true;
@@ -188,7 +188,7 @@ public partial class COPanelList : MonoBehaviour {
                 GameSlot.GenerateShopItem(4, 1);
             }
             else if (GameStatus.CurrentSceneState == SceneState.abyss_shop_sell) {
-                GameSlot.GenerateBagItem(4, 1);
+                GameSlot.GenerateBagItem(4, 1, GameSlot.dataBag.money);
                 UpdateShopItemInfo();
             }
             Debug.Log(GameSlot.dataBag.currentAbyssStageId);
@@ -203,7 +203,7 @@ public partial class COPanelList : MonoBehaviour {
             }
             else if (GameStatus.CurrentSceneState == SceneState.endinglist) {
                 GameSlot.FullStoryKnots();
-                COMsgbox.newMsgBoxList.Add(new MsgBox("秘籍——记忆解放！", "所有剧情节点被激活了！"));
+                COMsgbox.newMsgBoxList.Add(new MsgBox("秘籍——记忆解放！", "所有剧情节点被激活了！", SystemFunctionType.none));
             }
         }
         else if (Input.GetKeyUp(KeyCode.F4)) {
@@ -320,12 +320,12 @@ public partial class COPanelList : MonoBehaviour {
                             }
                         }
                         else {
-                            GameSlot.GenerateBagItem(4, 1);
+                            GameSlot.GenerateBagItem(4, 1, GameSlot.dataBag.money);
                             UpdateShopItemInfo();
                         }
                     }
                     else {
-                        GameSlot.GenerateBagItem(4, 1);
+                        GameSlot.GenerateBagItem(4, 1, GameSlot.dataBag.money);
                         UpdateShopItemInfo();
                     }
                 }
@@ -533,7 +533,7 @@ public partial class COPanelList : MonoBehaviour {
             }
             else if (GameSlot.systemOrderFunctionList[0].funType == SystemFunctionType.abyss_secret_club_fix_copy) {
                 GUIUtility.systemCopyBuffer = MyLinks.SecretQQGroupStr;
-                COMsgbox.newMsgBoxList.Add(new MsgBox(SentenceBank.GetStr("complete"), SentenceBank.GetStr("abyss_secret_offer_fix_complete")));
+                COMsgbox.newMsgBoxList.Add(new MsgBox(SentenceBank.GetStr("complete"), SentenceBank.GetStr("abyss_secret_offer_fix_complete"), SystemFunctionType.none));
                 GameSlot.isSystemOrderFunctionOn = false;
             }
             else if (GameSlot.systemOrderFunctionList[0].funType == SystemFunctionType.abyss_endless_mode_open) {

@@ -3,9 +3,6 @@ using UnityEngine;
 using System.Collections.Generic;
 using System;
 using static LoadManager;
-using static BagPanel;
-using static ItemLib;
-using static BattlePanel;
 
 public class MapDataLib
 {

@@ -49,7 +49,7 @@ public partial class COPanelList : MonoBehaviour
 
         GameSlot.dataBag.item[orderId - 1].exp = itemNewData.progress;
 
-        Vector3 dropStr = new Vector3(UnityEngine.Random.Range(-150, this.bubbleHeight), UnityEngine.Random.Range(-270, 270), 0);
+        Vector3 dropStr = new Vector3(UnityEngine.Random.Range(-150, 150), UnityEngine.Random.Range(-270, 270), 0);
 
         if (!isAuto && !isMute)
         {
@@ -182,7 +182,7 @@ public partial class COPanelList : MonoBehaviour
         if (!isMute)
         {
             if (value == 0) return;
-            if (value > 0) SuperTextBullet.superTextBulletList.Add(new SuperTextBullet("+" + value, 32, new Color(0.7f, 0.7f, this.doubleClickDelta), this.energyGotResultPosition, "", 0.5f));
+            if (value > 0) SuperTextBullet.superTextBulletList.Add(new SuperTextBullet("+" + value, 32, new Color(0.7f, 0.7f, 0.3f), this.energyGotResultPosition, "", 0.5f));
             else SuperTextBullet.superTextBulletList.Add(new SuperTextBullet(SuperTextBulletType.drop, value.ToString(), 26, new Color(0.7f, 0.2f, 0.2f), this.energyGotResultPosition, "", 0.5f));
             UpdateCurrentBagValue();
 
@@ -206,7 +206,7 @@ public partial class COPanelList : MonoBehaviour
         for (int i = 1; i <= 4; i++)
         {
             GameStatus.economyFlowEffectList.Add(
-                new EconomyFlowEffect(expGotFlowStartPosition, effectVecs[i - 1], expGotResultPosition, new Color(UnityEngine.Random.Range(this.doubleClickDelta, 0.5f), UnityEngine.Random.Range(this.doubleClickDelta, 0.5f), UnityEngine.Random.Range(this.doubleClickDelta, 0.5f)))
+                new EconomyFlowEffect(expGotFlowStartPosition, effectVecs[i - 1], expGotResultPosition, new Color(UnityEngine.Random.Range(0.3f, 0.5f), UnityEngine.Random.Range(0.3f, 0.5f), UnityEngine.Random.Range(0.3f, 0.5f)))
             );
         }
     }

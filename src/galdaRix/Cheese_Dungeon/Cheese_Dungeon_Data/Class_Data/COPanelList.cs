@@ -209,6 +209,14 @@ public partial class COPanelList : MonoBehaviour
         
     }
 
+    public void RushReadStory(){
+        GameSlot.playerReadRushPower += 0.025f;
+        if(GameSlot.IsRealManualRead){
+            GameSlot.hasClickManualComplete = true;
+            GameSlot.currentSentenceTime = 0;
+        }
+    }
+
     void CheckExitStoryParagraph(){
         if(GameSlot.toChangeFromStoryToPlaying){
             GameSlot.toChangeFromStoryToPlaying = false;

@@ -312,7 +312,7 @@ public class COWeather : MonoBehaviour
 					{
 						int lv = windStoneLv[i - 1];
 						RemoveOneWindStone(i);
-						GameSlot.dataBag.AddNewItem(17, lv);
+						GameSlot.dataBag.AddNewItem(17, lv, 0);
 						string str = SentenceBank.GetStr("abyss_bag_absorb_stone");
 						SuperTextBullet.superTextBulletList.Add(new SuperTextBullet(str, 39, new Color(0.7f, 0.2f, 0.2f), 
 							new Vector3(0, -100 - GameStatus.weatherAbsorbTextBulletCount * 40, 0), "", 0.5f));
