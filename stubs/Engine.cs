@@ -30,6 +30,15 @@ namespace UnityEngine
         /// <summary>The scene's objects, in creation order (for the start to read what is on screen).</summary>
         public static List<GameObject> SceneObjects() => objects.FindAll(g => g.InScene);
 
+        /// <summary>A child as the scene would hold it: it carries the UI components the code looks up on it.</summary>
+        public static GameObject Placeholder(Transform parent, string name)
+        {
+            GameObject g = new GameObject(name);
+            g.autoFilled = true;
+            g.transform.SetParent(parent);
+            return g;
+        }
+
         public static void Frame(float deltaTime)
         {
             frameCount++;
@@ -52,6 +61,9 @@ namespace UnityEngine
 
             foreach (MonoBehaviour mb in Behaviours())
                 if (mb.started && mb.enabled && !mb.destroyed && mb.gameObject.activeInHierarchy) Invoke(mb, "Update");
+
+            foreach (GameObject g in objects.ToArray())
+                if (g.InScene && g.GetComponent<AudioSource>() is AudioSource source) source.Advance(Time.deltaTime);
 
             foreach (MonoBehaviour mb in Behaviours())
                 foreach (Coroutine c in mb.coroutines.ToArray())
@@ -287,12 +299,6 @@ namespace UnityEngine
             }
         }
 
-        static GameObject Child(Component c, string name)
-        {
-            GameObject g = new GameObject(name);
-            g.autoFilled = true;
-            g.transform.SetParent(c.transform);
-            return g;
-        }
+        static GameObject Child(Component c, string name) => Engine.Placeholder(c.transform, name);
     }
 }

@@ -47,6 +47,13 @@ namespace UnityEngine
         public bool isPlaying => playing;
         public void Play() { playing = true; time = 0; }
         public void Stop() { playing = false; }
+        /// <summary>The clip plays out: a non-looping one stops at its end.</summary>
+        internal void Advance(float dt)
+        {
+            if (!playing) return;
+            time += dt;
+            if (clip != null && time >= clip.length) { if (loop) time -= clip.length; else playing = false; }
+        }
     }
 
     public class GUIStyleState

@@ -1,0 +1,128 @@
+// The start program: launches scene 0 and plays typed commands from standard input, one per line, until it ends.
+//   press Component.Method [args]   call a public method of the first active component of that type (as its button would)
+//   button objectName               invoke the Button on that object (e.g. an ending-tree knot "1#2")
+//   key KeyCode                     down for one frame, up the next
+//   click x y | drag x1 y1 x2 y2    mouse, 540×960 screen coordinates, origin bottom-left
+//   type objectName text            set the InputField on that object
+//   wait seconds | frames n | screen
+// Lines starting with # are comments. After an input command a few frames run so the game reacts.
+using System;
+using System.Globalization;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.UI;
+
+public static class Program
+{
+    const int settleFrames = 3;
+
+    public static void Main()
+    {
+        if (Environment.GetEnvironmentVariable("UNITY_QUIET_LOG") == null) Debug.quiet = true;
+        Scenes.Launch();
+        string line;
+        while (!Application.isQuitting && (line = Console.ReadLine()) != null) Run(line);
+    }
+
+    /// <summary>Runs one command line; returns what it printed (also written to the console).</summary>
+    public static string Run(string line)
+    {
+        string[] w = line.Trim().Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+        if (w.Length == 0 || w[0].StartsWith("#")) return "";
+        Console.WriteLine("> " + line.Trim());
+        string output = "";
+        try
+        {
+            switch (w[0])
+            {
+                case "press": output = Press(w); Scenes.Frames(settleFrames); break;
+                case "button": Find(w[1]).GetComponent<Button>().onClick.Invoke(); Scenes.Frames(settleFrames); break;
+                case "key": Key((KeyCode)Enum.Parse(typeof(KeyCode), w[1])); break;
+                case "click": Click(F(w[1]), F(w[2])); break;
+                case "drag": Drag(F(w[1]), F(w[2]), F(w[3]), F(w[4])); break;
+                case "type": Find(w[1]).GetComponent<InputField>().text = line.Trim().Split(new[] { ' ' }, 3, StringSplitOptions.RemoveEmptyEntries)[2]; Scenes.Frames(settleFrames); break;
+                case "wait": Scenes.Wait(F(w[1])); break;
+                case "frames": Scenes.Frames(int.Parse(w[1])); break;
+                case "screen": output = Scenes.Screen(); break;
+                default: output = "unknown command: " + w[0] + "\n"; break;
+            }
+        }
+        catch (Exception e)
+        {
+            // an exception thrown by the game's method is shown whole; a bad command line by its message
+            output = "error: " + (e is TargetInvocationException && e.InnerException != null ? e.InnerException.ToString() : e.Message) + "\n";
+        }
+        Console.Write(output);
+        return output;
+    }
+
+    static float F(string s) => float.Parse(s, CultureInfo.InvariantCulture);
+
+    static string Press(string[] w)
+    {
+        int dot = w[1].IndexOf('.');
+        string typeName = w[1].Substring(0, dot), methodName = w[1].Substring(dot + 1);
+        Type type = typeof(COPanelList).Assembly.GetType(typeName);
+        MonoBehaviour target = null;
+        foreach (GameObject g in Engine.SceneObjects())
+        {
+            MonoBehaviour mb = type == null || !g.activeInHierarchy ? null : (MonoBehaviour)g.GetComponent(type);
+            if (mb != null && mb.enabled) { target = mb; break; }
+        }
+        if (target == null) return "no active " + typeName + "\n";
+        foreach (MethodInfo m in target.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public))
+        {
+            ParameterInfo[] ps = m.GetParameters();
+            if (m.Name != methodName || ps.Length < w.Length - 2 || (ps.Length > w.Length - 2 && !ps[w.Length - 2].HasDefaultValue)) continue;
+            object[] args = new object[ps.Length];
+            for (int i = 0; i < ps.Length; i++)
+            {
+                if (i >= w.Length - 2) args[i] = ps[i].DefaultValue;
+                else if (ps[i].ParameterType.IsEnum) args[i] = Enum.Parse(ps[i].ParameterType, w[i + 2]);
+                else args[i] = Convert.ChangeType(w[i + 2], ps[i].ParameterType, CultureInfo.InvariantCulture);
+            }
+            m.Invoke(target, args);
+            return "";
+        }
+        return "no public " + typeName + "." + methodName + " taking " + (w.Length - 2) + " argument(s)\n";
+    }
+
+    static GameObject Find(string name)
+    {
+        foreach (GameObject g in Engine.SceneObjects())
+            if (g.name == name && g.activeInHierarchy) return g;
+        throw new ArgumentException("no active object named " + name);
+    }
+
+    static void Key(KeyCode key)
+    {
+        Input.SetKey(key, true);
+        Scenes.Frames(1);
+        Input.SetKey(key, false);
+        Scenes.Frames(settleFrames);
+    }
+
+    static void Click(float x, float y)
+    {
+        Input.mousePosition = new Vector3(x, y, 0);
+        Input.SetMouseButton(0, true);
+        Scenes.Frames(2);
+        Input.SetMouseButton(0, false);
+        Scenes.Frames(settleFrames);
+    }
+
+    /// <summary>Down at the start, ten moves over a third of a second, up at the end.</summary>
+    static void Drag(float x1, float y1, float x2, float y2)
+    {
+        Input.mousePosition = new Vector3(x1, y1, 0);
+        Input.SetMouseButton(0, true);
+        Scenes.Frames(2);
+        for (int i = 1; i <= 10; i++)
+        {
+            Input.mousePosition = new Vector3(x1 + (x2 - x1) * i / 10, y1 + (y2 - y1) * i / 10, 0);
+            Scenes.Frames(1);
+        }
+        Input.SetMouseButton(0, false);
+        Scenes.Frames(settleFrames);
+    }
+}
