@@ -1,8 +1,8 @@
 // The start program: launches scene 0 and plays typed commands from standard input, one per line, until it ends.
-//   press Component.Method [args]   call a public method of the first active component of that type (as its button would)
+//   press Component[n].Method [args]   call a public method of the first (or n-th) active component of that type (as its button would)
 //   button objectName               invoke the Button on that object (e.g. an ending-tree knot "1#2")
 //   key KeyCode                     down for one frame, up the next
-//   click x y | drag x1 y1 x2 y2    mouse, 540×960 screen coordinates, origin bottom-left
+//   click x y [button] | drag x1 y1 x2 y2    mouse (button 0 left, 1 right, 2 middle), 540×960 screen coordinates, origin bottom-left
 //   type objectName text            set the InputField on that object
 //   wait seconds | frames n | screen
 // Lines starting with # are comments. After an input command a few frames run so the game reacts.
@@ -38,7 +38,7 @@ public static class Program
                 case "press": output = Press(w); Scenes.Frames(settleFrames); break;
                 case "button": Find(w[1]).GetComponent<Button>().onClick.Invoke(); Scenes.Frames(settleFrames); break;
                 case "key": Key((KeyCode)Enum.Parse(typeof(KeyCode), w[1])); break;
-                case "click": Click(F(w[1]), F(w[2])); break;
+                case "click": Click(F(w[1]), F(w[2]), w.Length > 3 ? int.Parse(w[3]) : 0); break;
                 case "drag": Drag(F(w[1]), F(w[2]), F(w[3]), F(w[4])); break;
                 case "type": Find(w[1]).GetComponent<InputField>().text = line.Trim().Split(new[] { ' ' }, 3, StringSplitOptions.RemoveEmptyEntries)[2]; Scenes.Frames(settleFrames); break;
                 case "wait": Scenes.Wait(F(w[1])); break;
@@ -62,12 +62,14 @@ public static class Program
     {
         int dot = w[1].IndexOf('.');
         string typeName = w[1].Substring(0, dot), methodName = w[1].Substring(dot + 1);
+        int bracket = typeName.IndexOf('['), index = bracket < 0 ? 1 : int.Parse(typeName.Substring(bracket + 1).TrimEnd(']'));
+        if (bracket >= 0) typeName = typeName.Substring(0, bracket);
         Type type = typeof(COPanelList).Assembly.GetType(typeName);
         MonoBehaviour target = null;
         foreach (GameObject g in Engine.SceneObjects())
         {
             MonoBehaviour mb = type == null || !g.activeInHierarchy ? null : (MonoBehaviour)g.GetComponent(type);
-            if (mb != null && mb.enabled) { target = mb; break; }
+            if (mb != null && mb.enabled && --index == 0) { target = mb; break; }
         }
         if (target == null) return "no active " + typeName + "\n";
         foreach (MethodInfo m in target.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public))
@@ -102,12 +104,12 @@ public static class Program
         Scenes.Frames(settleFrames);
     }
 
-    static void Click(float x, float y)
+    static void Click(float x, float y, int button)
     {
         Input.mousePosition = new Vector3(x, y, 0);
-        Input.SetMouseButton(0, true);
+        Input.SetMouseButton(button, true);
         Scenes.Frames(2);
-        Input.SetMouseButton(0, false);
+        Input.SetMouseButton(button, false);
         Scenes.Frames(settleFrames);
     }
 

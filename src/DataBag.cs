@@ -19,7 +19,7 @@ public class DataBag
 		set
 		{
 			bagExp = value;
-            while (bagExp >= MapDataLib.mdBag.expNeed[bagLevel - 1])
+            while (bagLevel < MaxLevel && bagExp >= MapDataLib.mdBag.expNeed[bagLevel - 1])
             {
 				bagExp -= MapDataLib.mdBag.expNeed[bagLevel - 1];
                 bagLevel++;
@@ -776,6 +776,7 @@ public class DataBag
         }
         hero.startWeaponId = hero.equip[0].id;
         hero.equip[0].lv = heroLv;
+        hero.equip[0].exp = MapDataLib.mdItemLib.GetExpNeedByLv(heroLv) - 1;
         if (COAbyss.initWeaponType == 3)//弓需要箭袋
         {
             AddNewItem(24, Mathf.Max(3, heroLv), 0);

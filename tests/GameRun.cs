@@ -1,6 +1,7 @@
 using System;
 using System.IO;
-using System.Text;
+using System.Reflection;
+using System.Reflection.Emit;
 using UnityEngine;
 
 /// <summary>Starts the game as the start program does, and plays its typed commands.</summary>
@@ -12,12 +13,23 @@ public static class GameRun
         Debug.quiet = true;
     }
 
-    /// <summary>A fresh start, as after quitting the program: the load flags are down; kept PlayerPrefs unless cleared.</summary>
+    /// <summary>A fresh start, as after quitting the program: the game's static state is new; PlayerPrefs are kept unless cleared.</summary>
     public static string Launch(bool clearPrefs = true)
     {
         if (clearPrefs) PlayerPrefs.DeleteAll();
-        GameStatus.hasLoadMapData = GameStatus.hasLoadLanguage = GameStatus.hasLoadSound = GameStatus.hasLoadSlotData = GameStatus.hasLoadDisplay = GameStatus.hasLoadAll = false;
-        COMsgbox.newMsgBoxList.Clear();
+        foreach (Type t in typeof(GameStatus).Assembly.GetTypes())
+        {
+            if (t.IsGenericTypeDefinition) continue;
+            foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+                if (!f.IsLiteral && !f.IsInitOnly) f.SetValue(null, f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null);
+            if (t.TypeInitializer == null) continue;
+            // a static constructor runs once per process; a DynamicMethod may call it again
+            DynamicMethod rerun = new DynamicMethod("rerun", null, Type.EmptyTypes, t.Module, true);
+            ILGenerator il = rerun.GetILGenerator();
+            il.Emit(OpCodes.Call, t.TypeInitializer);
+            il.Emit(OpCodes.Ret);
+            ((Action)rerun.CreateDelegate(typeof(Action)))();
+        }
         Time.timeScale = 1;
         Scenes.Launch();
         Scenes.Wait(5);

@@ -146,22 +146,81 @@ public partial class COPanelList : MonoBehaviour
 
 	private void AbyssOpenShop()
 	{
+		GameSlot.GenerateShopItem();
+		this.shopBoardPanelCanvas.UpdateItemCell();
+		this.shopTotalPanel.transform.localScale = Vector3.one;
+		this.ClearShopItemInfo();
+		this.SwitchShopMode(1);
 	}
 
 	private void UpdateShopItemInfo()
 	{
+		this.shopMoneyStrText.text = GameSlot.dataBag.money.ToString();
+		DataBag dataBag = GameSlot.dataBag;
+		if (GameStatus.CurrentSceneState == SceneState.abyss_shop_buy)
+		{
+			dataBag = GameSlot.shop;
+		}
+		if (dataBag.CurrentChoosedOrderId <= 0)
+		{
+			this.ClearShopItemInfo();
+			return;
+		}
+		this.shopItemNameStrText.text = dataBag.CurrentItem.NameWithLv;
+		this.shopItemDescStrText.text = dataBag.CurrentItem.Desc;
+		if (GameStatus.CurrentSceneState == SceneState.abyss_shop_buy)
+		{
+			this.shopItemPriceStrText.text = dataBag.CurrentItem.Price.ToString();
+			this.shopItemConfirmStrText.text = SentenceBank.GetStr("abyss_shop_buy", "", "");
+		}
+		else
+		{
+			this.shopItemPriceStrText.text = dataBag.CurrentItem.SellPrice.ToString();
+			this.shopItemConfirmStrText.text = SentenceBank.GetStr("abyss_shop_sell", "", "");
+		}
 	}
 
 	private void ClearShopItemInfo()
 	{
+		GameSlot.shop.currentChoosedPositionId = 0;
+		GameSlot.dataBag.currentChoosedPositionId = 0;
+		this.shopItemNameStrText.text = "";
+		this.shopItemPriceStrText.text = "";
+		this.shopItemDescStrText.text = "";
+		this.shopItemConfirmStrText.text = "";
 	}
 
 	public void ClickYesInShop()
 	{
+		if (GameStatus.CurrentSceneState == SceneState.abyss_shop_buy)
+		{
+			GameSlot.TryBuyItem(GameSlot.shop.currentChoosedPositionId);
+		}
+		else if (GameStatus.CurrentSceneState == SceneState.abyss_shop_sell && GameSlot.dataBag.CurrentChoosedOrderId > 0 && GameSlot.dataBag.CurrentItem.IsLive == 0)
+		{
+			GameSlot.TrySellItem(GameSlot.dataBag.currentChoosedPositionId);
+		}
+		this.UpdateShopItemInfo();
 	}
 
-	private void PayToRefreshShopItems()
+	//商店的刷新按钮
+	public void PayToRefreshShopItems()
 	{
+		if (GameStatus.CurrentSceneState != SceneState.abyss_shop_buy)
+		{
+			return;
+		}
+		if (GameSlot.dataBag.money < GameSlot.dataBag.ShopRefreshPrice)
+		{
+			COMsgbox.newMsgBoxList.Add(new MsgBox("……", SentenceBank.GetStr("abyss_not_enough_money", "", ""), SystemFunctionType.none));
+			return;
+		}
+		GameSlot.dataBag.money -= GameSlot.dataBag.ShopRefreshPrice;
+		GameSlot.dataBag.shopRefreshTimes++;
+		GameSlot.GenerateShopItem();
+		this.shopBoardPanelCanvas.UpdateItemCell();
+		this.ClearShopItemInfo();
+		this.UpdateShopItemInfo();
 	}
 
 	private void ConfirmThrowItem()

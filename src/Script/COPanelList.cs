@@ -445,7 +445,7 @@ public partial class COPanelList : MonoBehaviour
 					num2 = GameSlot.dataBag.GetLeastLevelId();
 					if (num2 == 0)
 					{
-						this.autoForgeTitle[2].transform.localPosition = new Vector3(999f, 0f, 0f);
+						this.autoForgeTitle[i - 1].transform.localPosition = new Vector3(999f, 0f, 0f);
 						continue;
 					}
 				}

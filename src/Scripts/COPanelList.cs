@@ -221,9 +221,31 @@ public partial class COPanelList : MonoBehaviour
     }
     void AbyssStartLayoutSave(int id)
     {
+        int idNew = 0;
+        if (id > 0)
+        {
+            idNew = (GameSlot.currentSlotPage - 1) * 6 + id;
+        }
+        if (PlayerPrefs.HasKey("abyss_start_layout_" + idNew))
+        {
+            COMsgbox.newMsgBoxList.Add(new MsgBox(SentenceBank.GetStr("warning"), SentenceBank.GetStr("isOverWriteOrNot"), new SystemOrderFunctionUnit(SystemFunctionType.saveLayout, new int[] { idNew })));
+        }
+        else
+        {
+            GameSlot.AddSystemOrderFunction(SystemFunctionType.saveLayout, new int[] { idNew });
+        }
     }
     void AbyssStartLayoutLoad(int id)
     {
+        int idNew = 0;
+        if (id > 0)
+        {
+            idNew = (GameSlot.currentSlotPage - 1) * 6 + id;
+        }
+        if (PlayerPrefs.HasKey("abyss_start_layout_" + idNew))
+        {
+            COMsgbox.newMsgBoxList.Add(new MsgBox(SentenceBank.GetStr("warning"), SentenceBank.GetStr("isLoadHereOrNot"), new SystemOrderFunctionUnit(SystemFunctionType.loadLayout, new int[] { idNew })));
+        }
     }
 
     public void TryDeleteSlot(int id = 0)

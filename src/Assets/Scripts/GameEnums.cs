@@ -236,7 +236,7 @@ public enum SentenceState
 public enum ItemInfoPanelState
 {
 	none,
-	normal,
+	normal = none,
 	auto_forge,
 	auto_dissolve
 }

@@ -176,13 +176,68 @@ public partial class COPanelList : MonoBehaviour
     }
     private void UpdateAbyssFight()
     {
+        //等待中的怪物倒计时，到时出现
+        if (GameSlot.dataBag.monsterWaitCD > 0)
+        {
+            GameSlot.dataBag.monsterWaitCD -= Time.deltaTime;
+            if (GameSlot.dataBag.monsterWaitCD <= 0)
+            {
+                GameSlot.dataBag.monster = GameSlot.dataBag.nextMonster;
+                LoadAbyssEnemyRolePic(GameSlot.dataBag.monster.id);
+                enemyBodyImage.color = Color.white;
+                UpdateAbyssBasicValue();
+                UpdateAbyssBuffsIcon();
+            }
+        }
         GameSlot.dataBag.UpdateAbyssFight();
+        UpdateAbyssRoleCDBar();
+        if (GameSlot.dataBag.hero.hp <= 0)
+        {
+            //英雄死亡，结算
+            GameStatus.CurrentSceneState = SceneState.transing;
+            GameSlot.AddSystemOrderFunction(SystemFunctionType.GetResultAndExitAbyss);
+        }
+        else if (GameSlot.dataBag.monsterWaitCD <= 0 && GameSlot.dataBag.monster.hp <= 0)
+        {
+            //怪物死亡：经验、击败次数、掉落，然后下一个怪物
+            GameSlot.dataBag.currentExpGot += Mathf.RoundToInt(GameSlot.dataBag.CurrentAddExp * (1 + GameSlot.dataBag.hero.AbyssExpBonus / 100f));
+            GameSlot.AddAbyssHeroBeatCount(GameSlot.dataBag.monster.id);
+            List<DataItem> dropList = GameSlot.dataBag.monster.GetDropList(DropItemType.normal, GameSlot.dataBag.hero.BasicDropRate);
+            for (int i = 1; i <= dropList.Count; i++)
+            {
+                GameSlot.AddSystemOrderFunction(SystemFunctionType.abyssMonsterDropAfterTake, new int[] { dropList[i - 1].id, dropList[i - 1].lv, dropList[i - 1].exp });
+            }
+            if (dropList.Count > 0)
+            {
+                GameSlot.dataBag.FadeDropScroll(dropList.Count);
+            }
+            AbyssNextMonster();
+        }
     }
     private void UpdateAbyssTimeHint()
     {
+        abyss_roundTime_hint_text.text = MyStrFunc.GetRecordTimeByFloat(GameSlot.dataBag.currentAbyssRoundTime);
+        if (GameSlot.dataBag.monsterWaitCD > 0)
+        {
+            abyss_countDown_text.color = GameSlot.dataBag.CurrentAbyssStage.CountDownFontColor;
+            abyss_countDown_text.text = Mathf.CeilToInt(GameSlot.dataBag.monsterWaitCD).ToString();
+        }
+        else
+        {
+            abyss_countDown_text.text = "";
+        }
     }
     private void UpdateAbyssRoleCDBar()
     {
+        abyss_cdbar_self.transform.localScale = new Vector3(Mathf.Min(1f, GameSlot.dataBag.hero.attackCD / GameSlot.dataBag.hero.AttackDelta), 1, 1);
+        if (GameSlot.dataBag.monsterWaitCD <= 0)
+        {
+            abyss_cdbar_enemy.transform.localScale = new Vector3(Mathf.Min(1f, GameSlot.dataBag.monster.attackCD / GameSlot.dataBag.monster.AttackDelta), 1, 1);
+        }
+        else
+        {
+            abyss_cdbar_enemy.transform.localScale = new Vector3(0, 1, 1);
+        }
     }
 
     private void CheckShakeSuckWater()
@@ -306,7 +361,7 @@ public partial class COPanelList : MonoBehaviour
     }
     IEnumerator PausePlayingInAbyssCR()
     {
-        ResetPauseBtnsPosition(0);
+        ResetAbyssPauseBtnsPosition(0);
         pause_abyss_back_image.transform.localScale = Vector3.one;
         for (float t = 0f; t <= 0.5f; t += Time.deltaTime)
         {
@@ -319,7 +374,7 @@ public partial class COPanelList : MonoBehaviour
             yield return 0;
         }
 
-        ResetPauseBtnsPosition(1);
+        ResetAbyssPauseBtnsPosition(1);
     }
 
     public void ExitPausePlayingInAbyss()
@@ -335,7 +390,7 @@ public partial class COPanelList : MonoBehaviour
     }
     IEnumerator ExitPausePlayingInAbyssCR()
     {
-        ResetPauseBtnsPosition(1);
+        ResetAbyssPauseBtnsPosition(1);
         for (float t = .5f; t >= 0; t -= Time.deltaTime)
         {
             pause_abyss_back_image.color = new Color(1, 1, 1, t * 2);
@@ -347,13 +402,45 @@ public partial class COPanelList : MonoBehaviour
             yield return 0;
         }
         pause_abyss_back_image.transform.localScale = Vector3.zero;
-        ResetPauseBtnsPosition(0);
+        ResetAbyssPauseBtnsPosition(0);
     }
     public void AbyssOpenHeroInfoPanel()
     {
+        if (GameStatus.CurrentSceneState == SceneState.playing && !COMsgbox.IsMsgBoxOn)
+        {
+            GameStatus.CurrentSceneState = SceneState.abyss_hero_info_check_inplaying;
+            abyss_hero_name_text.text = GameSlot.dataBag.hero.NameWithLv;
+            abyss_hero_weapon_info_text.text = GameSlot.dataBag.hero.EquipmentNameWithLv(1);
+            abyss_hero_body_info_text.text = GameSlot.dataBag.hero.EquipmentNameWithLv(2);
+            abyss_hero_head_info_text.text = GameSlot.dataBag.hero.EquipmentNameWithLv(3);
+            abyss_hero_leg_info_text.text = GameSlot.dataBag.hero.EquipmentNameWithLv(4);
+            abyss_hero_foot_info_text.text = GameSlot.dataBag.hero.EquipmentNameWithLv(5);
+            abyss_hero_weapon_power_hint_text.text = GameSlot.dataBag.hero.CurrentWeaponPowerStr;
+            abyss_hero_set_eat_alert_text.text = GameSlot.Abyss_hero_eat_alert_str;
+            abyss_hero_set_equip_alert_text.text = GameSlot.Abyss_hero_equip_alert_str;
+            abyss_hero_set_brief_window_text.text = GameSlot.IsEquipBriefInfoWindowOn_str;
+            abyss_hero_info_panel.transform.localScale = Vector3.one;
+        }
     }
     public void AbyssCloseHeroInfoPanel()
     {
+        if (GameStatus.CurrentSceneState == SceneState.abyss_hero_info_check_inplaying)
+        {
+            abyss_hero_info_panel.transform.localScale = Vector3.zero;
+            GameStatus.CurrentSceneState = SceneState.playing;
+        }
+    }
+    //暂停中的退出按钮：保存并返回标题，或放弃并结算
+    public void ClickExitBtnInAbyss()
+    {
+        if (GameStatus.CurrentSceneState == SceneState.playing_pause && GameStatus.CurrentPlayMode == PlayMode.abyss && !COMsgbox.IsMsgBoxOn)
+        {
+            COMsgbox.newMsgBoxList.Add(
+                 new MsgBox
+                 (SentenceBank.GetStr("abyss_exit_title"),
+                  SentenceBank.GetStr("abyss_exit_save"), SystemFunctionType.PauseAbyssAndReturnTitle,
+                  SentenceBank.GetStr("abyss_exit_give_up"), SystemFunctionType.GiveUpAndExitAbyss));
+        }
     }
 
     public void RestartAbyss()
@@ -384,26 +471,110 @@ public partial class COPanelList : MonoBehaviour
         StartCoroutine("StartNewAbyssGameCR");
 
     }
+    //商店的出发按钮
+    public void ExitAbyssShop()
+    {
+        if (GameStatus.CurrentSceneState == SceneState.abyss_shop_buy || GameStatus.CurrentSceneState == SceneState.abyss_shop_sell)
+        {
+            AbyssNextStage();
+        }
+    }
+    //进入下一层（离开商店、通过一层后、作弊），TryPort使层数+1或传送
     private void AbyssNextStage()
     {
+        if (GameStatus.CurrentSceneState == SceneState.abyss_shop_buy || GameStatus.CurrentSceneState == SceneState.abyss_shop_sell)
+        {
+            shopTotalPanel.transform.localScale = Vector3.zero;
+            GameStatus.CurrentSceneState = SceneState.playing;
+        }
+        GameSlot.dataBag.TryPort();
+        if (GameStatus.CurrentAbyssPlayMode == AbyssPlayMode.endless)
+        {
+            MapDataLib.abyss.FixAddStagesInEndlessMode(GameSlot.dataBag.currentAbyssStageId);
+        }
+        GameSlot.dataBag.currentMonsterId = 1;
+        GameSlot.dataBag.monsterWaitCD = GameSlot.dataBag.CurrentAbyssStage.waitSecondsList[0] + GameSlot.dataBag.TotalAddWaitTime;
+        GameSlot.dataBag.FadeHideScroll();
+        LoadNextMonsterForPreview();
+        enemyBodyImage.color = new Color(1, 1, 1, 0);
+        UpdateAbyssBasicValue();
+        UpdateAbyssBGMAndScene(true);
+        GameSlot.SaveSlot(-1);
     }
     private void AbyssNextMonster()
     {
+        GameSlot.dataBag.currentMonsterId++;
+        enemyBodyImage.color = new Color(1, 1, 1, 0);
+        if (GameSlot.dataBag.currentMonsterId <= GameSlot.dataBag.CurrentAbyssStage.monsterList.Count)
+        {
+            GameSlot.dataBag.monsterWaitCD = GameSlot.dataBag.CurrentAbyssStage.waitSecondsList[GameSlot.dataBag.currentMonsterId - 1] + GameSlot.dataBag.TotalAddWaitTime;
+            GameSlot.dataBag.FadeHideScroll();
+            LoadNextMonsterForPreview();
+            UpdateAbyssBasicValue();
+            return;
+        }
+        //本层通过：记录成绩，最后一层结算，否则进货或下一层
+        GameSlot.dataBag.preAbyssStageCord = new Vector2Int(GameSlot.dataBag.currentAbyssStageId, GameSlot.dataBag.currentAbyssStageId_virtual);
+        GameSlot.currentAbyssRoundResultTime = GameSlot.dataBag.currentAbyssRoundTime;
+        if (GameStatus.CurrentAbyssPlayMode != AbyssPlayMode.endless && GameSlot.dataBag.currentAbyssStageId >= MapDataLib.abyss.AbyssRealStageCount)
+        {
+            GameStatus.CurrentSceneState = SceneState.transing;
+            GameSlot.AddSystemOrderFunction(SystemFunctionType.GetResultAndExitAbyss);
+        }
+        else if (GameSlot.dataBag.GetShopOpen)
+        {
+            GameSlot.dataBag.FadeTradeScroll();
+            AbyssOpenShop();
+        }
+        else
+        {
+            AbyssNextStage();
+        }
     }
-    private void SystemDropNewItem(int id, int lv, int exp, bool flag)
+    //怪物掉落或换下的装备放进背包
+    private void SystemDropNewItem(int id, int lv, int exp, bool showBullet)
     {
+        int positionId = GameSlot.dataBag.AddNewItem(id, lv, exp);
+        if (positionId > 0)
+        {
+            CellCoverProtect(positionId, 1);
+            if (showBullet)
+            {
+                SuperTextBullet.superTextBulletList.Add(new SuperTextBullet(SentenceBank.GetStr("abyss_drop_item", "$i", MapDataLib.mdItemLib.item[id - 1].name), 39, new Color(0.7f, 0.2f, 0.2f), new Vector3(0, -100, 0)));
+            }
+        }
     }
     private void GetResultBeforeExitAbyss()
     {
+        PlayerPrefs.DeleteKey("ProgressSlotStr3_-1");
+        GameSlot.CheckNewRecord(true);
+        GameSlot.CheckExpGrailSaveAfterAbyss(GameSlot.dataBag.hero.id, GameSlot.dataBag.currentExpGot);
     }
     private void ExitAbyssAfterSaved()
     {
+        playing.transform.localScale = new Vector3(0f, 1f, 1f);
+        shopTotalPanel.transform.localScale = Vector3.zero;
+        GameStatus.CurrentSceneState = SceneState.abyss_transing;
+        StopCoroutine("EnterAbyssModeChooseListCR");
+        StartCoroutine("EnterAbyssModeChooseListCR");
     }
     private void PauseAbyssAndReturnTitle()
     {
+        GameSlot.SaveSlot(-1);
+        abyss_chooseList_panel.transform.localPosition = new Vector3(3000, 0, 0);
+        StopCoroutine("PausePlayingInAbyssCR");
+        StopCoroutine("ExitPausePlayingInAbyssCR");
+        StartCoroutine("ExitPausePlayingInAbyssCR");
+        StopCoroutine("FromPlayingToTitleIn");
+        StartCoroutine(FromPlayingToTitleIn());
     }
     private void GiveUpToExitAbyss()
     {
+        StopCoroutine("PausePlayingInAbyssCR");
+        StopCoroutine("ExitPausePlayingInAbyssCR");
+        StartCoroutine("ExitPausePlayingInAbyssCR");
+        GetResultBeforeExitAbyss();
+        ExitAbyssAfterSaved();
     }
     private void UpdateAbyssSettingText()
     {
@@ -486,6 +657,63 @@ public partial class COPanelList : MonoBehaviour
     }
     private void StartSurvey()
     {
+        MapDataLib.survey.currentPage = 1;
+        surveyLayer.transform.localScale = Vector3.one;
+        UpdateSurvey();
+    }
+    private void UpdateSurvey()
+    {
+        MapDataSurveyQuestion question = MapDataLib.survey.CurrentQuestion;
+        surveyQuestionText.text = question.title;
+        surveyPageIdText.text = MapDataLib.survey.CurrentPageStr;
+        for (int i = 1; i <= 9; i++)
+        {
+            if (i <= question.chooseList.Count)
+            {
+                surveyChoiceStr[i - 1].transform.localScale = Vector3.one;
+                surveyChoiceStrText[i - 1].text = question.chooseList[i - 1];
+                surveyChoiceStrText[i - 1].color = question.chooseState[i - 1] == 1 ? std_color_1 : std_color_2;
+            }
+            else
+            {
+                surveyChoiceStr[i - 1].transform.localScale = Vector3.zero;
+            }
+        }
+        surveyBtnPre.transform.localScale = MapDataLib.survey.IsFirstPage ? Vector3.zero : Vector3.one;
+        surveyBtnNext.transform.localScale = MapDataLib.survey.IsLastPage ? Vector3.zero : Vector3.one;
+        surveyBtnComplete.transform.localScale = MapDataLib.survey.HasAllChoosed ? Vector3.one : Vector3.zero;
+    }
+    public void SurveyChoose(int id)
+    {
+        MapDataLib.survey.CurrentQuestion.Choose(id);
+        UpdateSurvey();
+    }
+    public void SurveyPrePage()
+    {
+        if (!MapDataLib.survey.IsFirstPage)
+        {
+            MapDataLib.survey.currentPage--;
+        }
+        UpdateSurvey();
+    }
+    public void SurveyNextPage()
+    {
+        if (!MapDataLib.survey.IsLastPage)
+        {
+            MapDataLib.survey.currentPage++;
+        }
+        UpdateSurvey();
+    }
+    public void CompleteSurvey()
+    {
+        if (!MapDataLib.survey.HasAllChoosed)
+        {
+            return;
+        }
+        MapDataLib.survey.SaveSurveyData();
+        GameSlot.UploadSurvey();
+        surveyLayer.transform.localScale = Vector3.zero;
+        COAbyss.abyssHeroChanged = true;
     }
     private void ContinueAbyssGame(bool isShareCode = false)
     {
@@ -557,10 +785,44 @@ public partial class COPanelList : MonoBehaviour
         StopCoroutine("ContinueAbyssGameCR");
         StartCoroutine("ContinueAbyssGameCR");
     }
+    //英雄列表中的排行榜按钮
+    public void OpenAbyssRankingList()
+    {
+        if (GameStatus.CurrentSceneState == SceneState.abyss_choose)
+        {
+            GameStatus.CurrentSceneState = SceneState.abyss_ranking_list;
+            COAbyssRankingList.readyToUpdateRankingListStr = true;
+            StopCoroutine("OpenAbyssRankingListCR");
+            StopCoroutine("CloseAbyssRankingListCR");
+            StartCoroutine("OpenAbyssRankingListCR");
+        }
+    }
+    private IEnumerator OpenAbyssRankingListCR()
+    {
+        abyss_rankinglist_panel.transform.localPosition = new Vector3(-540f, 0f, 0f);
+        abyss_rankinglist_panel.transform.localScale = Vector3.one;
+        for (float t = 0f; t <= 0.5f; t += Time.deltaTime)
+        {
+            abyss_rankinglist_panel.transform.localPosition = Vector3.Lerp(abyss_rankinglist_panel.transform.localPosition, Vector3.zero, Mathf.Min(1f, 15f * Time.deltaTime));
+            yield return 0;
+        }
+        abyss_rankinglist_panel.transform.localPosition = Vector3.zero;
+    }
+    public void CloseAbyssRankingList()
+    {
+        if (GameStatus.CurrentSceneState == SceneState.abyss_ranking_list)
+        {
+            GameStatus.CurrentSceneState = SceneState.abyss_choose;
+            StopCoroutine("OpenAbyssRankingListCR");
+            StopCoroutine("CloseAbyssRankingListCR");
+            StartCoroutine("CloseAbyssRankingListCR");
+        }
+    }
     private IEnumerator CloseAbyssRankingListCR()
     {
-        for (float t = 0f; t <= 1f; t += Time.deltaTime)
+        for (float t = 0f; t <= 0.5f; t += Time.deltaTime)
         {
+            abyss_rankinglist_panel.transform.localPosition = Vector3.Lerp(abyss_rankinglist_panel.transform.localPosition, new Vector3(540f, 0f, 0f), Mathf.Min(1f, 15f * Time.deltaTime));
             yield return 0;
         }
         abyss_rankinglist_panel.transform.localPosition = new Vector3(3000, 0, 0);
@@ -669,6 +931,7 @@ public partial class COPanelList : MonoBehaviour
 
         bagCellBoardCanvas.UpdateItemCell();
         UpdateCurrentBagValue();
+        abyss_hero_info_panel.transform.localScale = Vector3.zero;
         GameSlot.AddSystemOrderFunction(SystemFunctionType.UpdateAbyssBuffsIcon);
         GameSlot.isSystemOrderFunctionOn = false;
         GameStatus.canControl = true;

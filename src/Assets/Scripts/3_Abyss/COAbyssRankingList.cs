@@ -264,12 +264,12 @@ public class COAbyssRankingList : MonoBehaviour
         panelId += delta;
         if (panelId > 4)
         {
-            panelId %= 4;
+            panelId = (panelId - 1) % 4 + 1;
         }
         else if (panelId < 1)
         {
             panelId += 4;
-            panelId %= 4;
+            panelId = (panelId - 1) % 4 + 1;
         }
 
         if (panelId == 1)

@@ -753,6 +753,11 @@ public class DataAbyssHero
         for (int i = 1; i <= buffStr.Count; i++) {
             buff.Add(new DataItem(buffStr[i - 1]));
         }
+        if (MapDataLib.abyss.abyssHeroList[id - 1].generateItemIdList.Count > 0)
+        {
+            itemGenerateDelta = MyMathf.GetFuncValueByCoefAndLv(MapDataLib.abyss.abyssHeroList[id - 1].generateItemCDCoefList, lv);
+            itemGenerateLv = MyMathf.GetFuncValueByCoefAndLv(MapDataLib.abyss.abyssHeroList[id - 1].generateItemLvCoefList, lv);
+        }
         WashEquipLv();// 清洗旧版中等级超出上限的装备
     }
     public string DataStr
@@ -1285,7 +1290,7 @@ public class DataAbyssHero
         int expLv = MapDataLib.mdItemLib.GetLvByProgress(finalExp) - 1;
         if (poisonType == AttributeType.hot_poison_lv || poisonType == AttributeType.cold_poison_lv) {
             expLv = attackLvOrValue - avgDefenceLv;
-            finalExp = MapDataLib.mdItemLib.ExpNeedSum(expLv);
+            finalExp = expLv > 0 ? MapDataLib.mdItemLib.ExpNeedSum(expLv) : 0;
         }
         if (finalExp > 0) {
             if (poisonType == AttributeType.hot_poison_lv) {

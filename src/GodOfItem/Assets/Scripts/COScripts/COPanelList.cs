@@ -255,6 +255,7 @@ public partial class COPanelList : MonoBehaviour
         if (itemOrderId < 1 || itemOrderId > GameSlot.dataBag.item.Count)
         {
             Debug.Log("item can't find");
+            posId = autoPositionId > 0 ? autoPositionId : GameSlot.dataBag.currentChoosedPositionId;
             try
             {
                 this.bagCellBoardCanvas.itemIconUnitList[posId - 1].UpdateItemId(0.5f);

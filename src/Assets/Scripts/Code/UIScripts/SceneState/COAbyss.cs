@@ -594,7 +594,7 @@ public class COAbyss : MonoBehaviour
             string s = SentenceBank.GetStr("abyss_hero_max_lv_upgrade_wrong_desc", "$n", next_lv.ToString()).
                        Replace("$m1", delta.ToString()).
                        Replace("$m2", COOtherFunction.GetPositiveCoin.ToString());
-            COMsgbox.newMsgBoxList.Add(new MsgBox(SentenceBank.GetStr("abyss_hero_max_lv_upgrade_wrong_title", "", ""),
+            COMsgbox.newMsgBoxList.Add(new MsgBox(SentenceBank.GetStr("abyss_hero_max_lv_upgrade_wrong_title", "", "") + "\n" + s,
                                           SentenceBank.GetStr("abyss_hero_max_lv_upgrade_wrong_yes", "", ""),
                                           SystemFunctionType.positive_open_panel,
                                           SentenceBank.GetStr("abyss_hero_max_lv_upgrade_wrong_no", "", ""),
