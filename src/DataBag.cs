@@ -426,7 +426,7 @@ public class DataBag
     public int RemoveItemBySystem(int id, int lv)
     {
         int orderId = HasItem(id, lv);
-        if (orderId > 0)
+        if (orderId > 0 && HasItem(id, 1) > 0)
         {
             int position = item[orderId - 1].pId;
             RemoveItemByOrder(orderId);

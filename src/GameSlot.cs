@@ -2184,6 +2184,7 @@ public class GameSlot {
 				nextStoryState = SceneState.playing;
 				if (currentStoryState == SceneState.playing_story) {
 					toChangeFromStoryToPlaying = true;
+					newDayNightTime = current_mss.targetDayNightTime;
 					instantTimeChange = true;
 				}
 			}
@@ -2334,7 +2335,7 @@ public class GameSlot {
 			for (int i = 1; i <= dataBag.item.Count; i++) {
 				string itemKey = "$ItemLv" + dataBag.item[i - 1].id;
 				if (str1.Contains(itemKey)) {
-					str1 = str1.Replace(itemKey, dataBag.GetItemMaxLv(dataBag.item[i - 1].id).ToString());
+					str1 = System.Text.RegularExpressions.Regex.Replace(str1, System.Text.RegularExpressions.Regex.Escape(itemKey) + "(?![0-9])", dataBag.GetItemMaxLv(dataBag.item[i - 1].id).ToString());
 				}
 			}
 		}

@@ -730,42 +730,43 @@ public partial class COPanelList : MonoBehaviour
         }
         GameStatus.CurrentSceneState = SceneState.transing;
         GameSlot.InitData();
-        if (isShareCode)
-        {
-            GameSlot.dataBag.LoadSlotData(COAbyssRankingList.currentShareCode);
-            GameSlot.dataBag.SaveShortCodeForShare();
-            GameSlot.dataBag.isInRecordSameStage = true;
-        }
-        else
-        {
-            GameSlot.LoadSingleSlot(-1);
-        }
-        GameSlot.currentChoosedAbyssHeroId = GameSlot.dataBag.hero.id;
-
-        if (GameStatus.CurrentAbyssPlayMode == AbyssPlayMode.endless)
-        {
-            MapDataLib.abyss.ReGenerateAllExistStages();
-            MapDataLib.abyss.FixAddStagesInEndlessMode(GameSlot.dataBag.currentAbyssStageId);
-
-            if (COAbyssRankingList.panelId == 3 && COAbyssRankingList.currentChoosedRecordId >= 1)
-            {
-                AbyssResult currentShareResult = GameSlot.abyssRecordList[COAbyssRankingList.panelId - 1][COAbyssRankingList.currentChoosedRecordId - 1];
-                if (currentShareResult.endVersion_x1000 < 1532)
-                {
-                    currentShareResult.backupStr = GameSlot.dataBag.ShortCode(true);
-                    TextBullet.printErrorInfoBullet("存档场景钢印完成", 80);
-                    currentShareResult.endVersion_x1000 = MapDataLib.versionCode;
-                    GameSlot.SaveAbyssGlobalData();
-                }
-
-            }
-        }
-        if (GameSlot.dataBag.monsterWaitCD > 0)
-        {
-            LoadNextMonsterForPreview();
-        }
+        GameSlot.dataBag.hero = null;
         try
         {
+            if (isShareCode)
+            {
+                GameSlot.dataBag.LoadSlotData(COAbyssRankingList.currentShareCode);
+                GameSlot.dataBag.SaveShortCodeForShare();
+                GameSlot.dataBag.isInRecordSameStage = true;
+            }
+            else
+            {
+                GameSlot.LoadSingleSlot(-1);
+            }
+            GameSlot.currentChoosedAbyssHeroId = GameSlot.dataBag.hero.id;
+
+            if (GameStatus.CurrentAbyssPlayMode == AbyssPlayMode.endless)
+            {
+                MapDataLib.abyss.ReGenerateAllExistStages();
+                MapDataLib.abyss.FixAddStagesInEndlessMode(GameSlot.dataBag.currentAbyssStageId);
+
+                if (COAbyssRankingList.panelId == 3 && COAbyssRankingList.currentChoosedRecordId >= 1)
+                {
+                    AbyssResult currentShareResult = GameSlot.abyssRecordList[COAbyssRankingList.panelId - 1][COAbyssRankingList.currentChoosedRecordId - 1];
+                    if (currentShareResult.endVersion_x1000 < 1532)
+                    {
+                        currentShareResult.backupStr = GameSlot.dataBag.ShortCode(true);
+                        TextBullet.printErrorInfoBullet("存档场景钢印完成", 80);
+                        currentShareResult.endVersion_x1000 = MapDataLib.versionCode;
+                        GameSlot.SaveAbyssGlobalData();
+                    }
+
+                }
+            }
+            if (GameSlot.dataBag.monsterWaitCD > 0)
+            {
+                LoadNextMonsterForPreview();
+            }
             LoadAbyssSelfRolePic(GameSlot.currentChoosedAbyssHeroId);
             heroBodyImage.color = Color.white;
             enemyBodyImage.color = new Color(1, 1, 1, 0);
@@ -780,6 +781,8 @@ public partial class COPanelList : MonoBehaviour
                  new MsgBox
                  (SentenceBank.GetStr("error"),
                   SentenceBank.GetStr("abyss_continue_wrong"), SystemFunctionType.EnterAbyssModeChooseList, true));
+            GameStatus.CurrentSceneState = SceneState.title_modeList;
+            return;
         }
 
         StopCoroutine("ContinueAbyssGameCR");
@@ -807,16 +810,6 @@ public partial class COPanelList : MonoBehaviour
             yield return 0;
         }
         abyss_rankinglist_panel.transform.localPosition = Vector3.zero;
-    }
-    public void CloseAbyssRankingList()
-    {
-        if (GameStatus.CurrentSceneState == SceneState.abyss_ranking_list)
-        {
-            GameStatus.CurrentSceneState = SceneState.abyss_choose;
-            StopCoroutine("OpenAbyssRankingListCR");
-            StopCoroutine("CloseAbyssRankingListCR");
-            StartCoroutine("CloseAbyssRankingListCR");
-        }
     }
     private IEnumerator CloseAbyssRankingListCR()
     {

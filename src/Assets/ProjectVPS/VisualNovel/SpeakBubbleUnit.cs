@@ -144,6 +144,8 @@ public class SpeakBubbleUnit : MonoBehaviour
             }
             else if (t >= textFlowTime && t < totalTime)//文字出現完成，等待自動已完成（當前已經送到feedbackUnit去淡出文字了）
             {
+                speakerText.text = fullSpeakerStr;
+                sentenceText.text = fullStr;
                 return;
             }
             else if (t >= totalTime && t < totalTime + 1)//自動已完成 or 已經按鍵開始進場要消失

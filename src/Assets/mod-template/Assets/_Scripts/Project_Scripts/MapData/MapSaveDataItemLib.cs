@@ -499,7 +499,7 @@ public class MapDataItemLib//item类
         int progress2 = progress + 1;
         int sub = expNeedStep;
         int start = startExpNeed;
-        return Mathf.CeilToInt((sub - 2 * start + Mathf.Sqrt(4 * start * start - 4 * sub * start + sub * sub + 8 * sub * progress2)) / (2 * sub));
+        return Mathf.CeilToInt((sub - 2 * start + Mathf.Sqrt(4 * start * start - 4 * sub * start + sub * sub + 8f * sub * progress2)) / (2 * sub));
     }
 
 
