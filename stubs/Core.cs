@@ -26,7 +26,7 @@ namespace UnityEngine
     /// <summary>Key and mouse state; the start sets it before each frame, Down/Up last one frame.</summary>
     public static class Input
     {
-        static readonly HashSet<KeyCode> held = new HashSet<KeyCode>(), down = new HashSet<KeyCode>(), up = new HashSet<KeyCode>();
+        static readonly HashSet<KeyCode> held = new HashSet<KeyCode>(), up = new HashSet<KeyCode>();
         static readonly bool[] mouseHeld = new bool[3], mouseDown = new bool[3], mouseUp = new bool[3];
         public static Vector3 mousePosition;
         public static Vector3 acceleration;
@@ -34,7 +34,6 @@ namespace UnityEngine
         public static int touchCount => touches.Length;
 
         public static bool GetKey(KeyCode key) => held.Contains(key);
-        public static bool GetKeyDown(KeyCode key) => down.Contains(key);
         public static bool GetKeyUp(KeyCode key) => up.Contains(key);
         public static bool GetMouseButton(int button) => mouseHeld[button];
         public static bool GetMouseButtonDown(int button) => mouseDown[button];
@@ -42,7 +41,7 @@ namespace UnityEngine
 
         public static void SetKey(KeyCode key, bool pressed)
         {
-            if (pressed && held.Add(key)) down.Add(key);
+            if (pressed) held.Add(key);
             if (!pressed && held.Remove(key)) up.Add(key);
         }
 
@@ -55,7 +54,6 @@ namespace UnityEngine
 
         internal static void EndFrame()
         {
-            down.Clear();
             up.Clear();
             Array.Clear(mouseDown, 0, 3);
             Array.Clear(mouseUp, 0, 3);

@@ -141,7 +141,7 @@ namespace UnityEngine
         {
             switch (c.waitingOn)
             {
-                case null: return Time.time >= c.resumeTime;
+                case null: return true;
                 case Coroutine other: return other.done;
                 case WWW w: return w.isDone;
                 case AsyncOperation op: return op.isDone;
@@ -154,7 +154,6 @@ namespace UnityEngine
         {
             c.lastFrame = frameCount;
             c.waitingOn = null;
-            c.resumeTime = 0;
             while (!c.done && c.stack.Count > 0)
             {
                 IEnumerator top = c.stack.Peek();
@@ -165,7 +164,6 @@ namespace UnityEngine
                 object y = top.Current;
                 if (y is IEnumerator nested) { c.stack.Push(nested); continue; }
                 if (y is WaitForEndOfFrame) c.waitingOn = endOfFrame;
-                else if (y is WaitForSeconds s) c.resumeTime = Time.time + s.seconds;
                 else if (y is Coroutine || y is WWW || y is AsyncOperation) c.waitingOn = y;
                 return;
             }

@@ -15,14 +15,13 @@ namespace UnityEngine
     public class WWW : IDisposable
     {
         public string text { get; }
-        public byte[] bytes { get; }
         public string error { get; }
         public bool isDone => true;
         public WWW(string url)
         {
             string path = url.StartsWith("file://") ? url.Substring(7) : url;
-            if (path != "" && File.Exists(path)) { bytes = File.ReadAllBytes(path); text = System.Text.Encoding.UTF8.GetString(bytes); }
-            else { error = "Cannot read: " + url; text = ""; bytes = new byte[0]; }
+            if (path != "" && File.Exists(path)) text = System.Text.Encoding.UTF8.GetString(File.ReadAllBytes(path));
+            else { error = "Cannot read: " + url; text = ""; }
         }
         public void Dispose() { }
     }
@@ -50,16 +49,12 @@ namespace UnityEngine.SceneManagement
 
 namespace UnityEngine.Networking
 {
-    public class DownloadHandler
-    {
-        internal byte[] data = new byte[0];
-    }
-
-    public class DownloadHandlerTexture : DownloadHandler
+    public static class DownloadHandlerTexture
     {
         public static Texture2D GetContent(UnityWebRequest www) => www.texture;
     }
 
+    /// <summary>Reads a file:// address; a texture request gives a blank texture of placeholder size.</summary>
     public class UnityWebRequest : IDisposable
     {
         readonly string url;
@@ -67,19 +62,12 @@ namespace UnityEngine.Networking
         public string error { get; private set; }
         public bool isNetworkError => error != null;
         public bool isHttpError => false;
-        public DownloadHandler downloadHandler = new DownloadHandler();
-        internal bool wantsTexture;
         public UnityWebRequest(string url) { this.url = url; }
 
-        /// <summary>Reads a file:// address; a texture request gives a blank texture of placeholder size.</summary>
         public AsyncOperation SendWebRequest()
         {
             string path = url.StartsWith("file://") ? url.Substring(7) : url;
-            if (File.Exists(path))
-            {
-                downloadHandler.data = File.ReadAllBytes(path);
-                if (wantsTexture) texture = new Texture2D(112, 112) { name = Path.GetFileNameWithoutExtension(path) };
-            }
+            if (File.Exists(path)) texture = new Texture2D(112, 112) { name = Path.GetFileNameWithoutExtension(path) };
             else error = "Cannot connect to destination host";
             return new DoneOperation();
         }
@@ -89,6 +77,6 @@ namespace UnityEngine.Networking
 
     public static class UnityWebRequestTexture
     {
-        public static UnityWebRequest GetTexture(string uri) => new UnityWebRequest(uri) { wantsTexture = true, downloadHandler = new DownloadHandlerTexture() };
+        public static UnityWebRequest GetTexture(string uri) => new UnityWebRequest(uri);
     }
 }

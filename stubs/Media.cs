@@ -20,7 +20,7 @@ namespace UnityEngine
             this.height = height;
             pixels = new Color[width * height];
         }
-        public Color GetPixel(int x, int y) => x < 0 || y < 0 || x >= width || y >= height ? Color.clear : pixels[y * width + x];
+        public Color GetPixel(int x, int y) => x < 0 || y < 0 || x >= width || y >= height ? new Color() : pixels[y * width + x];
         public void SetPixel(int x, int y, Color color) { if (x >= 0 && y >= 0 && x < width && y < height) pixels[y * width + x] = color; }
         public void Apply() { }
     }
@@ -81,14 +81,13 @@ namespace UnityEngine
         public virtual bool OverlapPoint(Vector2 point) => false;
     }
 
-    /// <summary>OverlapPoint tests the point against the polygon, in the object's local space plus its offset.</summary>
+    /// <summary>OverlapPoint tests the point against the polygon, in the object's local space.</summary>
     public class PolygonCollider2D : Collider2D
     {
         public Vector2[] points = new Vector2[0];
-        public Vector2 offset;
         public override bool OverlapPoint(Vector2 point)
         {
-            Vector2 p = point - (Vector2)transform.localPosition - offset;
+            Vector2 p = point - (Vector2)transform.localPosition;
             bool inside = false;
             for (int i = 0, j = points.Length - 1; i < points.Length; j = i++)
                 if ((points[i].y > p.y) != (points[j].y > p.y) && p.x < (points[j].x - points[i].x) * (p.y - points[i].y) / (points[j].y - points[i].y) + points[i].x)

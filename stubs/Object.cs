@@ -115,7 +115,7 @@ namespace UnityEngine
         internal readonly List<Transform> children = new List<Transform>();
         public Vector3 localPosition;
         public Vector3 localScale = Vector3.one;
-        public Quaternion localRotation = Quaternion.identity;
+        public Quaternion localRotation;
 
         public Transform parent { get => parentT; set => SetParent(value); }
         public int childCount => children.Count;
