@@ -42,4 +42,18 @@ public static class GameRun
         foreach (string line in lines) Program.Run(line);
         return Scenes.Screen();
     }
+
+    /// <summary>The press line that picks the hero bar of that hero id.</summary>
+    public static string ChooseHero(int id)
+    {
+        int n = 0;
+        foreach (GameObject g in Engine.SceneObjects())
+        {
+            HeroBar bar = g.GetComponent<HeroBar>();
+            if (bar == null || !g.activeInHierarchy || !bar.enabled) continue;
+            n++;
+            if (bar.id == id) return "press HeroBar[" + n + "].ChooseHero";
+        }
+        throw new ArgumentException("no hero bar " + id);
+    }
 }

@@ -22,20 +22,6 @@ public class OtherTests
         GameRun.Do("press COPanelList.OpenModeList", "wait 1", "press COPanelList.EnterAbyssModeChooseList", "wait 2");
     }
 
-    /// <summary>The press line that picks the hero bar of that hero id.</summary>
-    static string ChooseHero(int id)
-    {
-        int n = 0;
-        foreach (GameObject g in Engine.SceneObjects())
-        {
-            HeroBar bar = g.GetComponent<HeroBar>();
-            if (bar == null || !g.activeInHierarchy || !bar.enabled) continue;
-            n++;
-            if (bar.id == id) return "press HeroBar[" + n + "].ChooseHero";
-        }
-        throw new ArgumentException("no hero bar " + id);
-    }
-
     static T Find<T>() where T : Component
     {
         foreach (GameObject g in Engine.SceneObjects())
@@ -117,7 +103,7 @@ public class OtherTests
     {
         ToAbyssChoose(9);
         // the coin hero (50 coins) with too few: the panel to earn them
-        Assert.Contains("state: positive_main", GameRun.Do(ChooseHero(11), "wait 1"));
+        Assert.Contains("state: positive_main", GameRun.Do(GameRun.ChooseHero(11), "wait 1"));
         GameRun.Do("press COOtherFunction.CloseDailyCultivate", "wait 1");
 
         string screen = GameRun.Do("press COAbyss.UpgradeHeroLvMax", "wait 1");
@@ -134,7 +120,7 @@ public class OtherTests
         Assert.Equal(1, PlayerPrefs.GetInt("abyss_hero_lv_max_upgrade"));
         Assert.Equal(55, GameSlot.CurrentVersionMaxHeroLv);
 
-        GameRun.Do(ChooseHero(11), "wait 1");
+        GameRun.Do(GameRun.ChooseHero(11), "wait 1");
         Assert.True(PlayerPrefs.HasKey("abyss_hero_unlock_11"));
         Assert.Equal(11, GameSlot.currentChoosedAbyssHeroId);
         Assert.Equal(0, PlayerPrefs.GetInt("positive_coin"));
@@ -160,7 +146,7 @@ public class OtherTests
     public void SurveyPagesChoicesAndCompletionUnlockItsHero()
     {
         ToAbyssChoose();
-        string screen = GameRun.Do(ChooseHero(12), "wait 1");
+        string screen = GameRun.Do(GameRun.ChooseHero(12), "wait 1");
         Assert.Contains("msgBoxSentence: 完成问卷调查即可解锁这个角色。现在开始吗？", screen);
         screen = GameRun.Do("press COMsgbox.ConfirmMsgBox 1", "wait 1");
         Assert.Contains("surveyQuestion: 你的年龄段", screen);
@@ -193,7 +179,7 @@ public class OtherTests
         Assert.StartsWith("0#1#0#0,1#0#0#0,", PlayerPrefs.GetString("survey_result"));
         Assert.Contains(TapDB.calls, c => c.Contains("survey_part_6") && c.Contains("expands_for_this_game=剧情扩展;"));
 
-        GameRun.Do("press COMsgbox.ConfirmMsgBox 1", "wait 1", ChooseHero(12), "wait 1");
+        GameRun.Do("press COMsgbox.ConfirmMsgBox 1", "wait 1", GameRun.ChooseHero(12), "wait 1");
         Assert.True(PlayerPrefs.HasKey("abyss_hero_unlock_12"));
         Assert.Equal(12, GameSlot.currentChoosedAbyssHeroId);
     }
