@@ -32,22 +32,13 @@ public class DataItem//物品实例，定义见MapDataItem
         pId = newPId;
     }
 
-    public DataItem(int newId, int newLv, int newExp, int newPId, float newGenerateCD)
+    public DataItem(int newId, int newLv, int newExp, int newPId, float newGenerateCD) : this(newId, newLv, newExp, newPId)
     {
-        id = newId;
-        lv = newLv;
-        exp = newExp;
-        pId = newPId;
         generateCD = newGenerateCD;
     }
 
-    public DataItem(DataItem other)
+    public DataItem(DataItem other) : this(other.id, other.lv, other.exp, other.pId, other.generateCD)
     {
-        id = other.id;
-        lv = other.lv;
-        exp = other.exp;
-        pId = other.pId;
-        generateCD = other.generateCD;
         previewCombineResult = other.previewCombineResult;
     }
 
