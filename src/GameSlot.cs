@@ -355,6 +355,7 @@ public class GameSlot {
 		} catch {
 			//loadSetting error
 		}
+		GameSound.soundChanged = true;
 	}
 	public static int CompletePctInt10000 {
 		get {
@@ -1232,6 +1233,7 @@ public class GameSlot {
 	public static StoryCompleteState storyCompleteState;
 	public static void ClearStoryKnots(ClearStoryKnotsType type = ClearStoryKnotsType.ManualClear) {
 		storyCompleteState = new StoryCompleteState();
+		PlayerPrefs.SetString("storyCompleteState", storyCompleteState.DataStr);
 		currentRoundPlayingTime = 0f;
 		for (int i = 0; i <= 120; i++) {
 			PlayerPrefs.DeleteKey("ProgressSlotStr3_" + i);

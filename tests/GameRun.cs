@@ -43,6 +43,14 @@ public static class GameRun
         return Scenes.Screen();
     }
 
+    /// <summary>The first component of that type in the scene.</summary>
+    public static T Find<T>() where T : Component
+    {
+        foreach (GameObject g in Engine.SceneObjects())
+            if (g.GetComponent<T>() != null) return g.GetComponent<T>();
+        throw new ArgumentException(typeof(T).Name);
+    }
+
     /// <summary>The press line that picks the hero bar of that hero id.</summary>
     public static string ChooseHero(int id)
     {

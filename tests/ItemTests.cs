@@ -34,13 +34,6 @@ public class ItemTests
 
     static string Knot => GameSlot.current_mss.timeLineId + "#" + GameSlot.current_mss.knotId + "#" + GameSlot.current_mss.smallPartId;
 
-    static T Find<T>() where T : Component
-    {
-        foreach (GameObject g in Engine.SceneObjects())
-            if (g.GetComponent<T>() != null) return g.GetComponent<T>();
-        return null;
-    }
-
     static int Count(string name)
     {
         int n = 0;
@@ -64,7 +57,7 @@ public class ItemTests
         Scenes.Frames(3);
     }
 
-    static List<Text> PanelHints => (List<Text>)Scenes.Get(Find<COPanelList>(), "dragHintText");
+    static List<Text> PanelHints => (List<Text>)Scenes.Get(GameRun.Find<COPanelList>(), "dragHintText");
 
     [Fact]
     public void TapOnEmptyCellReadsOnAndDragMovesItem()
@@ -209,7 +202,7 @@ public class ItemTests
         ToKnot(2);
         // dragged above the board, the hint marks the throw zone; the story then refuses the red crystal
         Hold(90, 570, 90, 800);
-        CODragHint zones = Find<CODragHint>();
+        CODragHint zones = GameRun.Find<CODragHint>();
         List<GameObject> backs = (List<GameObject>)Scenes.Get(zones, "dragHintBack");
         Assert.Equal(1.5f, backs[3].transform.localScale.x);
         Assert.Equal("丢掉", ((List<Text>)Scenes.Get(zones, "dragHintText"))[3].text);

@@ -22,13 +22,6 @@ public class OtherTests
         GameRun.Do("press COPanelList.OpenModeList", "wait 1", "press COPanelList.EnterAbyssModeChooseList", "wait 2");
     }
 
-    static T Find<T>() where T : Component
-    {
-        foreach (GameObject g in Engine.SceneObjects())
-            if (g.GetComponent<T>() != null) return g.GetComponent<T>();
-        throw new ArgumentException(typeof(T).Name);
-    }
-
     /// <summary>Runs the lines and returns what the game printed to the console meanwhile.</summary>
     static string Printed(params string[] lines)
     {
@@ -136,7 +129,7 @@ public class OtherTests
         GameRun.Do("press COMsgbox.ConfirmMsgBox 1", "wait 1", "press COPanelList.OpenModeList", "wait 1", "press COPanelList.EnterAbyssModeChooseList", "wait 2",
             "press COPanelList.OpenAbyssRankingList", "wait 1", "press COAbyssRankingList.OpenRankingListHelp", "wait 1");
         Assert.Equal(SceneState.abyss_ranking_list_help, GameStatus.CurrentSceneState);
-        Assert.Equal(Vector3.one, ((GameObject)Scenes.Get(Find<COAbyssRankingList>(), "rankingListHelp_secretBtn")).transform.localScale);
+        Assert.Equal(Vector3.one, ((GameObject)Scenes.Get(GameRun.Find<COAbyssRankingList>(), "rankingListHelp_secretBtn")).transform.localScale);
         string printed = Printed("press COAbyssRankingList.JumpToSecreteQQGroup", "wait 1");
         Assert.Contains("[OpenURL] https://chat.example/group/secret", printed);
         Assert.Equal(MyMathf.StdDay(), PlayerPrefs.GetInt("abyss_added_secret_group"));
@@ -157,7 +150,7 @@ public class OtherTests
         // a one-choice question keeps the last choice; the chosen one takes the first colour
         screen = GameRun.Do("press COPanelList.SurveyChoose 1", "press COPanelList.SurveyChoose 2");
         Assert.Equal("0#1#0#0", MapDataLib.survey.questions[0].ResultStr);
-        Text[] choices = (Text[])Scenes.Get(Find<COPanelList>(), "surveyChoiceStrText");
+        Text[] choices = (Text[])Scenes.Get(GameRun.Find<COPanelList>(), "surveyChoiceStrText");
         Assert.NotEqual(choices[0].color, choices[1].color);
 
         screen = GameRun.Do("press COPanelList.SurveyNextPage");

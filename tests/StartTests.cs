@@ -87,6 +87,8 @@ public class StartTests
         Assert.Equal(40, GameSound.volume_music);
         Assert.True(GameSlot.isVibrationOn);
         Assert.False(GameSlot.isForgeEffectOn);
+        GameRun.Do("frames 1");
+        Assert.Equal(0.7, GameRun.Find<SoundManager>().soundList_forge[0].GetComponent<AudioSource>().volume, 3);
     }
 
     [Fact]

@@ -226,6 +226,21 @@ public class StoryTests
         Assert.Contains("defaultReadSpeedStr: 2倍速", screen);
         string typed = Line(GameRun.Do(), "sentence: ");
         Assert.Equal(typed, Line(GameRun.Do("wait 2"), "sentence: "));
+
+        // read speed and read mode switch there; the history shows the sentences read so far
+        screen = GameRun.Do("press COPanelList.SwitchReadSpeed", "press COPanelList.SwitchReadMode");
+        Assert.Contains("defaultReadSpeedStr: 3倍速", screen);
+        Assert.Contains("btnReadMode: 自动", screen);
+        Assert.EndsWith(",0.05,True", PlayerPrefs.GetString("setting"));
+        screen = GameRun.Do("press COPanelList.OpenHistorySentences", "wait 1");
+        Assert.Contains("state: playing_historySentences", screen);
+        Assert.Contains("historySentencePara: 序章\\n旧背包", screen);
+        Assert.Contains("state: playing_pause", GameRun.Do("press COPanelList.CloseHistorySentences", "wait 1"));
+        Assert.DoesNotContain("historySentencePara", GameRun.Do());
+        // both go round back to 2× and manual
+        screen = GameRun.Do("press COPanelList.SwitchReadSpeed", "press COPanelList.SwitchReadSpeed", "press COPanelList.SwitchReadMode");
+        Assert.Contains("defaultReadSpeedStr: 2倍速", screen);
+        Assert.Contains("btnReadMode: 手动", screen);
         Assert.Contains("state: playing\n", GameRun.Do("press COPanelList.ExitPausePlaying", "wait 1"));
         Assert.DoesNotContain("defaultReadSpeedStr", GameRun.Do());
 
@@ -314,6 +329,10 @@ public class StoryTests
             "press COPanelList.ClearStoryKnots", "wait 1", "press COMsgbox.ConfirmMsgBox 1", "wait 2");
         Assert.False(PlayerPrefs.HasKey("ProgressSlotStr3_0"));
         Assert.Equal(0, GameSlot.storyCompleteState.GetReachValue(1, 2));
+
+        // the cleared progress lasts after a restart
+        GameRun.Launch(false);
+        Assert.Contains("CompletePct: 0.00%", GameRun.Do("press COMsgbox.ConfirmMsgBox 1", "wait 1", "press COPanelList.OpenEndingList", "wait 3"));
     }
 
     [Fact]

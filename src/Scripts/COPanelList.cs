@@ -299,6 +299,64 @@ public partial class COPanelList : MonoBehaviour
             UpdateSaveLoadSlotBriefText();
         }
     }
+    public void OpenLayoutSaveList()
+    {
+        if (GameStatus.CurrentSceneState == SceneState.abyss_shop_sell && !COMsgbox.IsMsgBoxOn)
+        {
+            GameStatus.CurrentSceneState = SceneState.abyss_layout_save;
+
+            StopCoroutine("OpenSaveListCR");
+            StopCoroutine("CloseSaveListCR");
+            StartCoroutine("OpenSaveListCR");
+            UpdateSaveLoadSlotBriefText();
+        }
+    }
+    public void OpenLayoutLoadList()
+    {
+        if (GameStatus.CurrentSceneState == SceneState.abyss_shop_sell && !COMsgbox.IsMsgBoxOn)
+        {
+            GameStatus.CurrentSceneState = SceneState.abyss_layout_load;
+
+            StopCoroutine("OpenLoadListCR");
+            StopCoroutine("CloseLoadListCR");
+            StartCoroutine("OpenLoadListCR");
+            UpdateSaveLoadSlotBriefText();
+        }
+    }
+    public void SwitchReadSpeed()
+    {
+        if (GameStatus.CurrentSceneState == SceneState.playing_pause && !COMsgbox.IsMsgBoxOn)
+        {
+            GameSlot.SwitchDefaultReadSpeed();
+            defaultReadSpeedStrText.text = GameSlot.DefaultReadSpeedStr;
+        }
+    }
+    public void SwitchReadMode()
+    {
+        if (GameStatus.CurrentSceneState == SceneState.playing_pause && !COMsgbox.IsMsgBoxOn)
+        {
+            GameSlot.isManualRead = !GameSlot.isManualRead;
+            btnReadModeText.text = GameSlot.ReadModeStr;
+        }
+    }
+    public void OpenHistorySentences()
+    {
+        if (GameStatus.CurrentSceneState == SceneState.playing_pause && !COMsgbox.IsMsgBoxOn)
+        {
+            GameStatus.CurrentSceneState = SceneState.playing_historySentences;
+            historySentenceParaText.text = GameSlot.HistorySentenceParagraph;
+            appVersionInHistoryLayerText.text = Application.version;
+            historySentenceLayer.transform.localScale = Vector3.one;
+        }
+    }
+    public void CloseHistorySentences()
+    {
+        if (GameStatus.CurrentSceneState == SceneState.playing_historySentences && !COMsgbox.IsMsgBoxOn)
+        {
+            GameStatus.CurrentSceneState = SceneState.playing_pause;
+            historySentenceLayer.transform.localScale = Vector3.zero;
+        }
+    }
     public void OpenLoadMenuInTitle()
     {
         if (GameStatus.CurrentSceneState == SceneState.title && !COMsgbox.IsMsgBoxOn)

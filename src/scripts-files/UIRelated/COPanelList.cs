@@ -800,6 +800,16 @@ public partial class COPanelList : MonoBehaviour
             StartCoroutine("OpenAbyssRankingListCR");
         }
     }
+    public void CloseAbyssRankingList()
+    {
+        if (GameStatus.CurrentSceneState == SceneState.abyss_ranking_list && !COMsgbox.IsMsgBoxOn)
+        {
+            GameStatus.CurrentSceneState = SceneState.abyss_choose;
+            StopCoroutine("OpenAbyssRankingListCR");
+            StopCoroutine("CloseAbyssRankingListCR");
+            StartCoroutine("CloseAbyssRankingListCR");
+        }
+    }
     private IEnumerator OpenAbyssRankingListCR()
     {
         abyss_rankinglist_panel.transform.localPosition = new Vector3(-540f, 0f, 0f);
