@@ -1,9 +1,11 @@
 // The start program: launches scene 0 and plays typed commands from standard input, one per line, until it ends.
 //   press Component[n].Method [args]   call a public method of the first (or n-th) active component of that type (as its button would)
-//   button objectName               invoke the Button on that object (e.g. an ending-tree knot "1#2")
+//   button objectName               invoke the Button on that object if it is visible (e.g. an ending-tree knot "1#2")
 //   key KeyCode                     down for one frame, up the next
 //   click x y [button] | drag x1 y1 x2 y2    mouse (button 0 left, 1 right, 2 middle), 540×960 screen coordinates, origin bottom-left
+//   down x y [button] | move x y | up        hold the mouse, move it while held, let go (drag is down, move, up)
 //   type objectName text            set the InputField on that object
+//   scroll objectName value         set the Scrollbar on that object (1 top, 0 bottom)
 //   wait seconds | frames n | screen
 // Lines starting with # are comments. After an input command a few frames run so the game reacts.
 using System;
@@ -36,11 +38,15 @@ public static class Program
             switch (w[0])
             {
                 case "press": output = Press(w); Scenes.Frames(settleFrames); break;
-                case "button": Find(w[1]).GetComponent<Button>().onClick.Invoke(); Scenes.Frames(settleFrames); break;
+                case "button": Find(w[1], true).GetComponent<Button>().onClick.Invoke(); Scenes.Frames(settleFrames); break;
                 case "key": Key((KeyCode)Enum.Parse(typeof(KeyCode), w[1])); break;
-                case "click": Click(F(w[1]), F(w[2]), w.Length > 3 ? int.Parse(w[3]) : 0); break;
-                case "drag": Drag(F(w[1]), F(w[2]), F(w[3]), F(w[4])); break;
+                case "click": Down(F(w[1]), F(w[2]), w.Length > 3 ? int.Parse(w[3]) : 0); Up(); break;
+                case "drag": Down(F(w[1]), F(w[2]), 0); Move(F(w[3]), F(w[4])); Up(); break;
+                case "down": Down(F(w[1]), F(w[2]), w.Length > 3 ? int.Parse(w[3]) : 0); break;
+                case "move": Move(F(w[1]), F(w[2])); break;
+                case "up": Up(); break;
                 case "type": Find(w[1]).GetComponent<InputField>().text = line.Trim().Split(new[] { ' ' }, 3, StringSplitOptions.RemoveEmptyEntries)[2]; Scenes.Frames(settleFrames); break;
+                case "scroll": Find(w[1]).GetComponent<Scrollbar>().value = F(w[2]); Scenes.Frames(settleFrames); break;
                 case "wait": Scenes.Wait(F(w[1])); break;
                 case "frames": Scenes.Frames(int.Parse(w[1])); break;
                 case "screen": output = Scenes.Screen(); break;
@@ -89,11 +95,11 @@ public static class Program
         return "no public " + typeName + "." + methodName + " taking " + (w.Length - 2) + " argument(s)\n";
     }
 
-    static GameObject Find(string name)
+    static GameObject Find(string name, bool visible = false)
     {
         foreach (GameObject g in Engine.SceneObjects())
-            if (g.name == name && g.activeInHierarchy) return g;
-        throw new ArgumentException("no active object named " + name);
+            if (g.name == name && (visible ? Scenes.Visible(g) : g.activeInHierarchy)) return g;
+        throw new ArgumentException("no " + (visible ? "visible" : "active") + " object named " + name);
     }
 
     static void Key(KeyCode key)
@@ -104,27 +110,27 @@ public static class Program
         Scenes.Frames(settleFrames);
     }
 
-    static void Click(float x, float y, int button)
+    static void Down(float x, float y, int button)
     {
         Input.mousePosition = new Vector3(x, y, 0);
         Input.SetMouseButton(button, true);
         Scenes.Frames(2);
-        Input.SetMouseButton(button, false);
-        Scenes.Frames(settleFrames);
     }
 
-    /// <summary>Down at the start, ten moves over a third of a second, up at the end.</summary>
-    static void Drag(float x1, float y1, float x2, float y2)
+    /// <summary>Ten moves over a third of a second.</summary>
+    static void Move(float x, float y)
     {
-        Input.mousePosition = new Vector3(x1, y1, 0);
-        Input.SetMouseButton(0, true);
-        Scenes.Frames(2);
+        Vector3 from = Input.mousePosition;
         for (int i = 1; i <= 10; i++)
         {
-            Input.mousePosition = new Vector3(x1 + (x2 - x1) * i / 10, y1 + (y2 - y1) * i / 10, 0);
+            Input.mousePosition = from + (new Vector3(x, y, 0) - from) * i / 10;
             Scenes.Frames(1);
         }
-        Input.SetMouseButton(0, false);
+    }
+
+    static void Up()
+    {
+        for (int b = 0; b < 3; b++) Input.SetMouseButton(b, false);
         Scenes.Frames(settleFrames);
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for the Unity player loop: the scene list, scene loading, frames (Start, Update, coroutines, OnGUI,
+// Stand-in for the Unity player loop: the scene list, scene loading, frames (Start, Update, scroll views, coroutines, OnGUI,
 // end-of-frame coroutines, Destroy), Instantiate's cloning and the inspector's defaults for serialized fields.
 // Engine is what the start program drives; it is not part of Unity's API.
 using System;
@@ -64,6 +64,8 @@ namespace UnityEngine
 
             foreach (GameObject g in objects.ToArray())
                 if (g.InScene && g.GetComponent<AudioSource>() is AudioSource source) source.Advance(Time.deltaTime);
+            foreach (GameObject g in objects.ToArray())
+                if (g.InScene && g.GetComponent(typeof(UI.ScrollRect)) is UI.ScrollRect view) view.Follow();
 
             foreach (MonoBehaviour mb in Behaviours())
                 foreach (Coroutine c in mb.coroutines.ToArray())

@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine.UI and UnityEngine.Events: Graphic, Text, Image, Button (onClick listeners), InputField,
-// Scrollbar, ScrollRect, Canvas. They hold their values; nothing is drawn.
+// Scrollbar, ScrollRect, Canvas. They hold their values; nothing is drawn. A ScrollRect's content follows its vertical Scrollbar.
 using System;
 using System.Collections.Generic;
 
@@ -70,5 +70,14 @@ namespace UnityEngine.UI
     public class ScrollRect : Behaviour
     {
         public RectTransform content;
+        public Scrollbar verticalScrollbar;
+
+        /// <summary>Run each frame: value 1 shows the content's top, 0 its bottom (content and view centred on their positions).</summary>
+        internal void Follow()
+        {
+            if (content == null || verticalScrollbar == null) return;
+            float range = content.sizeDelta.y - ((RectTransform)transform).sizeDelta.y;
+            content.localPosition = new Vector3(content.localPosition.x, range * (0.5f - verticalScrollbar.value), content.localPosition.z);
+        }
     }
 }
