@@ -43,6 +43,24 @@ public static class GameRun
         return Scenes.Screen();
     }
 
+    /// <summary>Points the game at a copy of its StreamingAssets with the map data edited; returns the data path to set back.</summary>
+    public static string EditMapData(Func<string, string> edit)
+    {
+        string original = Application.dataPath, edited = Path.Combine(Path.GetTempPath(), "edited-assets-" + Environment.ProcessId);
+        Directory.CreateDirectory(edited + "/StreamingAssets");
+        foreach (string f in Directory.GetFiles(original + "/StreamingAssets")) File.Copy(f, edited + "/StreamingAssets/" + Path.GetFileName(f), true);
+        File.WriteAllText(edited + "/StreamingAssets/chinese_mapdata.xml", edit(File.ReadAllText(original + "/StreamingAssets/chinese_mapdata.xml")));
+        Application.dataPath = edited;
+        return original;
+    }
+
+    /// <summary>Presses the rush-reading button that many times, a second apart; returns the screen a second later.</summary>
+    public static string RushRead(int times)
+    {
+        for (int i = 0; i < times; i++) Do("press COPanelList.RushReadStory", "wait 1");
+        return Do("wait 1");
+    }
+
     /// <summary>The first component of that type in the scene.</summary>
     public static T Find<T>() where T : Component
     {

@@ -41,22 +41,6 @@ public class ItemTests
         return n;
     }
 
-    // mouse down on one point, moved to another and held there (a drag not yet dropped)
-    static void Hold(float x1, float y1, float x2, float y2)
-    {
-        Input.mousePosition = new Vector3(x1, y1, 0);
-        Input.SetMouseButton(0, true);
-        Scenes.Frames(2);
-        Input.mousePosition = new Vector3(x2, y2, 0);
-        Scenes.Frames(3);
-    }
-
-    static void Drop()
-    {
-        Input.SetMouseButton(0, false);
-        Scenes.Frames(3);
-    }
-
     static List<Text> PanelHints => (List<Text>)Scenes.Get(GameRun.Find<COPanelList>(), "dragHintText");
 
     [Fact]
@@ -77,30 +61,23 @@ public class ItemTests
         Assert.Equal(21, At(6).id);
         Assert.Contains("item2-2/lvStr: 1", screen);
         Assert.DoesNotContain("item1-2/", screen);
-
-        // the first knot has not opened combining: a drop onto another item is refused
-        screen = GameRun.Do("drag 90 570 210 450");
-        Assert.Equal(1, At(1).id);
-        Assert.Equal(21, At(6).id);
-        Assert.Contains("合成功能尚未开放。", screen);
     }
 
     [Fact]
     public void DragHintShowsWhatTheDropWillDo()
     {
         ToFirstMission();
-        Hold(90, 570, 90, 540);
+        GameRun.Do("down 90 570", "move 90 540");
         Assert.Equal("选择：红水晶", PanelHints[0].text);
-        Input.mousePosition = new Vector3(330, 450, 0);
-        Scenes.Frames(2);
+        GameRun.Do("move 330 450");
         Assert.Equal("移动", PanelHints[1].text);
         Assert.Equal(Vector3.one, PanelHints[1].transform.parent.localScale);
         Assert.Equal(Vector3.zero, PanelHints[0].transform.parent.localScale);
-        Input.mousePosition = new Vector3(210, 570, 0);
-        Scenes.Frames(2);
+        // the first knot has not opened combining: a drop onto another item is refused
+        GameRun.Do("move 210 570");
         Assert.Equal("合成功能尚未开放。", PanelHints[0].text);
         Assert.Equal(Vector3.one, PanelHints[0].transform.parent.localScale);
-        Drop();
+        GameRun.Do("up");
         Assert.Equal(Vector3.zero, PanelHints[0].transform.parent.localScale);
         Assert.Equal(1, At(1).id);
     }
@@ -171,10 +148,10 @@ public class ItemTests
 
         // feed first: the red crystal feeds the sword in cell 4, which stays a sword
         GameRun.Do("press COPanelList.SwitchCombineMode 3");
-        Hold(90, 570, 450, 570);
+        GameRun.Do("down 90 570", "move 450 570");
         Assert.StartsWith("喂养经验", PanelHints[1].text);
         Assert.Equal(Vector3.zero, PanelHints[0].transform.parent.localScale);
-        Drop();
+        GameRun.Do("up");
         Assert.Null(At(1));
         Assert.Equal(21, At(4).id);
         Assert.True(At(4).lv > 1);
@@ -182,10 +159,10 @@ public class ItemTests
         // combine first: a new crystal turns the sword in cell 2 into a fire sword
         GameRun.Do("click 90 330", "press COPanelList.SwitchCombineMode 2");
         Assert.Equal(1, At(9).id);
-        Hold(90, 330, 210, 570);
+        GameRun.Do("down 90 330", "move 210 570");
         Assert.Equal("合成Lv.1炎之剑", PanelHints[0].text);
         Assert.Equal(Vector3.zero, PanelHints[1].transform.parent.localScale);
-        Drop();
+        GameRun.Do("up");
         Assert.Null(At(9));
         Assert.Equal(37, At(2).id);
 
@@ -201,12 +178,12 @@ public class ItemTests
     {
         ToKnot(2);
         // dragged above the board, the hint marks the throw zone; the story then refuses the red crystal
-        Hold(90, 570, 90, 800);
+        GameRun.Do("down 90 570", "move 90 800");
         CODragHint zones = GameRun.Find<CODragHint>();
         List<GameObject> backs = (List<GameObject>)Scenes.Get(zones, "dragHintBack");
         Assert.Equal(1.5f, backs[3].transform.localScale.x);
         Assert.Equal("丢掉", ((List<Text>)Scenes.Get(zones, "dragHintText"))[3].text);
-        Drop();
+        GameRun.Do("up");
         string screen = GameRun.Do("wait 1");
         Assert.Contains("确定要丢出红水晶吗？", screen);
         GameRun.Do("press COMsgbox.ConfirmMsgBox 1", "wait 1");

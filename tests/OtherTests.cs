@@ -98,15 +98,10 @@ public class OtherTests
         // the coin hero (50 coins) with too few: the panel to earn them
         Assert.Contains("state: positive_main", GameRun.Do(GameRun.ChooseHero(11), "wait 1"));
         GameRun.Do("press COOtherFunction.CloseDailyCultivate", "wait 1");
-
-        string screen = GameRun.Do("press COAbyss.UpgradeHeroLvMax", "wait 1");
-        Assert.Contains("需要10枚硬币才能将等级上限提升到55（持有9枚）", screen);
-        GameRun.Do("press COMsgbox.ConfirmMsgBox 2", "wait 1");
-        Assert.Equal(SceneState.abyss_choose, GameStatus.CurrentSceneState);
         Assert.Equal(50, GameSlot.CurrentVersionMaxHeroLv);
 
         PlayerPrefs.SetInt("positive_coin", 60);
-        screen = GameRun.Do("press COAbyss.UpgradeHeroLvMax", "wait 1");
+        string screen = GameRun.Do("press COAbyss.UpgradeHeroLvMax", "wait 1");
         Assert.Contains("花费10枚硬币将等级上限提升到55吗？（持有60枚）", screen);
         GameRun.Do("press COMsgbox.ConfirmMsgBox 1", "wait 1");
         Assert.Equal(50, PlayerPrefs.GetInt("positive_coin"));

@@ -1,4 +1,3 @@
-using System.IO;
 using UnityEngine;
 using Xunit;
 
@@ -18,12 +17,7 @@ public class StartTests
     [Fact]
     public void BrokenMapDataStopsOnTheLoadingScreen()
     {
-        string original = Application.dataPath;
-        string broken = Path.Combine(Path.GetTempPath(), "broken-assets-" + System.Environment.ProcessId);
-        Directory.CreateDirectory(broken + "/StreamingAssets");
-        foreach (string f in Directory.GetFiles(original + "/StreamingAssets")) File.Copy(f, broken + "/StreamingAssets/" + Path.GetFileName(f), true);
-        File.WriteAllText(broken + "/StreamingAssets/chinese_mapdata.xml", "<mapdata><systemCoef>0#0</systemCoef>");
-        Application.dataPath = broken;
+        string original = GameRun.EditMapData(map => "<mapdata><systemCoef>0#0</systemCoef>");
         try
         {
             string screen = GameRun.Launch();
@@ -102,13 +96,10 @@ public class StartTests
         GameRun.Do("press COMsgbox.CloseMsgBox", "wait 1");
         Assert.Equal(1, GameSlot.storyCompleteState.GetReachValue(1, 2));
 
-        GameRun.Do("press COPanelList.ClearStoryKnots", "wait 1");
-        screen = GameRun.Do("press COMsgbox.ConfirmMsgBox 1", "wait 2");
-        Assert.Contains("msgBoxSentence: " + SentenceBank.GetStr("complete_all_slot_clear"), screen);
-        Assert.Equal(0, GameSlot.storyCompleteState.GetReachValue(1, 2));
-
-        screen = GameRun.Do("press COMsgbox.ConfirmMsgBox 1", "wait 1", "press COPanelList.OpenModeList", "wait 1",
+        // too few coins to raise the hero level cap: the first choice's order opens the panel to earn them
+        screen = GameRun.Do("press COPanelList.OpenModeList", "wait 1",
             "press COPanelList.EnterAbyssModeChooseList", "wait 2", "press COAbyss.UpgradeHeroLvMax", "wait 1");
+        Assert.Contains("需要10枚硬币才能将等级上限提升到55（持有0枚）", screen);
         Assert.Contains("strChoice[0]: 去获取", screen);
         Assert.Contains("state: positive_main", GameRun.Do("press COMsgbox.ConfirmMsgBox 1", "wait 2"));
     }

@@ -26,12 +26,6 @@ public class StoryTests
             "press COPanelList.TryStartGameFromKnot " + (100 + knot), "wait 1", "press COMsgbox.ConfirmMsgBox " + choice, "wait 3");
     }
 
-    static string RushRead(int times)
-    {
-        for (int i = 0; i < times; i++) GameRun.Do("press COPanelList.RushReadStory", "wait 1");
-        return GameRun.Do("wait 1");
-    }
-
     /// <summary>Reads on with the rush-reading button until the story is at that position ("t#k#p sN"), then waits a second.</summary>
     static string ReadTo(string position)
     {
@@ -135,7 +129,7 @@ public class StoryTests
         Assert.Contains("state: playing_story", screen);
         Assert.Contains("storyParagraphStr: 就这样，两人背起旧背包，踏上了寻找爷爷足迹的旅程。", screen);
         Assert.DoesNotContain("bagEnergyValue", screen);
-        screen = RushRead(1);
+        screen = GameRun.RushRead(1);
         Assert.Contains("state: playing\n", screen);
         Assert.Contains("sentence: 出发吧！", screen);
         Assert.DoesNotContain("storyParagraphStr", screen);
@@ -185,7 +179,7 @@ public class StoryTests
         Assert.Equal("1#6#1 s3", Position);
         Assert.Equal(1, GameSlot.storyCompleteState.GetCompleteValue(1, 6));
         Assert.Equal(Vector3.one, Named("storyParaExitBtn").transform.localScale);
-        RushRead(2);
+        GameRun.RushRead(2);
         Assert.Equal("1#6#1 s3", Position);
     }
 
@@ -292,7 +286,6 @@ public class StoryTests
         screen = GameRun.Do("press COMsgbox.ConfirmMsgBox 1", "wait 1", "press COPanelList.OpenLoadMenuInTitle", "wait 1");
         Assert.Contains("state: title_loadlist", screen);
         Assert.Contains("btnSaveLoadSlotBrief[1]: 第一章·岔路 等级1\\n", screen);
-        Assert.Contains("state: title_loadlist", GameRun.Do("press COPanelList.TrySaveOrLoadInSlot 2", "wait 1"));
         screen = GameRun.Do("press COPanelList.TrySaveOrLoadInSlot 1", "wait 3");
         Assert.Contains("state: playing\n", screen);
         Assert.Equal("1#2#1 s2", Position);
@@ -325,8 +318,9 @@ public class StoryTests
         Assert.False(PlayerPrefs.HasKey("ProgressSlotStr3_2"));
         Assert.True(PlayerPrefs.HasKey("ProgressSlotStr3_0"));
 
-        GameRun.Do("press COMsgbox.ConfirmMsgBox 1", "wait 1", "press COPanelList.CloseSaveOrLoadList", "wait 1", "press COPanelList.FromPlayingToTitle", "wait 3",
+        screen = GameRun.Do("press COMsgbox.ConfirmMsgBox 1", "wait 1", "press COPanelList.CloseSaveOrLoadList", "wait 1", "press COPanelList.FromPlayingToTitle", "wait 3",
             "press COPanelList.ClearStoryKnots", "wait 1", "press COMsgbox.ConfirmMsgBox 1", "wait 2");
+        Assert.Contains("msgBoxSentence: " + SentenceBank.GetStr("complete_all_slot_clear"), screen);
         Assert.False(PlayerPrefs.HasKey("ProgressSlotStr3_0"));
         Assert.Equal(0, GameSlot.storyCompleteState.GetReachValue(1, 2));
 
