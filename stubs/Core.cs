@@ -14,8 +14,8 @@ namespace UnityEngine
         public static float timeScale = 1;
     }
 
-    public enum KeyCode { None, A, C, S, Tab, Escape, LeftShift, UpArrow, DownArrow, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, F1, F2, F3, F4, F5, F6, F7 }
-    public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+    public enum KeyCode { A, C, S, Tab, Escape, LeftShift, UpArrow, DownArrow, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, F1, F2, F3, F4, F5, F6, F7 }
+    public enum TouchPhase { Began, Moved, Ended, Canceled }
 
     public struct Touch
     {
@@ -104,6 +104,7 @@ namespace UnityEngine
 
         public static bool HasKey(string key) => Values.ContainsKey(key);
         public static void DeleteKey(string key) { if (Values.Remove(key)) Save(); }
+        /// <summary>For the tests, which start runs from empty prefs (the game never calls it).</summary>
         public static void DeleteAll() { Values.Clear(); Save(); }
         public static int GetInt(string key, int defaultValue = 0) => Values.TryGetValue(key, out string v) && int.TryParse(v, out int i) ? i : defaultValue;
         public static string GetString(string key, string defaultValue = "") => Values.TryGetValue(key, out string v) ? v : defaultValue;
@@ -111,9 +112,9 @@ namespace UnityEngine
         public static void SetString(string key, string value) { Values[key] = value; Save(); }
     }
 
-    public enum RuntimePlatform { WindowsPlayer, WindowsEditor, Android, IPhonePlayer }
-    public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
-    public enum OperatingSystemFamily { Other, MacOSX, Windows, Linux }
+    public enum RuntimePlatform { WindowsPlayer, Android, IPhonePlayer }
+    public enum NetworkReachability { NotReachable }
+    public enum OperatingSystemFamily { Other, Windows }
 
     public static class Application
     {

@@ -1,6 +1,5 @@
 // Stand-in for scene loading and file fetching: AsyncOperation, SceneManager.LoadSceneAsync (runs the scene
 // builder the start registered), WWW and UnityWebRequest on file:// paths (read the file, or set error).
-using System;
 using System.IO;
 
 namespace UnityEngine
@@ -12,7 +11,7 @@ namespace UnityEngine
         public bool allowSceneActivation = true;
     }
 
-    public class WWW : IDisposable
+    public class WWW
     {
         public string text { get; }
         public string error { get; }
@@ -23,7 +22,6 @@ namespace UnityEngine
             if (path != "" && File.Exists(path)) text = System.Text.Encoding.UTF8.GetString(File.ReadAllBytes(path));
             else { error = "Cannot read: " + url; text = ""; }
         }
-        public void Dispose() { }
     }
 }
 
@@ -55,7 +53,7 @@ namespace UnityEngine.Networking
     }
 
     /// <summary>Reads a file:// address; a texture request gives a blank texture of placeholder size.</summary>
-    public class UnityWebRequest : IDisposable
+    public class UnityWebRequest
     {
         readonly string url;
         internal Texture2D texture;
@@ -71,7 +69,6 @@ namespace UnityEngine.Networking
             else error = "Cannot connect to destination host";
             return new DoneOperation();
         }
-        public void Dispose() { }
         class DoneOperation : AsyncOperation { public DoneOperation() { isDone = true; progress = 1; } }
     }
 

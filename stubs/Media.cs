@@ -73,19 +73,13 @@ namespace UnityEngine
         /// <summary>The labels drawn in this frame's OnGUI pass.</summary>
         public static readonly List<string> drawn = new List<string>();
         public static void Label(Rect position, string text, GUIStyle style) => drawn.Add(text);
-        public static void Label(Rect position, string text) => drawn.Add(text);
-    }
-
-    public class Collider2D : Behaviour
-    {
-        public virtual bool OverlapPoint(Vector2 point) => false;
     }
 
     /// <summary>OverlapPoint tests the point against the polygon, in the object's local space.</summary>
-    public class PolygonCollider2D : Collider2D
+    public class PolygonCollider2D : Behaviour
     {
         public Vector2[] points = new Vector2[0];
-        public override bool OverlapPoint(Vector2 point)
+        public bool OverlapPoint(Vector2 point)
         {
             Vector2 p = point - (Vector2)transform.localPosition;
             bool inside = false;

@@ -61,13 +61,6 @@ namespace UnityEngine
             foreach (Coroutine c in coroutines) if (c.methodName == methodName) c.done = true;
             coroutines.RemoveAll(c => c.done);
         }
-
-        public void StopCoroutine(Coroutine routine)
-        {
-            if (routine == null) return;
-            routine.done = true;
-            coroutines.Remove(routine);
-        }
     }
 
     /// <summary>Finds the engine messages by name: private or public, the most-derived declaration only.</summary>

@@ -1,7 +1,6 @@
 // Stand-in for UnityEngine's scene graph: Object, GameObject, Component, Transform, RectTransform, Behaviour, SerializeField.
 // Objects live in one scene list; prefabs made by the start are assets (outside the scene) until instantiated.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
 
@@ -24,12 +23,10 @@ namespace UnityEngine
             return ReferenceEquals(a, b);
         }
         public static bool operator !=(Object a, Object b) => !(a == b);
-        public static implicit operator bool(Object o) => !(o is null) && !o.destroyed;
         public override bool Equals(object o) => o is Object u ? this == u : (o == null && destroyed);
         public override int GetHashCode() => System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(this);
         public override string ToString() => name + " (" + GetType().Name + ")";
 
-        public static T Instantiate<T>(T original) where T : Object => (T)Cloner.Clone(original, null);
         public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Cloner.Clone(original, parent);
 
         /// <summary>Acts at the end of the frame, as the engine does.</summary>
@@ -44,7 +41,6 @@ namespace UnityEngine
         /// <summary>Made by the stand-in for a null serialized field: it carries the UI components looked up on it.</summary>
         internal bool autoFilled;
 
-        public GameObject() : this("New Game Object") { }
         public GameObject(string name)
         {
             this.name = name;
@@ -53,7 +49,6 @@ namespace UnityEngine
         }
 
         public Transform transform => (Transform)components[0];
-        public GameObject gameObject => this;
         public bool activeSelf => selfActive;
         public bool activeInHierarchy => selfActive && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
         internal bool InScene => !destroyed && !transform.Root.gameObject.isAsset;
@@ -109,7 +104,7 @@ namespace UnityEngine
         public T GetComponent<T>() where T : class => go.GetComponent<T>();
     }
 
-    public class Transform : Component, IEnumerable
+    public class Transform : Component
     {
         internal Transform parentT;
         internal readonly List<Transform> children = new List<Transform>();
@@ -128,7 +123,6 @@ namespace UnityEngine
             parentT = p;
             p?.children.Add(this);
         }
-        public IEnumerator GetEnumerator() => new List<Transform>(children).GetEnumerator();
     }
 
     public class RectTransform : Transform

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 
 public static class TapDB
 {
+    /// <summary>For the tests, which check what the game sent (the game never reads it).</summary>
     public static readonly List<string> calls = new List<string>();
 
     static void Record(string call)

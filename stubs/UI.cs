@@ -32,7 +32,7 @@ namespace UnityEngine.UI
         string content = "";
         public int fontSize = 14;
         public string text { get => content; set => content = value ?? ""; }
-        /// <summary>A plain measure: half the font size per character of the longest line.</summary>
+        /// <summary>A plain measure: the font size per character of the longest line.</summary>
         public float preferredWidth
         {
             get
