@@ -63,9 +63,11 @@ namespace UnityEngine
                 if (mb.started && mb.enabled && !mb.destroyed && mb.gameObject.activeInHierarchy) Invoke(mb, "Update");
 
             foreach (GameObject g in objects.ToArray())
-                if (g.InScene && g.GetComponent<AudioSource>() is AudioSource source) source.Advance(Time.deltaTime);
-            foreach (GameObject g in objects.ToArray())
-                if (g.InScene && g.GetComponent(typeof(UI.ScrollRect)) is UI.ScrollRect view) view.Follow();
+            {
+                if (!g.InScene) continue;
+                if (g.GetComponent<AudioSource>() is AudioSource source) source.Advance(Time.deltaTime);
+                if (g.GetComponent(typeof(UI.ScrollRect)) is UI.ScrollRect view) view.Follow();
+            }
 
             foreach (MonoBehaviour mb in Behaviours())
                 foreach (Coroutine c in mb.coroutines.ToArray())
