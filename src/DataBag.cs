@@ -3,6 +3,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using System.Xml;
 using System.Text;
+using System.Globalization;
 using UnityEngine.Networking;
 
 public class DataBag
@@ -830,7 +831,8 @@ public class DataBag
                 int slotVersion = 1;
                 if (xmlDoc.GetElementsByTagName("version").Count > 0)
                 {
-                    slotVersion = int.Parse(xmlDoc.GetElementsByTagName("version")[0].InnerText);
+                    string[] versionStrs = xmlDoc.GetElementsByTagName("version")[0].InnerText.Split('#');
+                    slotVersion = int.Parse(versionStrs[versionStrs.Length - 1]);
                 }
                 else
                 {
@@ -1094,8 +1096,8 @@ public class DataBag
                 {
                     abyssCheating = 2;
                 }
-                outputStr += ("<abyssBasic>" + currentAbyssStageId + "#" + currentAbyssStageId_virtual + "#" + currentMonsterId + "#" + monsterWaitCD + "#" + money + "#" + currentExpGot
-                    + "#" + currentAbyssRoundTime + "#" + COWeather.rainPoolTargetLevel + "#" + environmentCD + "#" + abyssCheating + "#" + GameSlot.currentAbyssRoundResultTime + "#" +
+                outputStr += ("<abyssBasic>" + currentAbyssStageId + "#" + currentAbyssStageId_virtual + "#" + currentMonsterId + "#" + monsterWaitCD.ToString(CultureInfo.InvariantCulture) + "#" + money + "#" + currentExpGot
+                    + "#" + currentAbyssRoundTime.ToString(CultureInfo.InvariantCulture) + "#" + COWeather.rainPoolTargetLevel.ToString(CultureInfo.InvariantCulture) + "#" + environmentCD.ToString(CultureInfo.InvariantCulture) + "#" + abyssCheating + "#" + GameSlot.currentAbyssRoundResultTime.ToString(CultureInfo.InvariantCulture) + "#" +
                     preAbyssStageCord.x + "#" + preAbyssStageCord.y + "</abyssBasic>");
                 outputStr += ("<abyssMode>" + (int)GameStatus.CurrentAbyssPlayMode + "</abyssMode>");
 
@@ -1145,8 +1147,8 @@ public class DataBag
             {
                 isDelicateForShare = 1;
             }
-            outputStr += (currentAbyssStageId + "#" + currentAbyssStageId_virtual + "#" + currentMonsterId + "#" + monsterWaitCD + "#" + money + "#" + currentExpGot + "#" + 
-                currentAbyssRoundTime + "#" + COWeather.rainPoolTargetLevel + "#" + environmentCD + "#" + abyssCheating + "#" + GameSlot.currentAbyssRoundResultTime + "#" +
+            outputStr += (currentAbyssStageId + "#" + currentAbyssStageId_virtual + "#" + currentMonsterId + "#" + monsterWaitCD.ToString(CultureInfo.InvariantCulture) + "#" + money + "#" + currentExpGot + "#" + 
+                currentAbyssRoundTime.ToString(CultureInfo.InvariantCulture) + "#" + COWeather.rainPoolTargetLevel.ToString(CultureInfo.InvariantCulture) + "#" + environmentCD.ToString(CultureInfo.InvariantCulture) + "#" + abyssCheating + "#" + GameSlot.currentAbyssRoundResultTime.ToString(CultureInfo.InvariantCulture) + "#" +
                 preAbyssStageCord.x + "#" + preAbyssStageCord.y + "#"+ isDelicateForShare + "$");
             outputStr += ((int)GameStatus.CurrentAbyssPlayMode + "$");
             outputStr += (hero.DataStr+"$");
@@ -2673,14 +2675,20 @@ public class DataBag
                     string formerEquipName = monster.equip[pId - 1].Name;
                     if (monster.hasList.Count < 4)
                     {
-                        monster.hasList.Add(new DataItem(equipmentItem.id, equipmentItem.lv, equipmentItem.exp, 0));//0的id为代码格式，不存储
+                        if (monster.ExistEquip(pId))
+                        {
+                            monster.hasList.Add(new DataItem(monster.equip[pId - 1].id, monster.equip[pId - 1].lv, monster.equip[pId - 1].exp, 0));//0的id为代码格式，不存储
+                        }
                         COMsgbox.newMsgBoxList.Add(new MsgBox(SentenceBank.GetStr("abyss_monster_pick_up_title", "", ""),
                         SentenceBank.GetStr("abyss_monster_pick_up_equip", "$n", monster.Name)
                         .Replace("$e", equipmentItem.Name), SystemFunctionType.none, false));
                     }
                     else
                     {
-                        GameSlot.AddSystemOrderFunction(SystemFunctionType.abyssMonsterDropAfterTake, new int[] { monster.equip[pId - 1].id,monster.equip[pId - 1].lv,monster.equip[pId - 1].exp });
+                        if (monster.ExistEquip(pId))
+                        {
+                            GameSlot.AddSystemOrderFunction(SystemFunctionType.abyssMonsterDropAfterTake, new int[] { monster.equip[pId - 1].id,monster.equip[pId - 1].lv,monster.equip[pId - 1].exp });
+                        }
                         COMsgbox.newMsgBoxList.Add(new MsgBox(SentenceBank.GetStr("abyss_monster_pick_up_title", "", ""),
                         SentenceBank.GetStr("abyss_monster_pick_up_equip2", "$n", monster.Name)
                         .Replace("$e", equipmentItem.Name).Replace("$i", formerEquipName), SystemFunctionType.none, false));

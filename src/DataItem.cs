@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 
 public class DataItem//物品实例，定义见MapDataItem
@@ -52,13 +53,13 @@ public class DataItem//物品实例，定义见MapDataItem
         pId = int.Parse(strs[3]);
         if (strs.Length >= 5)
         {
-            generateCD = float.Parse(strs[4]);
+            generateCD = float.Parse(strs[4], CultureInfo.InvariantCulture);
         }
     }
 
     public string DataStr
     {
-        get { return id + "#" + lv + "#" + exp + "#" + pId + "#" + generateCD; }
+        get { return id + "#" + lv + "#" + exp + "#" + pId + "#" + generateCD.ToString(CultureInfo.InvariantCulture); }
     }
 
     public string Name

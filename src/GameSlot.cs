@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 
 public class GameSlot {
@@ -326,7 +327,7 @@ public class GameSlot {
 			string dataStr="";
 			dataStr += abyss_hero_eat_alert + "," + abyss_hero_equip_alert + "," + isVibrationOn.ToString() + ',';
 			dataStr += GameSound.volume_forge + "," + GameSound.volume_music + "," + GameSound.volume_other;
-			dataStr += "," + defaultReadSpeed;
+			dataStr += "," + defaultReadSpeed.ToString(CultureInfo.InvariantCulture);
 			dataStr += "," + isForgeEffectOn;
 			return dataStr;
 		}
@@ -345,7 +346,7 @@ public class GameSlot {
 			GameSound.volume_music = int.Parse(settingArray[4]);
 			GameSound.volume_other = int.Parse(settingArray[5]);
 			if (settingArray.Length > 6) {
-				defaultReadSpeed = float.Parse(settingArray[6]);
+				defaultReadSpeed = float.Parse(settingArray[6], CultureInfo.InvariantCulture);
 			} else {
 				defaultReadSpeed = 0.025f;
 			}
@@ -1077,7 +1078,7 @@ public class GameSlot {
 			for (int i1 = 1; i1 <= abyssRecordList.Count; i1++) {
 				for (int i2 = 1; i2 <= abyssRecordList[i1 - 1].Count; i2++) {
 					AbyssResult ar1 = abyssRecordList[i1 - 1][i2 - 1];
-					dataStr += ar1.heroId + "#" + ar1.heroLv + "#" + ar1.reachedStage + "#" + ar1.reachedStage_virtual + "#" + ar1.recordTime + "#" + ar1.startVersion_x1000 + "#" + ar1.endVersion_x1000 + "#\"" + ar1.backupStr + "\"";
+					dataStr += ar1.heroId + "#" + ar1.heroLv + "#" + ar1.reachedStage + "#" + ar1.reachedStage_virtual + "#" + ar1.recordTime.ToString(CultureInfo.InvariantCulture) + "#" + ar1.startVersion_x1000 + "#" + ar1.endVersion_x1000 + "#\"" + ar1.backupStr + "\"";
 					if (i2 < abyssRecordList[i1 - 1].Count) {
 						dataStr += ",";
 					}
@@ -1112,15 +1113,15 @@ public class GameSlot {
 			for (int i2 = 1; i2 <= arrayAbyssRecords[i1 - 1].Count; i2++) {
 				List<string> r = MyStrFunc.GetSplitStrByCSVFormat(arrayAbyssRecords[i1 - 1][i2 - 1], '#');
 				if (r.Count == 4) {
-					abyssRecordList[i1 - 1].Add(new AbyssResult(int.Parse(r[0]), int.Parse(r[1]), int.Parse(r[2]), 0, float.Parse(r[3]), 1354, 1354, ""));
+					abyssRecordList[i1 - 1].Add(new AbyssResult(int.Parse(r[0]), int.Parse(r[1]), int.Parse(r[2]), 0, float.Parse(r[3], CultureInfo.InvariantCulture), 1354, 1354, ""));
 				} else if (r.Count == 5) {
-					abyssRecordList[i1 - 1].Add(new AbyssResult(int.Parse(r[0]), int.Parse(r[1]), int.Parse(r[2]), 0, float.Parse(r[3]), int.Parse(r[4]), int.Parse(r[4]), ""));
+					abyssRecordList[i1 - 1].Add(new AbyssResult(int.Parse(r[0]), int.Parse(r[1]), int.Parse(r[2]), 0, float.Parse(r[3], CultureInfo.InvariantCulture), int.Parse(r[4]), int.Parse(r[4]), ""));
 				} else if (r.Count == 6) {
-					abyssRecordList[i1 - 1].Add(new AbyssResult(int.Parse(r[0]), int.Parse(r[1]), int.Parse(r[2]), int.Parse(r[3]), float.Parse(r[4]), int.Parse(r[5]), int.Parse(r[5]), ""));
+					abyssRecordList[i1 - 1].Add(new AbyssResult(int.Parse(r[0]), int.Parse(r[1]), int.Parse(r[2]), int.Parse(r[3]), float.Parse(r[4], CultureInfo.InvariantCulture), int.Parse(r[5]), int.Parse(r[5]), ""));
 				} else if (r.Count == 7) {//不带backupStr
-					abyssRecordList[i1 - 1].Add(new AbyssResult(int.Parse(r[0]), int.Parse(r[1]), int.Parse(r[2]), int.Parse(r[3]), float.Parse(r[4]), int.Parse(r[5]), int.Parse(r[6]), ""));
+					abyssRecordList[i1 - 1].Add(new AbyssResult(int.Parse(r[0]), int.Parse(r[1]), int.Parse(r[2]), int.Parse(r[3]), float.Parse(r[4], CultureInfo.InvariantCulture), int.Parse(r[5]), int.Parse(r[6]), ""));
 				} else {//带backupStr
-					abyssRecordList[i1 - 1].Add(new AbyssResult(int.Parse(r[0]), int.Parse(r[1]), int.Parse(r[2]), int.Parse(r[3]), float.Parse(r[4]), int.Parse(r[5]), int.Parse(r[6]), r[7]));
+					abyssRecordList[i1 - 1].Add(new AbyssResult(int.Parse(r[0]), int.Parse(r[1]), int.Parse(r[2]), int.Parse(r[3]), float.Parse(r[4], CultureInfo.InvariantCulture), int.Parse(r[5]), int.Parse(r[6]), r[7]));
 				}
 			}
 		}
@@ -1383,7 +1384,7 @@ public class GameSlot {
 		xmlDocument1.LoadXml(dataStr);
 		string retStr = "";
 		try {
-			int slotVer1 = Mathf.RoundToInt(float.Parse(xmlDocument1.GetElementsByTagName("slotVersion")[0].InnerText) * 1000f);
+			int slotVer1 = Mathf.RoundToInt(float.Parse(xmlDocument1.GetElementsByTagName("slotVersion")[0].InnerText, CultureInfo.InvariantCulture) * 1000f);
 			string knotName = xmlDocument1.GetElementsByTagName("knotName")[0].InnerText;
 			string dateTime = MyStrFunc.ExtractStdDateFromLongString(xmlDocument1.GetElementsByTagName("dateTime")[0].InnerText);
 
@@ -1530,7 +1531,7 @@ public class GameSlot {
 		xmlDocument1.LoadXml(dataStr);
 		Debug.Log(dataStr);
 		try {
-			int ver1 = Mathf.RoundToInt(float.Parse(xmlDocument1.GetElementsByTagName("slotVersion")[0].InnerText) * 1000f);
+			int ver1 = Mathf.RoundToInt(float.Parse(xmlDocument1.GetElementsByTagName("slotVersion")[0].InnerText, CultureInfo.InvariantCulture) * 1000f);
 			slotVersionInRead = ver1;
 			Debug.Log(ver1);
 			if (ver1 >= 1519) {
@@ -1615,7 +1616,7 @@ public class GameSlot {
 			}
 			prefsStr += "<bag>" + dataBag.ShortCode(false) + "</bag>";
 			if (GameStatus.CurrentPlayMode == PlayMode.story) {
-				prefsStr += "<knotName>" + MapDataLib.storyKnots.title[currentStoryTimeLine - 1][currentStoryKnot - 1] + "</knotName>";
+				prefsStr += "<knotName>" + System.Security.SecurityElement.Escape(MapDataLib.storyKnots.title[currentStoryTimeLine - 1][currentStoryKnot - 1]) + "</knotName>";
 				prefsStr += "<currentStoryTimeLine>" + currentStoryTimeLine + "</currentStoryTimeLine>";
 				prefsStr += "<currentStoryKnot>" + currentStoryKnot + "</currentStoryKnot>";
 				prefsStr += "<currentStoryPartSmall>" + currentStoryPartSmall + "</currentStoryPartSmall>";
@@ -1626,9 +1627,9 @@ public class GameSlot {
 					prefsStr += "<throwId>" + manualThrowOutItem[i - 1].x + "</throwId>";
 					prefsStr += "<throwLv>" + manualThrowOutItem[i - 1].y + "</throwLv>";
 				}
-				prefsStr += "<checkString>" + current_mss.Sentence + "</checkString>";
+				prefsStr += "<checkString>" + System.Security.SecurityElement.Escape(current_mss.Sentence) + "</checkString>";
 			} else {
-				prefsStr += "<knotName>" + dataBag.CurrentAbyssStage.Name + "</knotName>";
+				prefsStr += "<knotName>" + System.Security.SecurityElement.Escape(dataBag.CurrentAbyssStage.Name) + "</knotName>";
 			}
 			prefsStr += "</ProgressSlot>";
 			return prefsStr;
@@ -2389,7 +2390,7 @@ public class GameSlot {
 			return 0;
 		}
 		if (dataBag.item[orderId - 1].SellPrice < 0) {
-			if (dataBag.money > -dataBag.item[orderId - 1].SellPrice) {
+			if (dataBag.money >= -dataBag.item[orderId - 1].SellPrice) {
 				SellItem(orderId);
 				return 1;
 			}

@@ -69,6 +69,7 @@ namespace UnityEngine.Networking
             else error = "Cannot connect to destination host";
             return new DoneOperation();
         }
+        public void Dispose() => texture = null;
         class DoneOperation : AsyncOperation { public DoneOperation() { isDone = true; progress = 1; } }
     }
 

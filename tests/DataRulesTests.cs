@@ -49,6 +49,15 @@ public class DataRulesTests
         GameData.Load();
         DataItem item = new DataItem(new DataItem("4#300#7#13#2.5"));
         Assert.Equal("4#300#7#13#2.5", item.DataStr);
+        GameRun.WithCommaDecimals(() => Assert.Equal("4#300#7#13#2.5", new DataItem("4#300#7#13#2.5").DataStr));
+
+        // the long form names the version that wrote it after its start version
+        GameStatus.CurrentPlayMode = PlayMode.story;
+        DataBag bag = new DataBag(), loadedBag = new DataBag();
+        bag.AddNewItem(21, 5, 0);
+        loadedBag.LoadSlotData(bag.DataStr);
+        Assert.Equal(0, loadedBag.errorId);
+        Assert.Equal("21#5#0#1#0", Assert.Single(loadedBag.item).DataStr);
 
         MapDataOfficialSlot slot = new MapDataOfficialSlot("3#40|1#5#1,21#2#0");
         Assert.Equal(7, slot.ItemLevelSum);
@@ -65,6 +74,17 @@ public class DataRulesTests
         Assert.False(loaded.CurrentLayoutIsCheated);
         loaded.item.Add(new DataItem(22, 6, 0, 2));
         Assert.True(loaded.CurrentLayoutIsCheated);
+    }
+
+    [Fact]
+    public void TextFilesReadWithEitherLineEndingAndAnEmptyStoryFails()
+    {
+        GameData.Load();
+        SentenceBank.LoadData("lf_test_1,甲乙\nlf_test_2,一,二\n");
+        Assert.Equal("甲乙", SentenceBank.GetStr("lf_test_1"));
+        Assert.Equal("一,二", SentenceBank.GetStr("lf_test_2"));
+        MapStory.Load("");
+        Assert.Equal(1, MapStory.errorId);
     }
 
     [Fact]

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Reflection;
 using System.Reflection.Emit;
@@ -59,6 +60,17 @@ public static class GameRun
     {
         for (int i = 0; i < times; i++) Do("press COPanelList.RushReadStory", "wait 1");
         return Do("wait 1");
+    }
+
+    /// <summary>Runs the action with a comma as the decimal separator and a dot between thousands, as on a German system.</summary>
+    public static void WithCommaDecimals(Action action)
+    {
+        CultureInfo culture = CultureInfo.CurrentCulture, comma = (CultureInfo)CultureInfo.InvariantCulture.Clone();
+        comma.NumberFormat.NumberDecimalSeparator = ",";
+        comma.NumberFormat.NumberGroupSeparator = ".";
+        CultureInfo.CurrentCulture = comma;
+        try { action(); }
+        finally { CultureInfo.CurrentCulture = culture; }
     }
 
     /// <summary>The first component of that type in the scene.</summary>

@@ -7,11 +7,17 @@ public class StartTests
     [Fact]
     public void LoadingReachesTheTitle()
     {
-        string screen = GameRun.Launch();
-        Assert.Contains("state: title\n", screen);
-        Assert.Contains("msgBoxSentence: 网络未连接", screen);
-        Assert.Equal(0, MapDataLib.errorId);
-        Assert.Contains(TapDB.calls, c => c.StartsWith("onStart"));
+        // on a system with decimal commas the data and the version keep their dots
+        GameRun.WithCommaDecimals(() =>
+        {
+            string screen = GameRun.Launch();
+            Assert.Contains("state: title\n", screen);
+            Assert.Contains("msgBoxSentence: 网络未连接", screen);
+            Assert.Equal(0, MapDataLib.errorId);
+            Assert.Contains(TapDB.calls, c => c.StartsWith("onStart"));
+            Assert.Equal(1532, MapDataLib.versionCode);
+            Assert.Equal(0.5f, MapDataLib.mdItemLib.item[130].basicPriceCoef);
+        });
     }
 
     [Fact]

@@ -251,6 +251,14 @@ public class StoryTests
     [Fact]
     public void SavedSlotLoadsBackInPlayAndAfterARestart()
     {
+        // the knot's title holds a markup character, which the slot keeps as text
+        string original = GameRun.EditMapData(map => map.Replace("<knotTitle>第一章·岔路</knotTitle>", "<knotTitle>第一章·岔路&amp;</knotTitle>"));
+        try { SaveAndLoadSlot(); }
+        finally { Application.dataPath = original; }
+    }
+
+    static void SaveAndLoadSlot()
+    {
         FromKnot(2);
         ReadTo("1#2#1 s2");
         string screen = GameRun.Do("press COPanelList.ClickPauseBtn", "wait 1", "press COPanelList.OpenSaveMenuInPlaying", "wait 1");
@@ -258,7 +266,7 @@ public class StoryTests
         Assert.Contains("saveLoadTitleStr: 保存进度", screen);
         Assert.Contains("btnSaveLoadSlotBrief[1]: 空存档", screen);
         screen = GameRun.Do("press COPanelList.TrySaveOrLoadInSlot 1", "wait 1");
-        Assert.Contains("btnSaveLoadSlotBrief[1]: 第一章·岔路 等级1\\n", screen);
+        Assert.Contains("btnSaveLoadSlotBrief[1]: 第一章·岔路& 等级1\\n", screen);
         string slot = PlayerPrefs.GetString("ProgressSlotStr3_1");
         Assert.Contains("<currentStoryKnot>2</currentStoryKnot><currentStoryPartSmall>1</currentStoryPartSmall><currentSentenceId>2</currentSentenceId>", slot);
 
@@ -285,7 +293,7 @@ public class StoryTests
         GameRun.Launch(false);
         screen = GameRun.Do("press COMsgbox.ConfirmMsgBox 1", "wait 1", "press COPanelList.OpenLoadMenuInTitle", "wait 1");
         Assert.Contains("state: title_loadlist", screen);
-        Assert.Contains("btnSaveLoadSlotBrief[1]: 第一章·岔路 等级1\\n", screen);
+        Assert.Contains("btnSaveLoadSlotBrief[1]: 第一章·岔路& 等级1\\n", screen);
         screen = GameRun.Do("press COPanelList.TrySaveOrLoadInSlot 1", "wait 3");
         Assert.Contains("state: playing\n", screen);
         Assert.Equal("1#2#1 s2", Position);

@@ -59,7 +59,7 @@ public class MapStory
                 }
                 else
                 {
-                    sentenceStr = splitStr[i - 1].Substring(0, len2 - 1);
+                    sentenceStr = splitStr[i - 1].TrimEnd('\r');
                 }
                 sentences.Add(new MapStorySentence(sentenceStr));
                 if(sentences[i - 1].errorId > 0)
@@ -153,6 +153,14 @@ public class MapStory
 
         }
 
+        if (len1 == 0)
+        {
+            errorId = 1;
+        }
+        if (errorId > 0)
+        {
+            return;
+        }
         sentences[len1 - 1].isEndOfTimeLine = true;
         sentences[len1 - 1].isEndOfKnot = true;
         sentences[len1 - 1].isEndSentence = true;
@@ -585,9 +593,9 @@ public class MapStory
                     }
                     else
                     {
-                        timeLineId = sentences[targetId - 1 + orderId - 1].toPart[0].x;
-                        knotId = sentences[targetId - 1 + orderId - 1].toPart[0].y;
-                        smallPartId = sentences[targetId - 1 + orderId - 1].toPart[0].z;
+                        timeLineId = sentences[targetId - 1 + orderId - 1].toPart[1].x;
+                        knotId = sentences[targetId - 1 + orderId - 1].toPart[1].y;
+                        smallPartId = sentences[targetId - 1 + orderId - 1].toPart[1].z;
                         targetId = partStartId[timeLineId - 1][knotId - 1][smallPartId - 1];
                         orderId = 0;
                     }
@@ -652,7 +660,7 @@ public class MapStory
             {
                 for(int uid = startUid; uid <= sentences.Count; uid++)
                 {
-                    if (sentences[uid - 1].knotId != knotId)
+                    if (sentences[uid - 1].knotId != knotId || sentences[uid - 1].timeLineId != timeLineId)
                     {
                         partLen = uid - startUid;
                         break;

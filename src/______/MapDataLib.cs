@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 /// <summary>
 /// 剧情社的剧本结构
@@ -241,7 +242,7 @@ public class MapStorySentence{
             sentenceType = int.Parse(tempStrList[1]);
             diaBoxType = int.Parse(tempStrList[2]);
             waitMissionId = int.Parse(tempStrList[3]);
-            side = float.Parse(tempStrList[4]);
+            side = float.Parse(tempStrList[4], CultureInfo.InvariantCulture);
             soundId = int.Parse(tempStrList[5]);
             BGMId = int.Parse(tempStrList[6]);
             scenePrefabSwitchStr = tempStrList[7];
@@ -780,9 +781,9 @@ public class SentenceBank {
                 if (blankLine == false && i == S1Len) {
                     temstpStr = S1[i - 1].Substring(0, thisStrLen);
                 }else {
-                    temstpStr = S1[i - 1].Substring(0, thisStrLen - 1);
+                    temstpStr = S1[i - 1].TrimEnd('\r');
                 }
-                string[] SL = temstpStr.Split(',');
+                string[] SL = temstpStr.Split(new char[] { ',' }, 2);
                 pack.sentences.Add(SL[0], SL[1]);
                 
             }

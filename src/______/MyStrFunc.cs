@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 
 public static class MyStrFunc
@@ -63,7 +64,7 @@ public static class MyStrFunc
         List<string> strList = GetSplitStringByChar(s, sep);
         for (int i = 1; i <= strList.Count; i++)
         {
-            list.Add(float.Parse(strList[i - 1]));
+            list.Add(float.Parse(strList[i - 1], CultureInfo.InvariantCulture));
         }
         return list;
     }

@@ -57,5 +57,6 @@ public class LoaderHeros : MonoBehaviour
             MapDataAbyss.abyssHeroPic[0] = DownloadHandlerTexture.GetContent(request);
             TextBullet.printErrorInfoBullet("加载完成", 80);
         }
+        request.Dispose();
     }
 }

@@ -40,9 +40,10 @@ public class MapDataOfficialSlot
 				for (int i = 1; i <= itemStr.Length; i++)
 				{
 					string[] oneItem = itemStr[i - 1].Split('#');
-					this.itemId.Add(int.Parse(oneItem[0]));
-					this.itemLv.Add(int.Parse(oneItem[1]));
-					this.isImportant.Add(int.Parse(oneItem[2]));
+					int newItemId = int.Parse(oneItem[0]), newItemLv = int.Parse(oneItem[1]), newIsImportant = int.Parse(oneItem[2]);
+					this.itemId.Add(newItemId);
+					this.itemLv.Add(newItemLv);
+					this.isImportant.Add(newIsImportant);
 				}
 			}
 		}

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 
 public class MapDataAbyssHero 
@@ -10,7 +11,7 @@ public class MapDataAbyssHero
     public int startLv;
     public int throwPower;
     public int attackRange;
-    string[] otherFightAttriStr;
+    string[] otherFightAttriStr = new string[0];
     public int evadeRate;
     public int suckBloodPct;
     public int reflectDamagePct;
@@ -52,7 +53,7 @@ public class MapDataAbyssHero
     public Color expBarColor=Color.black;
     public Rect chooseUIRect;
     public Rect fightUIRect;
-    string[] otherEconomicAttriStr;
+    string[] otherEconomicAttriStr = new string[0];
     public int startMoney;
     public int shopRate;
     public int dropRate;
@@ -122,7 +123,7 @@ public class MapDataAbyssHero
         specialSkill =(HeroSpecialSkill)int.Parse( otherFightAttriStr[7]);
         badFoodAI = int.Parse(otherFightAttriStr[8]);
 
-        atkDelta = float.Parse(strList[7]);
+        atkDelta = float.Parse(strList[7], CultureInfo.InvariantCulture);
 
         unlockCaseStr = strList[8];
         List<int> xyList = MyStrFunc.GetSplitIntByChar(unlockCaseStr);
@@ -263,8 +264,8 @@ public class MapDataAbyssHero
                 + ",expBarColor="+expBarColor.ToString()
                 + ",chooseUIRect="+chooseUIRect.ToString()
                 + ",fightUIRect="+fightUIRect.ToString()
-                +",otherfightattri = "+otherFightAttriStr
-                +",otherEconomicAttriStr = "+otherEconomicAttriStr
+                +",otherfightattri = "+string.Join("#", otherFightAttriStr)
+                +",otherEconomicAttriStr = "+string.Join("#", otherEconomicAttriStr)
                 ;
             return outputStr;
         }
@@ -275,6 +276,10 @@ public class MapDataAbyssHero
         {
             string returnStr = "";
             int max = landWaterHPDropRate1000.Count;
+            if (max == 0)
+            {
+                return returnStr;
+            }
             for (int i = 1; i < max; i++)
             {
                 returnStr += landWaterHPDropRate1000[i-1]+"#";

@@ -2,6 +2,7 @@ using System.Xml;
 using UnityEngine;
 using System.Collections.Generic;
 using System;
+using System.Globalization;
 using static LoadManager;
 
 public class MapDataLib
@@ -23,7 +24,7 @@ public class MapDataLib
     public static void Load(string dataStr)
     {
 
-        versionCode = Mathf.RoundToInt(float.Parse(Application.version) * 1000);
+        versionCode = Mathf.RoundToInt(float.Parse(Application.version, CultureInfo.InvariantCulture) * 1000);
 
         XmlDocument xmlDoc = new XmlDocument();
         xmlDoc.LoadXml(dataStr);
@@ -49,7 +50,7 @@ public class MapDataLib
         if (mdAttriLib.errorId > 0)
         {
             Debug.Log("error at mdAttriLib");
-            errorId = mdAttriLib.errorId;
+            errorId = errorId + mdAttriLib.errorId;
         }
 
         mdBag = new MapDataBag(xmlDoc.GetElementsByTagName("bag")[0].OuterXml);
@@ -193,14 +194,14 @@ public class MapDataMusic
                     isRestart.Add(false);
                     restartLinkId.Add(0);
                 }
-                fadeTime.Add(float.Parse(strListThisline[6]));
+                fadeTime.Add(float.Parse(strListThisline[6], CultureInfo.InvariantCulture));
             }
 
             errorId = 0;
         }
         catch
         {
-            errorId = 1;
+            errorId = Mathf.Max(errorId, 1);
         }
     }
 

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 
 public class DataAbyssHero
@@ -506,13 +507,14 @@ public class DataAbyssHero
             }else if (hasList.Count == 0){
                 return ThrowTargetType.none;
             }
-            while (hasList.Count > 0) {
-                if (hasList[0].IsThrowItem) {
+            List<DataItem> carried = new List<DataItem>(hasList);
+            while (carried.Count > 0) {
+                if (carried[0].IsThrowItem) {
                     return ThrowTargetType.enemy;
-                }else if (hasList[0].IsFoodOrPotion){
+                }else if (carried[0].IsFoodOrPotion){
                     return ThrowTargetType.self;
                 }
-                hasList.RemoveAt(0);
+                carried.RemoveAt(0);
             }
             return ThrowTargetType.none;
         }
@@ -721,8 +723,8 @@ public class DataAbyssHero
         lv = int.Parse(dStr[1]);
         hp = int.Parse(dStr[2]);
         side = int.Parse(dStr[3]);
-        debuffFadeCD = float.Parse(dStr[4]);
-        attackCD = float.Parse(dStr[5]);
+        debuffFadeCD = float.Parse(dStr[4], CultureInfo.InvariantCulture);
+        attackCD = float.Parse(dStr[5], CultureInfo.InvariantCulture);
         List<string> equipStr = MyStrFunc.GetSplitStringByChar(dStr[6], '|');
         List<string> hasListStr = MyStrFunc.GetSplitStringByChar(dStr[7], '|');
         List<string> debuffStr = MyStrFunc.GetSplitStringByChar(dStr[8], '|');
@@ -765,7 +767,7 @@ public class DataAbyssHero
         get
         {
             string str = "";
-            str += id + "," + lv + "," + hp + "," + side + "," + debuffFadeCD + "," + attackCD + ",";
+            str += id + "," + lv + "," + hp + "," + side + "," + debuffFadeCD.ToString(CultureInfo.InvariantCulture) + "," + attackCD.ToString(CultureInfo.InvariantCulture) + ",";
             str += EquipStr + "," + HasListStr + ",";
             str += debuff[0].DataStr + "|" + debuff[1].DataStr + "," + erosionDefence.DataStr + ",";
             for (int i = 1; i <= buff.Count; i++) {

@@ -19,8 +19,10 @@ public class MapDataColor// xml color
             {
                 abyssSceneTextColor[i - 1].Add(Color.white);
                 Color tempColor;
-                ColorUtility.TryParseHtmlString(splitStr[i - 1][j - 1], out tempColor);
-                abyssSceneTextColor[i - 1][j - 1] = tempColor;
+                if (ColorUtility.TryParseHtmlString(splitStr[i - 1][j - 1], out tempColor))
+                {
+                    abyssSceneTextColor[i - 1][j - 1] = tempColor;
+                }
             }  
         }
     }

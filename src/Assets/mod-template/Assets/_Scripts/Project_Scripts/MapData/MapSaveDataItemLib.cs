@@ -3,6 +3,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using System.Xml;
 using System;
+using System.Globalization;
 
 public class MapDataItemLib//item类
 {
@@ -129,7 +130,7 @@ public class MapDataItemLib//item类
             {
                 docChild2.LoadXml(docChild.GetElementsByTagName("e")[i - 1].OuterXml);
 
-                throwPowerCoefList.Add(new MapDataThrowCoef(float.Parse( docChild2.GetElementsByTagName("coef")[0].InnerText) , docChild2.GetElementsByTagName("idList")[0].InnerText));
+                throwPowerCoefList.Add(new MapDataThrowCoef(float.Parse( docChild2.GetElementsByTagName("coef")[0].InnerText, CultureInfo.InvariantCulture) , docChild2.GetElementsByTagName("idList")[0].InnerText));
             }
 
             docChild.LoadXml(doc.GetElementsByTagName("arrowFade")[0].OuterXml);
@@ -338,7 +339,6 @@ public class MapDataItemLib//item类
                         lv = 0;
                         progress = 0;
                         acGetEnergy += GetEnergyByDissolveGetPlus(forgeAtk);
-                        progress -= forgeAtk;
                         forgeAtk = 0;
                         break;
                     }

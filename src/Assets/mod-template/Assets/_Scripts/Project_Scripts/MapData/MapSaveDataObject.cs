@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using System;
+using System.Globalization;
 
 public class MapDataItem//item类
 {
@@ -421,7 +422,7 @@ public class MapDataItem//item类
         ColorUtility.TryParseHtmlString(barColorStr, out barColor);
         ColorUtility.TryParseHtmlString(numColorStr, out numColor);
 
-        basicPriceCoef = float.Parse(splitString[7]);
+        basicPriceCoef = float.Parse(splitString[7], CultureInfo.InvariantCulture);
 
         picIdList = MyStrFunc.GetSplitIntByChar(splitString[8], '#');
         if (picIdList.Count == 1)
