@@ -1,5 +1,6 @@
-// Stand-in for the Unity player loop: the scene list, scene loading, frames (Start, Update, scroll views, coroutines, OnGUI,
-// end-of-frame coroutines, Destroy), Instantiate's cloning and the inspector's defaults for serialized fields.
+// Stand-in for the Unity player loop: the scene list, scene loading, frames (Start, Update, scroll views, coroutines, OnGUI
+// for the layout and then the repaint event, end-of-frame coroutines, Destroy), Instantiate's cloning and the inspector's
+// defaults for serialized fields.
 // Engine is what the start program drives; it is not part of Unity's API.
 using System;
 using System.Collections;
@@ -82,8 +83,12 @@ namespace UnityEngine
             }
 
             GUI.drawn.Clear();
-            foreach (MonoBehaviour mb in Behaviours())
-                if (mb.enabled && mb.gameObject.activeInHierarchy) Invoke(mb, "OnGUI");
+            foreach (EventType type in new[] { EventType.Layout, EventType.Repaint })
+            {
+                Event.current = new Event { type = type };
+                foreach (MonoBehaviour mb in Behaviours())
+                    if (mb.enabled && mb.gameObject.activeInHierarchy) Invoke(mb, "OnGUI");
+            }
 
             foreach (MonoBehaviour mb in Behaviours())
                 foreach (Coroutine c in mb.coroutines.ToArray())

@@ -1,5 +1,6 @@
 // Stand-in for UnityEngine's textures, sprites, sounds and immediate-mode GUI: Texture2D keeps its pixels in memory
-// (blank by default), AudioSource keeps play state, volume and time (no sound), GUI.Label records what it draws.
+// (blank by default), AudioSource keeps play state, volume and time (no sound), GUI.Label records what it draws in the
+// repaint event (OnGUI runs once for the layout event and once for the repaint event each frame, as in Unity).
 using System;
 using System.Collections.Generic;
 
@@ -68,11 +69,19 @@ namespace UnityEngine
         public GUIStyleState normal = new GUIStyleState();
     }
 
+    public enum EventType { Repaint = 7, Layout = 8 }
+
+    public class Event
+    {
+        public static Event current = new Event();
+        public EventType type = EventType.Repaint;
+    }
+
     public static class GUI
     {
-        /// <summary>The labels drawn in this frame's OnGUI pass.</summary>
+        /// <summary>The labels drawn in this frame's OnGUI repaint event.</summary>
         public static readonly List<string> drawn = new List<string>();
-        public static void Label(Rect position, string text, GUIStyle style) => drawn.Add(text);
+        public static void Label(Rect position, string text, GUIStyle style) { if (Event.current.type == EventType.Repaint) drawn.Add(text); }
     }
 
     /// <summary>OverlapPoint tests the point against the polygon, in the object's local space.</summary>
