@@ -20,7 +20,7 @@ public static class Program
 
     public static void Main()
     {
-        if (Environment.GetEnvironmentVariable("UNITY_QUIET_LOG") == null) Debug.quiet = true;
+        if (Environment.GetEnvironmentVariable("UNITY_QUIET_LOG") != "0") Debug.quiet = true;
         Scenes.Launch();
         string line;
         while (!Application.isQuitting && (line = Console.ReadLine()) != null) Run(line);

@@ -114,5 +114,10 @@ public class StartTests
 
         TextBullet.printErrorInfoBullet("错误行", 80f);
         Assert.Contains("gui: 错误行", GameRun.Do("frames 1"));
+        // it moves by its speed, 80 a second, once a frame
+        TextBullet line = TextBullet.textBulletList[TextBullet.textBulletList.Count - 1];
+        float x = line.position.x;
+        GameRun.Do("frames 30");
+        Assert.Equal(x - 80f, line.position.x, 1);
     }
 }

@@ -327,7 +327,7 @@ public partial class COPanelList : MonoBehaviour
 		bool flag = false;
 		if (c != itemId2)
 		{
-			if (itemId > 9 && itemId2 < 9)
+			if (itemId > 9 && itemId2 <= 9)
 			{
 				flag = false;
 			}
@@ -592,9 +592,9 @@ public partial class COPanelList : MonoBehaviour
 			float f = 0f;
 			while (f <= 0.5f)
 			{
-				this.btnForgePanelPic.transform.localPosition = Vector3.Lerp(this.btnAutoForgePanelPic.transform.localPosition, new Vector3(20f, 0f, 0f), this.info_panel_trans_speed1 * Time.deltaTime);
+				this.btnForgePanelPic.transform.localPosition = Vector3.Lerp(this.btnForgePanelPic.transform.localPosition, new Vector3(20f, 0f, 0f), this.info_panel_trans_speed1 * Time.deltaTime);
 				this.btnAutoForgeToEndPanelPic.transform.localPosition = Vector3.Lerp(this.btnAutoForgeToEndPanelPic.transform.localPosition, new Vector3(-100f, 0f, 0f), this.info_panel_trans_speed1 * Time.deltaTime);
-				this.btnDissolvePanelPic.transform.localPosition = Vector3.Lerp(this.btnAutoDissolvePanelPic.transform.localPosition, Vector3.zero, this.info_panel_trans_speed1 * Time.deltaTime);
+				this.btnDissolvePanelPic.transform.localPosition = Vector3.Lerp(this.btnDissolvePanelPic.transform.localPosition, Vector3.zero, this.info_panel_trans_speed1 * Time.deltaTime);
 				this.btnAutoDissolveToEndPanelPic.transform.localPosition = Vector3.Lerp(this.btnAutoDissolveToEndPanelPic.transform.localPosition, Vector3.zero, this.info_panel_trans_speed1 * Time.deltaTime);
 				yield return 0;
 				f += Time.deltaTime;
@@ -711,9 +711,9 @@ public partial class COPanelList : MonoBehaviour
 			float t = 0f;
 			while (t <= 0.5f)
 			{
-				this.btnForgePanelPic.transform.localPosition = Vector3.Lerp(this.btnAutoForgePanelPic.transform.localPosition, new Vector3(0f, 0f, 0f), this.info_panel_trans_speed1 * Time.deltaTime);
+				this.btnForgePanelPic.transform.localPosition = Vector3.Lerp(this.btnForgePanelPic.transform.localPosition, new Vector3(0f, 0f, 0f), this.info_panel_trans_speed1 * Time.deltaTime);
 				this.btnAutoForgeToEndPanelPic.transform.localPosition = Vector3.Lerp(this.btnAutoForgeToEndPanelPic.transform.localPosition, new Vector3(0f, 0f, 0f), this.info_panel_trans_speed1 * Time.deltaTime);
-				this.btnDissolvePanelPic.transform.localPosition = Vector3.Lerp(this.btnAutoDissolvePanelPic.transform.localPosition, new Vector3(-20f, 0f, 0f), this.info_panel_trans_speed1 * Time.deltaTime);
+				this.btnDissolvePanelPic.transform.localPosition = Vector3.Lerp(this.btnDissolvePanelPic.transform.localPosition, new Vector3(-20f, 0f, 0f), this.info_panel_trans_speed1 * Time.deltaTime);
 				this.btnAutoDissolveToEndPanelPic.transform.localPosition = Vector3.Lerp(this.btnAutoDissolveToEndPanelPic.transform.localPosition, new Vector3(100f, 0f, 0f), this.info_panel_trans_speed1 * Time.deltaTime);
 				yield return 0;
 				t += Time.deltaTime;

@@ -467,7 +467,7 @@ public partial class COPanelList : MonoBehaviour
 					if (lv >= GameSlot.dataBag.bagLevel * 10)
 					{
 						this.autoForgeTitleText[i - 1].text = SentenceBank.GetStr("auto", "", "") + "(" + SentenceBank.GetStr("fullLv", "", "") + ")";
-						return;
+						continue;
 					}
 					else
 					{

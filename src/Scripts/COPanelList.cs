@@ -61,10 +61,6 @@ public partial class COPanelList : MonoBehaviour
         UpdateCurrentBagValue();
 
         float speedScale = 1f;
-        if (GameStatus.CurrentSceneState == SceneState.playing)
-        {
-            GameStatus.canControl = true;
-        }
         if (isNew)
         {
             speedScale = 1f;
@@ -90,6 +86,10 @@ public partial class COPanelList : MonoBehaviour
 
             StopCoroutine("CurtainLeafInOut");
             StartCoroutine("CurtainLeafInOut");
+        }
+        if (GameStatus.CurrentSceneState == SceneState.playing)
+        {
+            GameStatus.canControl = true;
         }
 
     }

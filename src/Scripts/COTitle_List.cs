@@ -15,7 +15,7 @@ public partial class COPanelList : MonoBehaviour
         GameSlot.dataBag.LoadStoryOfficialSlot(timeLineId, largeKnotId);
         GameSlot.StoryJumpTo(timeLineId, largeKnotId, 1, true);
         StopCoroutine("FromEndingListToPlayingIn");
-        StartCoroutine(FromEndingListToPlayingIn());
+        StartCoroutine("FromEndingListToPlayingIn");
     }
 
 
@@ -24,7 +24,7 @@ public partial class COPanelList : MonoBehaviour
         GameSlot.dataBag.LoadStoryOfficialSlot(timeLineId, largeKnotId);
         GameSlot.StoryJumpToAndSkipToSwitchMission(timeLineId, largeKnotId, 1, 1);
         StopCoroutine("FromEndingListToPlayingIn");
-        StartCoroutine(FromEndingListToPlayingIn());
+        StartCoroutine("FromEndingListToPlayingIn");
     }
 
 
@@ -270,7 +270,7 @@ public partial class COPanelList : MonoBehaviour
             {
                 float pre_scale = zoomingEndingTree.transform.localScale.x;
                 Vector3 pivot_pos = zoomingEndingTree.transform.localPosition / pre_scale;
-                zoomingEndingTree.transform.localScale += new Vector3(-0.01f, -0.01f, 0f);
+                zoomingEndingTree.transform.localScale = new Vector3(Mathf.Max(0.2f, pre_scale - 0.01f), Mathf.Max(0.2f, pre_scale - 0.01f), 1f);
                 float after_scale = zoomingEndingTree.transform.localScale.x;
                 zoomingEndingTree.transform.localPosition = new Vector3(pivot_pos.x * after_scale, pivot_pos.y * after_scale, 0f);
             }

@@ -132,7 +132,8 @@ public class ItemIconUnit : MonoBehaviour
         else
         {
             itemId = newItemId;
-            StopCoroutine("addItem");//停止正在消除道具的动画，同时播放道具加入动画
+            StopCoroutine("removeItem");//停止正在消除道具的动画，同时播放道具加入动画
+            StopCoroutine("addItem");
             StartCoroutine("addItem", timeScale);
         }
     }
@@ -159,6 +160,7 @@ public class ItemIconUnit : MonoBehaviour
         {
             itemId = newItemId;
             itemIcon.transform.localScale = Vector3.one;
+            Destroy(itemIconImage.sprite);
             itemIconImage.sprite = null;
             itemIconImage.sprite = Sprite.Create(MapDataLib.mdItemLib.item[itemId - 1].pic, new Rect(0, 0, 112, 112), new Vector2(0.5f, 0.5f));
             ChangeValue(0, 0);
@@ -207,6 +209,7 @@ public class ItemIconUnit : MonoBehaviour
             if (itemId == 0)
             {
                 itemId = newItemId;
+                StopCoroutine("removeItem");
                 StopCoroutine("addItem");
                 StartCoroutine("addItem", timeScale);
 
@@ -233,14 +236,15 @@ public class ItemIconUnit : MonoBehaviour
             yield return 0;
         }
         itemIcon.transform.localScale = Vector3.zero;
+        Destroy(itemIconImage.sprite);
         itemIconImage.sprite = null;
         try
         {
             itemIconImage.sprite = Sprite.Create(MapDataLib.mdItemLib.item[itemId - 1].pic, new Rect(0, 0, 112, 112), new Vector2(0.5f, 0.5f));
         }
-        catch
+        catch (System.Exception e)
         {
-            Debug.Log("itemIconImage.sprite = Sprite.Create(MapDataLib.mdItemLib.item[itemId - 1].pic, new Rect(0, 0, 112, 112), new Vector2(0.5f, 0.5f));");
+            Debug.Log("itemIconImage.sprite = Sprite.Create(MapDataLib.mdItemLib.item[itemId - 1].pic, new Rect(0, 0, 112, 112), new Vector2(0.5f, 0.5f));\n" + e);
         }
         ShowOthers();
         for (t = 0; t <= 0.5f * timeScale; t += Time.deltaTime)
@@ -256,6 +260,7 @@ public class ItemIconUnit : MonoBehaviour
     {
 
         itemIcon.transform.localScale = Vector3.zero;
+        Destroy(itemIconImage.sprite);
         itemIconImage.sprite = null;
         itemIconImage.sprite = Sprite.Create(MapDataLib.mdItemLib.item[itemId - 1].pic, new Rect(0, 0, 112, 112), new Vector2(0.5f, 0.5f));
         ShowOthers();

@@ -49,7 +49,7 @@ public class MainGame : MonoBehaviour
 	    for (int num = TextBullet.textBulletList.Count; num >= 1; num--)
 	    {
 	        GUI.Label(TextBullet.textBulletList[num - 1].position, TextBullet.textBulletList[num - 1].text, this.fontBullet);
-	        TextBullet.textBulletList[num - 1].position.x -= TextBullet.textBulletList[num - 1].speed * Time.deltaTime;
+	        if (Event.current.type == EventType.Repaint) TextBullet.textBulletList[num - 1].position.x -= TextBullet.textBulletList[num - 1].speed * Time.deltaTime;
 	        if (TextBullet.textBulletList[num - 1].position.x + (float)TextBullet.textBulletList[num - 1].text.Length * 24f <= 0f)
 	        {
 	            TextBullet.textBulletList.RemoveAt(num - 1);

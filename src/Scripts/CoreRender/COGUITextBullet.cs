@@ -78,7 +78,7 @@ public class COGUITextBullet : MonoBehaviour
             for (int m = TextBullet.textBulletList.Count; m >= 1; --m)
             {
                 GUI.Label(TextBullet.textBulletList[m - 1].position, TextBullet.textBulletList[m - 1].text, fontBullet);
-                TextBullet.textBulletList[m - 1].position.x -= TextBullet.textBulletList[m - 1].speed * Time.deltaTime;
+                if (Event.current.type == EventType.Repaint) TextBullet.textBulletList[m - 1].position.x -= TextBullet.textBulletList[m - 1].speed * Time.deltaTime;
                 if (TextBullet.textBulletList[m - 1].position.x + TextBullet.textBulletList[m - 1].text.Length * 24 <= 0)
                 {
                     TextBullet.textBulletList.RemoveAt(m - 1);

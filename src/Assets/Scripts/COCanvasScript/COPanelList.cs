@@ -61,6 +61,7 @@ public partial class COPanelList : MonoBehaviour
                     hasClickDown = true;
                     hasDrag = false;
                     startPosition = Input.mousePosition;
+                    endPosition = Input.mousePosition;
                     startPositionId = GetCellClickPosition(Input.mousePosition);
                     if (startPositionId > 0)
                     {
@@ -103,7 +104,7 @@ public partial class COPanelList : MonoBehaviour
                                 CombineRule combResult = MapDataLib.mdItemLib.GetNewItemId(dragFromId, placeDragToId);
                                 var newItemT1 = combResult.c;
                                 var needFurtherCheck = false;
-                                if (placeDragToId < 9 && dragFromId > 9)
+                                if (placeDragToId <= 9 && dragFromId > 9)
                                     needFurtherCheck = true;
                                 if (dragFromId == 8 && placeDragToId != 8)
                                     bagCellBoardCanvas.dragHintId = new Vector2Int(startPositionId, placeDragToId);
@@ -458,6 +459,7 @@ public partial class COPanelList : MonoBehaviour
                     endPositionId = 0;
                     if (hasClickDown && GameSlot.IsOpenThrow)
                     {
+                        hasClickDown = false;
                         endPosition = Input.mousePosition;
                         var orderId = GameSlot.dataBag.GetItemOrderId(startPositionId);
                         if (orderId <= 0) return;

@@ -389,15 +389,17 @@ public partial class COPanelList : MonoBehaviour {
             }
             else if (GameSlot.systemOrderFunctionList[0].funType == SystemFunctionType.showPlayingUIItemAndMission) {
                 if (Vector3.Distance(playingPanelItemCell.transform.localPosition, playingPanelItemCellShowPosition) > 100f) {
+                    StopCoroutine("HidePlayingUIItemAndMissionCR");
                     StopCoroutine("ShowPlayingUIItemAndMissionCR");
-                    StartCoroutine(ShowPlayingUIItemAndMissionCR());
+                    StartCoroutine("ShowPlayingUIItemAndMissionCR");
                 }
                 GameSlot.isSystemOrderFunctionOn = false;
             }
             else if (GameSlot.systemOrderFunctionList[0].funType == SystemFunctionType.hidePlayingUIItemAndMission) {
                 if (Vector3.Distance(playingPanelItemCell.transform.localPosition, playingPanelItemCellShowPosition) < 100f) {
+                    StopCoroutine("ShowPlayingUIItemAndMissionCR");
                     StopCoroutine("HidePlayingUIItemAndMissionCR");
-                    StartCoroutine(HidePlayingUIItemAndMissionCR());
+                    StartCoroutine("HidePlayingUIItemAndMissionCR");
                 }
                 GameSlot.isSystemOrderFunctionOn = false;
             }

@@ -44,17 +44,23 @@ public class CODragHint : MonoBehaviour
                     {
                         if (MapDataLib.mdItemLib.item[itemId - 1].IsFoodOrPotion)
                         {
+                            Destroy(selfHintIconImage[0].sprite);
+                            Destroy(selfHintIconImage[1].sprite);
                             selfHintIconImage[0].sprite = Sprite.Create(MapDataLib.mdItemLib.item[9].pic, new Rect(0, 0, 112, 112), new Vector2(0.5f, 0.5f));
                             selfHintIconImage[1].sprite = Sprite.Create(MapDataLib.mdItemLib.item[9].pic, new Rect(0, 0, 112, 112), new Vector2(0.5f, 0.5f));
 
                         }
                         else if (MapDataLib.mdItemLib.item[itemId - 1].IsArrowBag || MapDataLib.mdItemLib.item[itemId - 1].IsStoneItem || MapDataLib.mdItemLib.item[itemId - 1].IsPoisonItem)
                         {
+                            Destroy(selfHintIconImage[0].sprite);
+                            Destroy(selfHintIconImage[1].sprite);
                             selfHintIconImage[0].sprite = Sprite.Create(MapDataLib.mdItemLib.item[16].pic, new Rect(0, 0, 112, 112), new Vector2(0.5f, 0.5f));
                             selfHintIconImage[1].sprite = Sprite.Create(MapDataLib.mdItemLib.item[20].pic, new Rect(0, 0, 112, 112), new Vector2(0.5f, 0.5f));
                         }
                         else if (MapDataLib.mdItemLib.item[itemId - 1].IsEquipment)
                         {
+                            Destroy(selfHintIconImage[0].sprite);
+                            Destroy(selfHintIconImage[1].sprite);
                             selfHintIconImage[0].sprite = Sprite.Create(MapDataLib.mdItemLib.item[24].pic, new Rect(0, 0, 112, 112), new Vector2(0.5f, 0.5f));
                             if (MapDataLib.mdItemLib.item[itemId - 1].WeaponTypeInt == 1 || MapDataLib.mdItemLib.item[itemId - 1].WeaponTypeInt == 2)
                                 selfHintIconImage[1].sprite = Sprite.Create(MapDataLib.mdItemLib.item[20].pic, new Rect(0, 0, 112, 112), new Vector2(0.5f, 0.5f));

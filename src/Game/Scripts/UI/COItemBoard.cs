@@ -43,6 +43,7 @@ public class COItemBoard : MonoBehaviour
         set
         {
             preDragItemId = value;
+            Destroy(dragHintImage.sprite);
             dragHintImage.sprite = Sprite.Create(MapDataLib.mdItemLib.item[preDragItemId - 1].pic, new Rect(0, 0, 112, 112), new Vector2(0.5f, 0.5f));
 
         }

@@ -206,7 +206,7 @@ public partial class COPanelList : MonoBehaviour
         for (int i = 1; i <= 4; i++)
         {
             GameStatus.economyFlowEffectList.Add(
-                new EconomyFlowEffect(expGotFlowStartPosition, effectVecs[i - 1], expGotResultPosition, new Color(UnityEngine.Random.Range(0.3f, 0.5f), UnityEngine.Random.Range(0.3f, 0.5f), UnityEngine.Random.Range(0.3f, 0.5f)))
+                new EconomyFlowEffect(startPos, effectVecs[i - 1], expGotResultPosition, new Color(UnityEngine.Random.Range(0.3f, 0.5f), UnityEngine.Random.Range(0.3f, 0.5f), UnityEngine.Random.Range(0.3f, 0.5f)))
             );
         }
     }
@@ -226,11 +226,11 @@ public partial class COPanelList : MonoBehaviour
     //现在的熔解是通过item熔解界面中的熔解按钮触发
     public void Dissolve()
     {
+        if (GameStatus.CurrentSceneState != SceneState.playing_infopanel) return;
         int posId = GameSlot.dataBag.currentChoosedPositionId;
         int orderId = GameSlot.dataBag.GetItemOrderId(posId);
         int itemId = GameSlot.dataBag.GetItemId(posId);
         int lvBeforeAdd = GameSlot.dataBag.item[orderId - 1].lv;//forge前的lv
-        if (GameStatus.CurrentSceneState != SceneState.playing_infopanel) return;
 
         int dissolveValue = (GameSlot.dataBag.GetTotalForgeAtkPlus() + 1) * 2;
 
@@ -410,8 +410,8 @@ public partial class COPanelList : MonoBehaviour
             this.btnForgePanel.transform.localPosition = Vector3.Lerp(this.btnForgePanel.transform.localPosition, forgeTarget, this.info_panel_trans_speed1 * Time.deltaTime);
             this.btnDissolvePanel.transform.localPosition = Vector3.Lerp(this.btnDissolvePanel.transform.localPosition, dissolveTarget, this.info_panel_trans_speed1 * Time.deltaTime);
 
-            this.btnForgePanelPic.transform.localPosition = Vector3.Lerp(this.btnAutoForgePanelPic.transform.localPosition, Vector3.zero, this.info_panel_trans_speed1 * Time.deltaTime);
-            this.btnDissolvePanelPic.transform.localPosition = Vector3.Lerp(this.btnAutoDissolvePanelPic.transform.localPosition, Vector3.zero, this.info_panel_trans_speed1 * Time.deltaTime);
+            this.btnForgePanelPic.transform.localPosition = Vector3.Lerp(this.btnForgePanelPic.transform.localPosition, Vector3.zero, this.info_panel_trans_speed1 * Time.deltaTime);
+            this.btnDissolvePanelPic.transform.localPosition = Vector3.Lerp(this.btnDissolvePanelPic.transform.localPosition, Vector3.zero, this.info_panel_trans_speed1 * Time.deltaTime);
             this.btnAutoForgeToEndPanelPic.transform.localPosition = Vector3.Lerp(this.btnAutoForgeToEndPanelPic.transform.localPosition, Vector3.zero, this.info_panel_trans_speed1 * Time.deltaTime);
             this.btnAutoDissolveToEndPanelPic.transform.localPosition = Vector3.Lerp(this.btnAutoDissolveToEndPanelPic.transform.localPosition, Vector3.zero, this.info_panel_trans_speed1 * Time.deltaTime);
 
@@ -436,10 +436,10 @@ public partial class COPanelList : MonoBehaviour
     {
         for (float t = 0; t <= 0.5f; t += Time.deltaTime)
         {
-            this.btnForgePanelPic.transform.localPosition = Vector3.Lerp(this.btnAutoForgePanelPic.transform.localPosition, Vector3.zero, this.info_panel_trans_speed1 * Time.deltaTime);
+            this.btnForgePanelPic.transform.localPosition = Vector3.Lerp(this.btnForgePanelPic.transform.localPosition, Vector3.zero, this.info_panel_trans_speed1 * Time.deltaTime);
             this.btnAutoForgeToEndPanelPic.transform.localPosition = Vector3.Lerp(this.btnAutoForgeToEndPanelPic.transform.localPosition, Vector3.zero, this.info_panel_trans_speed1 * Time.deltaTime);
 
-            this.btnDissolvePanelPic.transform.localPosition = Vector3.Lerp(this.btnAutoDissolvePanelPic.transform.localPosition, Vector3.zero, this.info_panel_trans_speed1 * Time.deltaTime);
+            this.btnDissolvePanelPic.transform.localPosition = Vector3.Lerp(this.btnDissolvePanelPic.transform.localPosition, Vector3.zero, this.info_panel_trans_speed1 * Time.deltaTime);
             this.btnAutoDissolveToEndPanelPic.transform.localPosition = Vector3.Lerp(this.btnAutoDissolveToEndPanelPic.transform.localPosition, Vector3.zero, this.info_panel_trans_speed1 * Time.deltaTime);
 
             yield return 0;

@@ -256,7 +256,7 @@ public partial class COPanelList : MonoBehaviour
             storyParagraphTitleStrText.text = "";
             
 			StopCoroutine("StoryParagraphAnimationCRFull");
-			StartCoroutine(StoryParagraphAnimationCRFull());
+			StartCoroutine("StoryParagraphAnimationCRFull");
             
             
         }

@@ -248,7 +248,7 @@ public class COAbyss : MonoBehaviour
     {
         if (Input.GetKeyUp(KeyCode.S))
         {
-            for (int i = 1; i <= GameSlot.AbyssHeroCount; i++)
+            for (int i = 1; i <= heroList.Count; i++)
             {
                 Debug.Log(heroList[i - 1].transform.localPosition);
                 Debug.Log(heroList[i - 1].transform.parent.name);
