@@ -818,14 +818,14 @@ public partial class COPanelList : MonoBehaviour
 
 	public void Forge()
 	{
-		int currentChoosedPositionId = GameSlot.dataBag.currentChoosedPositionId;
-		int itemOrderId = GameSlot.dataBag.GetItemOrderId(currentChoosedPositionId);
-		int id = GameSlot.dataBag.GetItemId(currentChoosedPositionId);
-		int lv = GameSlot.dataBag.item[itemOrderId - 1].lv;
 		if (GameStatus.CurrentSceneState != SceneState.playing_infopanel)
 		{
 			return;
 		}
+		int currentChoosedPositionId = GameSlot.dataBag.currentChoosedPositionId;
+		int itemOrderId = GameSlot.dataBag.GetItemOrderId(currentChoosedPositionId);
+		int id = GameSlot.dataBag.GetItemId(currentChoosedPositionId);
+		int lv = GameSlot.dataBag.item[itemOrderId - 1].lv;
 		if (lv >= 300)
 		{
 			SuperTextBullet.superTextBulletList.Add(new SuperTextBullet(SentenceBank.GetStr("has_maxlv", "", ""), 39, new Color(0.7f, 0.2f, 0.2f), this.forgeErrorPosition, "has_maxlv", 0.5f, true, 0));
