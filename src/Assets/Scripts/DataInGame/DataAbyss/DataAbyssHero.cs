@@ -507,14 +507,12 @@ public class DataAbyssHero
             }else if (hasList.Count == 0){
                 return ThrowTargetType.none;
             }
-            List<DataItem> carried = new List<DataItem>(hasList);
-            while (carried.Count > 0) {
-                if (carried[0].IsThrowItem) {
+            for (int i = 1; i <= hasList.Count; i++) {
+                if (hasList[i - 1].IsThrowItem) {
                     return ThrowTargetType.enemy;
-                }else if (carried[0].IsFoodOrPotion){
+                }else if (hasList[i - 1].IsFoodOrPotion){
                     return ThrowTargetType.self;
                 }
-                carried.RemoveAt(0);
             }
             return ThrowTargetType.none;
         }
