@@ -1,603 +1,635 @@
+using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 
 public partial class COPanelList : MonoBehaviour {
-    private void CheckLayerNotHide() {
-        for (int i = 1; i <= checkLayerList_Show.Count; i++) {
-            checkLayerList_Show[i - 1].transform.localScale = Vector3.one;
-            if (!checkLayerList_Show[i - 1].activeSelf) {
-                TextBullet.printErrorInfoBullet("重要图层被隐藏！！！");
-                GameSound.NewMusicPage(15);
-                GameStatus.CurrentSceneState = SceneState.loadingFailed;
-            }
-        }
-        for (int j = 1; j <= checkLayerList_Hide.Count; j++) {
-            checkLayerList_Hide[j - 1].transform.localScale = Vector3.zero;
-            if (!checkLayerList_Hide[j - 1].activeSelf) {
-                TextBullet.printErrorInfoBullet("重要图层被隐藏！！！");
-                GameSound.NewMusicPage(15);
-                GameStatus.CurrentSceneState = SceneState.loadingFailed;
-            }
-        }
-    }
+    public static bool isEditModeOn = false;
 
-    private void CheckPanelBtnDisplay() {
-        if (GameSlot.IsOpenDissolve) {
-            btnDissolvePanel.transform.localScale = new Vector3(1f, 1f, 1f);
-        }
-        else {
-            btnDissolvePanel.transform.localScale = Vector3.zero;
-        }
-        if (GameStatus.CurrentPlayMode == PlayMode.NormalMode) {
-            autoForgeTargeLvPanel.transform.localScale = Vector3.one;
-            autoDissolveTargetLvPanel.transform.localScale = Vector3.one;
-        }
-        else {
-            autoForgeTargeLvPanel.transform.localScale = Vector3.zero;
-            autoDissolveTargetLvPanel.transform.localScale = Vector3.zero;
-        }
-    }
+    [SerializeField]
+    private GameObject title;
+    [SerializeField]
+    private GameObject playing;
+    [SerializeField]
+    private GameObject curtain;
+    [SerializeField]
+    private GameObject effectsCurtain;
+    Image imageCurtain = null;
+    [SerializeField]
+    private GameObject[] leaf;
+    private List<GameObject> leavesInTitle = new List<GameObject>();
+    [SerializeField]
+    private List<GameObject> checkLayerList_Show;
+    [SerializeField]
+    private List<GameObject> checkLayerList_Hide;
+    //btns in title
+    [SerializeField]
+    private GameObject btn_newGame;
+    Vector3 btn_newGame_startPosition = new Vector3();
+    [SerializeField]
+    private GameObject title_total_layer;
+    [SerializeField]
+    private GameObject pauseBack;
+    private Image pauseBackImage;
+    [SerializeField]
+    private GameObject[] btnsPause;
+    private Vector3[] btnsPausePosition = new Vector3[7];
+    [SerializeField]
+    private GameObject defaultReadSpeedStr;
+    private Text defaultReadSpeedStrText;
+    [SerializeField]
+    private GameObject btnReadMode;
+    private Text btnReadModeText;
 
-    private void CheckUIHintDisplay() {
-        if (GameSlot.playerReadRushPower > 0.01f) {
-            storyAccHint.transform.localScale = new Vector3(1f, 1f, 1f);
-            if (GameSlot.MissionListCount > 0) {
-                readRushHintText.text = SentenceBank.GetStr("hint_cannot_speed_in_mission");
-            }
-            else {
-                readRushHintText.text = SentenceBank.GetStr("hint_speeding");
-            }
-        }
-        else {
-            storyAccHint.transform.localScale = new Vector3(0f, 1f, 1f);
-            readRushHintText.text = "";
-        }
-        if (GameSlot.playerReadRushPower > GameSlot.defaultReadSpeed) {
-            GameSlot.playerReadRushPower -= Time.deltaTime * 0.1f;
-            if (GameSlot.playerReadRushPower < GameSlot.defaultReadSpeed) {
-                GameSlot.playerReadRushPower = GameSlot.defaultReadSpeed;
-            }
-        }
-        if (GameSlot.current_mss.functionOpenState == 11111) {
-            bagCellBoardCanvas.isLockHintOn = true;
-            for (int i = 1; i <= 4; i++) {
-                autoForgeTitleText[i - 1].text = "";
-            }
-        }
-        if (GameSlot.current_mss.sentenceType == 4 && GameSlot.current_mss.msAfterSentence > 0) {
-            missionCountDownArea.transform.localScale = Vector3.one;
-            missionCountDownBar.transform.localScale = new Vector3(GameSlot.missionCompleteCheckCD * 1000f / GameSlot.current_mss.msAfterSentence, 1f, 1f);
-            missionSkip.transform.localScale = Vector3.one;
-            missionCountDownTimeText.text = MyStrFunc.GetRecordTimeByFloat(GameSlot.missionCompleteCheckCD);
-        }
-        else {
-            missionCountDownArea.transform.localScale = Vector3.zero;
-            missionSkip.transform.localScale = Vector3.zero;
-        }
-        if (GameStatus.CurrentSceneState == SceneState.playing) {
-            btn_rush_reading.transform.localScale = Vector3.one;
-        }
-        else {
-            btn_rush_reading.transform.localScale = Vector3.zero;
-        }
-    }
+    [SerializeField]
+    private GameObject ExitSpeedSkipCurtain;
 
-    private void CheckEndingExitBtn() {
-        if (GameStatus.CurrentSceneState == SceneState.playing_story) {
-            if (GameSlot.current_mss.CanReturnToEndingList) {
-                storyParaExitBtn.transform.localScale = Vector3.one;
-            }
-            else {
-                storyParaExitBtn.transform.localScale = Vector3.zero;
-            }
-        }
-    }
+    [SerializeField]
+    private GameObject pause_panel_abyss;
+    [SerializeField]
+    private GameObject pause_abyss_back;
+    Image pause_abyss_back_image = null;
+    [SerializeField]
+    private GameObject[] btnsAbyssPause;
+    private Vector3[] btnsAbyssPausePosition = new Vector3[3];
+    [SerializeField]
+    private GameObject saveLoadExitBtn;
 
-    private void CheckCombineModePanelDisplay() {
-        if (GameStatus.CurrentSceneState == SceneState.playing ||
-            GameStatus.CurrentSceneState == SceneState.playing_chapter ||
-            GameStatus.CurrentSceneState == SceneState.playing_infopanel || 
-            GameStatus.CurrentSceneState == SceneState.playing_pause) {
-            if (GameSlot.IsOpenAdvanceCombine) {
-                btn_combine_panel.transform.localScale = Vector3.one;
-            }
-            else {
-                btn_combine_panel.transform.localScale = Vector3.zero;
-            }
-        }
-        else {
-            btn_combine_panel.transform.localScale = Vector3.zero;
-        }
-    }
+    [SerializeField]
+    private GameObject saveLoadTitle;
+    Vector3 saveLoadTitleStartPosition;
+    Vector3 saveLoadTitleEndPosition;
+    [SerializeField]
+    private GameObject saveLoadTitleStr;
+    private Text saveLoadTitleStrText;
+    [SerializeField]
+    private GameObject saveSlotPageStr;
+    private Text saveSlotPageStrText;
+    [SerializeField]
+    private GameObject saveAndLoadWhiteMask;
+    Image saveAndLoadWhiteMaskImage;
+    [SerializeField]
+    private GameObject[] btnSaveLoadSlot;
+    private Vector3[] btnLoadSlotStartPosition = new Vector3[8];
+    private Vector3[] btnLoadSlotEndPosition = new Vector3[8];
+    private Vector3[] btnSaveSlotStartPosition = new Vector3[8];
+    private Vector3[] btnSaveSlotEndPosition = new Vector3[8];
+    [SerializeField]
+    private GameObject[] btnSaveLoadSlotBrief;
+    [SerializeField]
+    private GameObject[] btnSaveLoadSlotId;
+    private Text[] btnSaveLoadSlotBriefText = new Text[7];
+    private Text[] btnSaveLoadSlotIdText = new Text[7];
 
-    private void enterGameContent() {
-        FromTitleToPlayingIn(true);
-        TryLoadInSlot(0);
-    }
+    [SerializeField]
+    private GameObject historySentenceLayer;
+    [SerializeField]
+    private GameObject historySentencePara;
+    private Text historySentenceParaText;
+    [SerializeField]
+    private GameObject appVersionInHistoryLayer;
+    private Text appVersionInHistoryLayerText;
+    [SerializeField]
+    private GameObject authorInfoTitle;
+    [SerializeField]
+    private GameObject otherAuthorInfo;
+    [SerializeField]
+    private GameObject btn_closeAuthorInfo;
+    [SerializeField]
+    private GameObject thankAuthorPanel;
 
-    private void CheckEscapeBtn() {
-        if (isEditModeOn) {
-            return;
-        }
-        if (Input.GetKeyUp(KeyCode.Escape)) {
-            if (GameStatus.CurrentSceneState == SceneState.title) {
-                Application.Quit();
-                return;
-            }
-            if (GameStatus.CurrentSceneState == SceneState.playing) {
-                if (GameStatus.CurrentPlayMode == PlayMode.NormalMode) {
-                    ClickPauseBtn();
-                    return;
-                }
-                if (GameStatus.CurrentPlayMode == PlayMode.abyss) {
-                    AbyssOpenHeroInfoPanel();
-                    return;
-                }
-            }
-            else if (GameStatus.CurrentSceneState == SceneState.playing_pause) {
-                if (GameStatus.CurrentPlayMode == PlayMode.NormalMode) {
-                    ClickPauseBtn();
-                    return;
-                }
-            }
-            else {
-                if (GameStatus.CurrentSceneState == SceneState.playing_infopanel) {
-                    CloseInfoPanel();
-                    return;
-                }
-                if (GameStatus.CurrentSceneState == SceneState.abyss_hero_info_check_inplaying) {
-                    AbyssCloseHeroInfoPanel();
-                    return;
-                }
-                if (GameStatus.CurrentSceneState == SceneState.endinglist) {
-                    CloseEndingList();
-                    return;
-                }
-                if (GameStatus.CurrentSceneState == SceneState.abyss_choose) {
-                    ExitAbyssModeChooseList();
-                }
-            }
-        }
-    }
+    [SerializeField]
+    private GameObject versionStr;
+    private Text versionStrText;
 
-    private void Cheat() {
-        if (Input.GetKeyUp(KeyCode.F1)) {
-            Debug.Log(System.DateTime.Now.ToString("yyyy-MM-dd HH:mm"));
-            Debug.Log(GameSlot.abyssHeroLvList[0] + ":" + GameSlot.abyssHeroExpList[0]);
-            Debug.Log(GameStatus.CurrentSceneState);
-            if (GameStatus.CurrentSceneState == SceneState.playing) {
-                if (GameStatus.CurrentPlayMode == PlayMode.abyss && GameSlot.dataBag.currentAbyssStageId == 2) {
-                    GameSlot.dataBag.currentExpGot += 1000;
-                }
-            }
-            else if (GameStatus.CurrentSceneState == SceneState.positive_main) {
-                COOtherFunction.readyToAddCoinType = 100;
-                COOtherFunction.readyToAddCoinValue = 30;
-                COAbyss.abyssHeroChanged = true;
-            }
-        }
-        else if (Input.GetKeyUp(KeyCode.F2)) {
-            if (GameStatus.CurrentSceneState == SceneState.playing) {
-                for (int j = 1; j <= MapDataAbyss.cheatCodeGiveItem.Count; j++) {
-                    GameSlot.dataBag.AddNewItem(MapDataAbyss.cheatCodeGiveItem[j - 1].x, MapDataAbyss.cheatCodeGiveItem[j - 1].y, 0);
-                }
-                GameSlot.dataBag.bagLevel = 30;
-                GameSlot.abyssHasCheat2 = true;
-            }
-            else if (GameStatus.CurrentSceneState == SceneState.abyss_shop_buy) {
-                GameSlot.GenerateShopItem(4, 1);
-            }
-            else if (GameStatus.CurrentSceneState == SceneState.abyss_shop_sell) {
-                GameSlot.GenerateBagItem(4, 1, GameSlot.dataBag.money);
-                UpdateShopItemInfo();
-            }
-            Debug.Log(GameSlot.dataBag.currentAbyssStageId);
-        }
-        else if (Input.GetKeyUp(KeyCode.F3)) {
-            if ((GameStatus.CurrentSceneState == SceneState.playing ||
-                 GameStatus.CurrentSceneState == SceneState.playing_infopanel ||
-                 GameStatus.CurrentSceneState == SceneState.abyss_hero_info_check_inplaying) &&
-                 GameStatus.CurrentPlayMode == PlayMode.abyss) {
-                AbyssNextStage();
-                GameSlot.abyssHasCheat2 = true;
-            }
-            else if (GameStatus.CurrentSceneState == SceneState.endinglist) {
-                GameSlot.FullStoryKnots();
-                COMsgbox.newMsgBoxList.Add(new MsgBox("秘籍——记忆解放！", "所有剧情节点被激活了！", SystemFunctionType.none));
-            }
-        }
-        else if (Input.GetKeyUp(KeyCode.F4)) {
-            if (GameStatus.CurrentSceneState == SceneState.abyss_ranking_list) {
-                for (int k = 1; k <= 5; k++) {
-                    GameSlot.TryAddNewRecordMannually(28, 10, 7, 130 + k * 10);
-                }
-            }
-        }
-        else if (Input.GetKeyUp(KeyCode.F5)) {
-            if (GameStatus.CurrentPlayMode == PlayMode.abyss) {
-                GameSlot.dataBag.currentAbyssStageId = 45;
-                AbyssNextStage();
-                GameSlot.abyssHasCheat2 = true;
-            }
-        }
-        else if (Input.GetKeyUp(KeyCode.F6)) {
-            if (GameStatus.CurrentPlayMode == PlayMode.abyss) {
-                GameSlot.dataBag.currentAbyssStageId += 10;
-                AbyssNextStage();
-                GameSlot.abyssHasCheat2 = true;
-            }
-        }
-        else if (Input.GetKeyUp(KeyCode.F7)) {
-            if (GameStatus.CurrentSceneState == SceneState.abyss_ranking_list && COAbyssRankingList.panelId == 3) {
-                for (int l = 1; l <= 5; l++) {
-                    GameSlot.TryAddEndlessRecordManually(6, 99, l * 100 + 1, l * 1000 + 10);
-                }
-            }
-            else {
-                if (GameStatus.CurrentPlayMode == PlayMode.abyss) {
-                    GameSlot.dataBag.currentAbyssStageId += 100;
-                    AbyssNextStage();
-                    GameSlot.abyssHasCheat2 = true;
-                }
-            }
-        }
-        else if (Input.GetKeyUp(KeyCode.C)) {
-            Debug.Log(GameSlot.dataBag.CurrentAbyssStage.ShortCodeWithSceneAttri);
-        }
+    [SerializeField]
+    private GameObject endingList;
 
-        // 音效测试
-        if (Input.GetKeyUp(KeyCode.Alpha1)) {
-            GameSound.PlayForgeSound(1);
-        }
-        if (Input.GetKeyUp(KeyCode.Alpha2)) {
-            GameSound.PlayForgeSound(2);
-        }
-        if (Input.GetKeyUp(KeyCode.Alpha3)) {
-            GameSound.PlayForgeSound(3);
-        }
-        if (Input.GetKeyUp(KeyCode.Alpha4)) {
-            GameSound.PlayForgeSound(4);
-        }
-        if (Input.GetKeyUp(KeyCode.Alpha5)) {
-            GameSound.PlayForgeSound(5);
-        }
-        if (Input.GetKeyUp(KeyCode.Alpha6)) {
-            GameSound.PlayForgeSound(6);
-        }
-        if (Input.GetKeyUp(KeyCode.Alpha7)) {
-            GameSound.PlayForgeSound(7);
-        }
-        if (Input.GetKeyUp(KeyCode.Alpha8)) {
-            GameSound.PlayForgeSound(8);
-        }
+    [SerializeField]
+    private GameObject endingListTitle;
+    [SerializeField]
+    private GameObject endingListExitBtn;
+    [SerializeField]
+    private GameObject endingListMoreInfo;
+    [SerializeField]
+    private Vector3 endingListMoreInfoStartPosition;
+    [SerializeField]
+    private Vector3 endingListMoreInfoEndPosition;
 
-        if (Input.GetMouseButtonDown(1)) {
-            if (Input.mousePosition.x - 270f < -100f && Input.mousePosition.y - 480f > 200f) {
-                Debug.Log("code 1");
-                GameSlot.AddCheatCode(1);
-            }
-            if (Input.mousePosition.x - 270f > 100f && Input.mousePosition.y - 480f > 200f) {
-                Debug.Log("code 2");
-                GameSlot.AddCheatCode(2);
-            }
-            if (Input.mousePosition.x - 270f < -100f && Input.mousePosition.y - 480f < -200f) {
-                Debug.Log("code 3");
-                GameSlot.AddCheatCode(3);
-            }
-            if (Input.mousePosition.x - 270f > 100f && Input.mousePosition.y - 480f < -200f) {
-                Debug.Log("code 4");
-                GameSlot.AddCheatCode(4);
-            }
-        }
-        if (Input.GetMouseButtonDown(2)) {
-            Debug.Log("cheat code cleared");
-            GameSlot.cheatCodeList.Clear();
-            if (GameStatus.CurrentSceneState == SceneState.playing_pause) {
-                if (GameStatus.CurrentPlayMode == PlayMode.abyss) {
-                    RestartAbyss();
-                }
-            }
-            else {
-                if (GameStatus.CurrentSceneState == SceneState.abyss_shop_buy) {
-                    GameSlot.GenerateShopItem(4, 1);
-                    return;
-                }
-                if (GameStatus.CurrentSceneState == SceneState.abyss_shop_sell) {
-                    if (GameSlot.dataBag.item.Count > 0) {
-                        int num = GameSlot.dataBag.item.Count;
-                        if (GameSlot.dataBag.item[0].id == 4 && GameSlot.dataBag.item[num - 1].id == 4) {
-                            if (LoadManager.isInEditor) {
-                                for (int i = 1; i <= num; i++) {
-                                    GameSlot.dataBag.item[i - 1].lv++;
-                                    if (GameSlot.dataBag.item[i - 1].lv > 990) {
-                                        GameSlot.dataBag.item[i - 1].lv = 990;
-                                    }
-                                    int pId = GameSlot.dataBag.item[i - 1].pId;
-                                    GameSlot.dataBag.boardHasChanged[pId - 1] = true;
-                                    GameSlot.abyssHasCheat2 = true;
-                                    UpdateShopItemInfo();
-                                }
-                            }
-                        }
-                        else {
-                            GameSlot.GenerateBagItem(4, 1, GameSlot.dataBag.money);
-                            UpdateShopItemInfo();
-                        }
-                    }
-                    else {
-                        GameSlot.GenerateBagItem(4, 1, GameSlot.dataBag.money);
-                        UpdateShopItemInfo();
-                    }
-                }
-            }
-        }
-    }
+    private COItemBoard bagCellBoardCanvas;
 
-    private void CheckSystemOrderList() {
-        if (GameSlot.systemOrderFunctionList.Count > 0) {
-            GameSlot.isSystemOrderFunctionOn = true;
-            if (GameSlot.systemOrderFunctionList[0].funType == SystemFunctionType.clearSlot) {
-                GameSlot.ClearStoryKnots(ClearStoryKnotsType.ManualClear);
-                GameSlot.isSystemOrderFunctionOn = false;
+    [SerializeField]
+    private GameObject bagCellBoard;
+    [SerializeField]
+    private List<GameObject> dragHint;
+    [SerializeField]
+    private List<GameObject> dragHintBack;
+    private List<Text> dragHintText = new List<Text>();
+
+    [SerializeField]
+    private GameObject readRushHint;
+    private Text readRushHintText;
+
+    [SerializeField]
+    private Vector3 bagExitPosition;
+
+    public static Vector3 startPosition = new Vector3();
+    public static int startPositionId = 0;
+    public static int endPositionId = 0;
+    public static bool hasClickDown = false;
+    public static bool hasDrag = false;
+    public static Vector3 endPosition = new Vector3();
+    public static int prePositionId = 0;
+    public static float prePositionCD = 0;
+    private const float doubleClickDelta = 0.3f;
+    
+    [SerializeField]
+    private GameObject missionCountDownArea;
+    [SerializeField]
+    private GameObject missionCountDownBar;//swiper rect
+    [SerializeField]
+    private GameObject missionSkip;
+    [SerializeField]
+    private GameObject missionCountDownTime;
+    private Text missionCountDownTimeText;
+
+    [SerializeField]
+    private GameObject itemInfoPanel;
+    [SerializeField]
+    private float info_panel_trans_speed1;
+    [SerializeField]
+    private float bar_trans_speed;
+    [SerializeField]
+    private float transTime;
+    private bool firstOpenInfoPanel = true;
+    [SerializeField]
+    private GameObject infoPanel;
+    [SerializeField]
+    private GameObject btnForgePanel;
+    [SerializeField]
+    private GameObject btnDissolvePanel;
+    [SerializeField]
+    private GameObject btnAutoForgePanel;
+    [SerializeField]
+    private GameObject btnAutoDissolvePanel;
+    [SerializeField]
+    private GameObject btnForgePanelPic;
+    [SerializeField]
+    private GameObject btnDissolvePanelPic;
+    [SerializeField]
+    private GameObject btnAutoForgePanelPic;
+    [SerializeField]
+    private GameObject btnAutoDissolvePanelPic;
+    
+    [SerializeField]
+    private GameObject btnAutoForgeToEndPanelPic;
+    [SerializeField]
+    private GameObject btnAutoDissolveToEndPanelPic;
+    [SerializeField]
+    private GameObject btnAutoForgeToEndStr;
+    [SerializeField]
+    private GameObject btnAutoDissolveToEndStr;
+    private Text btnAutoForgeToEndStrText;
+    private Text btnAutoDissolveToEndStrText;
+
+    [SerializeField]
+    private GameObject autoForgeTargeLvPanel;
+    [SerializeField]
+    private GameObject autoDissolveTargetLvPanel;
+    [SerializeField]
+    private GameObject autoForgeTargetLvStr;
+    [SerializeField]
+    private GameObject autoDissolveTargetLvStr;
+    private InputField autoForgeTargetLvStrText;
+    private InputField autoDissolveTargetLvStrText;
+    [SerializeField]
+    private GameObject[] autoForgeTitle;
+    private Text[] autoForgeTitleText = new Text[4];
+
+    [SerializeField]
+    private GameObject itemName;
+    [SerializeField]
+    private GameObject itemLevel;
+    [SerializeField]
+    private GameObject itemDesc;
+    [SerializeField]
+    private GameObject itemProgressBar;//swiper rect
+    [SerializeField]
+    private GameObject itemProgressValue;//value str
+    [SerializeField]
+    private GameObject itemInfoPanelExitBtn;
+
+    private Text itemNameText;
+    private Text itemLevelText;
+    private Text itemDescText;
+    private Text itemProgressValueText;
+
+
+    [SerializeField]
+    private GameObject bagEnergyBar;//swiper rect
+    [SerializeField]
+    private GameObject bagEnergyValue;//value str
+    [SerializeField]
+    private GameObject bagExpBar;//swiper rect
+    [SerializeField]
+    private GameObject bagExpValue;//value str
+    [SerializeField]
+    private GameObject bagLv;//value str
+    private int currentBagEnergyValue = 0;
+    private int currentBagExpValue = 0;
+
+    private Text bagEnergyText;
+    private Text bagExpText;
+    private Text bagLvText;
+    
+
+    /**forge and dissovle report**/
+        [SerializeField]
+        private Vector3 forgeResultPosition;
+        [SerializeField]
+        private Vector3 forgeErrorPosition;
+        [SerializeField]
+        private Vector3 energyGotResultPosition;
+        [SerializeField]
+        private Vector3 expGotResultPosition;
+
+        [SerializeField]
+        private Vector3 itemLvUpReportPosition;
+        [SerializeField]
+        private Vector3 bagLvUpReportPosition;
+
+    /**exp got start position in flow**/
+        [SerializeField]
+        private Vector3 expGotFlowStartPosition;
+
+
+    /**story paragraph**/
+    [SerializeField]
+    private GameObject storyParagraphBackBack;
+    [SerializeField]
+    private GameObject storyParagraphBackLayer;
+    private GameObject storyParaBack;
+    [SerializeField]
+    private GameObject[] storyParaBackPrefab;
+    [SerializeField]
+    private GameObject storyAccHint;
+
+
+    [SerializeField]
+    private GameObject storyParagraphStr;
+    private Text storyParagraphStrText;
+    [SerializeField]
+    private GameObject storyParagraphTitleStr;
+    private Text storyParagraphTitleStrText;
+    [SerializeField]
+    private GameObject storyParaExitBtn;
+
+
+    /**playing panel**/
+    [SerializeField]
+    private GameObject playingPanelMission;
+    [SerializeField]
+    private GameObject playingPanelItemCell;
+    [SerializeField]
+    private GameObject playingPanelBagInfo;
+    [SerializeField]
+    private GameObject playingPanelPausePanel;
+    [SerializeField]
+    private GameObject btn_rush_reading;
+    [SerializeField]
+    private GameObject playingPanelAbyssFight;
+
+    /**positions for slide effects**/
+    private Vector3 playingPanelMissionShowPosition;
+
+    private Vector3 playingPanelMissionHidePosition;
+    private Vector3 playingPanelItemCellShowPosition;
+    private Vector3 playingPanelItemCellHidePosition;
+    [SerializeField]
+    private GameObject LayerSpeakCenter;
+    [SerializeField]
+    private GameObject chapterBackPrefab;
+    [SerializeField]
+    private GameObject chapterStageLayer;
+    [SerializeField]
+    private GameObject[] bubblePrefab;
+    [SerializeField]
+    private Vector3[] startBubblePosition;
+    private GameObject[] bubbleArray = new GameObject[6];
+    private SpeakBubbleUnit[] bubbleUnitArray = new SpeakBubbleUnit[6];
+    private List<GameObject> newBubbleList = new List<GameObject>();
+    private List<SpeakBubbleUnit> bubbleUnitList = new List<SpeakBubbleUnit>();
+    
+    
+    [SerializeField]
+    private GameObject currentMission;
+    [SerializeField]
+    private GameObject missionCheck;
+    [SerializeField]
+    private GameObject missionFail;
+
+    private Text currentMissionText;
+
+    private const int bubbleHeight = 150;
+    private const int displaySideWidth = 70;
+
+    #region OtherMode
+    [SerializeField]
+    private GameObject btn_otherModeList;
+    [SerializeField]
+    private GameObject panel_otherFunctionList;
+    [SerializeField]
+    private Vector3 catShowPosition;
+    [SerializeField]
+    private Vector3 catHidePosition;
+    [SerializeField]
+    private Vector3 otherFunctionPanelShowPosition;
+    [SerializeField]
+    private Vector3 otherFunctionPanelHidePosition;
+    [SerializeField]
+    private GameObject abyss_chooseList_panel;
+    [SerializeField]
+    private GameObject heroChooseScrollBarInAbyss;
+    [SerializeField]
+    private GameObject abyss_name_self;
+    [SerializeField]
+    private GameObject abyss_hp_self;
+    [SerializeField]
+    private GameObject abyss_atk_self;
+    [SerializeField]
+    private GameObject abyss_name_enemy;
+    [SerializeField]
+    private GameObject abyss_hp_enemy;
+    [SerializeField]
+    private GameObject abyss_atk_enemy;
+    Text abyss_name_self_text = null;
+    Text abyss_hp_self_text = null;
+    Text abyss_atk_self_text = null;
+    Text abyss_name_enemy_text = null;
+    Text abyss_hp_enemy_text = null;
+    Text abyss_atk_enemy_text = null;
+
+    [SerializeField]
+    private GameObject abyss_cdbar_self;
+    [SerializeField]
+    private GameObject abyss_cdbar_enemy;
+    [SerializeField]
+    private GameObject abyss_expbar_self;
+    [SerializeField]
+    private GameObject abyssSceneBackPic;
+    Image abyssSceneBackPicImage = null;
+    [SerializeField]
+    private Texture2D[] abyssScenePrefab;
+    [SerializeField]
+    private GameObject abyss_countDown;
+    Text abyss_countDown_text = null;
+    [SerializeField]
+    private GameObject abyss_stageName;
+    Text abyss_stageName_text = null;
+    [SerializeField]
+    private GameObject abyss_countDown_skip;
+    [SerializeField]
+    private GameObject heroErosionDef;
+    [SerializeField]
+    private GameObject monsterErosionDef;
+    [SerializeField]
+    private GameObject heroErosionDefBar;
+    [SerializeField]
+    private GameObject monsterErosionDefBar;
+    [SerializeField]
+    private GameObject heroErosionDefLv;
+    [SerializeField]
+    private GameObject monsterErosionDefLv;
+    Text heroErosionDefLvText = null;
+    Text monsterErosionDefLvText = null;
+    [SerializeField]
+    private GameObject[] heroDebuffs;
+    [SerializeField]
+    private GameObject[] heroDebuffsLv;
+    [SerializeField]
+    private GameObject[] heroDebuffsBar;
+    [SerializeField]
+    private GameObject[] monsterDebuffs;
+    [SerializeField]
+    private GameObject[] monsterDebuffsLv;
+    [SerializeField]
+    private GameObject[] monsterDebuffsBar;
+    Text[] heroDebuffsLvText = new Text[2];
+    Text[] monsterDebuffsLvText = new Text[2];
+    [SerializeField]
+    private GameObject[] heroBuffs;
+    [SerializeField]
+    private GameObject[] heroBuffsLv;
+    [SerializeField]
+    private GameObject[] heroBuffsIcon;
+    [SerializeField]
+    private GameObject[] heroBuffsBar;
+    [SerializeField]
+    private GameObject[] monsterBuffs;
+    [SerializeField]
+    private GameObject[] monsterBuffsLv;
+    [SerializeField]
+    private GameObject[] monsterBuffsIcon;
+    [SerializeField]
+    private GameObject[] monsterBuffsBar;
+    Text[] heroBuffsLvText = new Text[3];
+    Text[] monsterBuffsLvText = new Text[3];
+    Image[] heroBuffsIconImage = new Image[3];
+    Image[] monsterBuffsIconImage = new Image[3];
+    Image[] heroBuffsBarImage = new Image[3];
+    Image[] monsterBuffsBarImage = new Image[3];
+
+    [SerializeField]
+    private GameObject abyss_hero_info_panel;
+    [SerializeField]
+    private GameObject abyss_hero_name;
+    [SerializeField]
+    private GameObject abyss_hero_weapon_info;
+    [SerializeField]
+    private GameObject abyss_hero_head_info;
+    [SerializeField]
+    private GameObject abyss_hero_body_info;
+    [SerializeField]
+    private GameObject abyss_hero_leg_info;
+    [SerializeField]
+    private GameObject abyss_hero_foot_info;
+
+    [SerializeField]
+    private GameObject abyss_hero_set_eat_alert;
+    [SerializeField]
+    private GameObject abyss_hero_set_equip_alert;
+    [SerializeField]
+    private GameObject abyss_hero_set_brief_window;
+    [SerializeField]
+    private GameObject abyss_hero_weapon_power_hint;
+    
+    Text abyss_hero_name_text = null;
+    Text abyss_hero_weapon_info_text = null;
+    Text abyss_hero_head_info_text = null;
+    Text abyss_hero_body_info_text = null;
+    Text abyss_hero_leg_info_text = null;
+    Text abyss_hero_foot_info_text = null;
+    Text abyss_hero_set_eat_alert_text = null;
+    Text abyss_hero_set_equip_alert_text = null;
+    Text abyss_hero_set_brief_window_text = null;
+    Text abyss_hero_weapon_power_hint_text = null;
+
+    [SerializeField]
+    private GameObject heroBody;
+    Image heroBodyImage = null;
+    [SerializeField]
+    private GameObject enemyBody;
+    Image enemyBodyImage = null;
+    [SerializeField]
+    private GameObject abyss_rankinglist_panel;
+    [SerializeField]
+    private GameObject abyss_roundTime_hint;
+    Text abyss_roundTime_hint_text = null;
+
+    [SerializeField]
+    private GameObject abyssFightUISettingArea;
+    [SerializeField]
+    private GameObject abyssFightUISettingPageId;
+    [SerializeField]
+    private GameObject abyssFightUISettingX;
+    [SerializeField]
+    private GameObject abyssFightUISettingY;
+    [SerializeField]
+    private GameObject abyssFightUISettingWidth;
+    [SerializeField]
+    private GameObject abyssFightUISettingHeight;
+    Text abyssFightUISettingPageIdText;
+    Text abyssFightUISettingXText;
+    Text abyssFightUISettingYText;
+    Text abyssFightUISettingWidthText;
+    Text abyssFightUISettingHeightText;
+    
+
+    [SerializeField]
+    private GameObject surveyLayer;
+    [SerializeField]
+    private GameObject surveyQuestion;
+    Text surveyQuestionText = null;
+    [SerializeField]
+    private GameObject surveyPageId;
+    Text surveyPageIdText = null;
+    [SerializeField]
+    private GameObject surveyBtnPre;
+    [SerializeField]
+    private GameObject surveyBtnNext;
+    [SerializeField]
+    private GameObject surveyBtnComplete;
+    [SerializeField]
+    private GameObject[] surveyChoiceStr;
+    Text[] surveyChoiceStrText = new Text[9];
+    Color std_color_1;
+    Color std_color_2;
+    [SerializeField]
+    private string std_color_str_1;
+    [SerializeField]
+    private string std_color_str_2;
+
+    [SerializeField]
+    private GameObject btn_combine_panel;
+    [SerializeField]
+    private GameObject[] btn_combine_mode;
+    [SerializeField]
+    private GameObject[] btn_combine_mode_str;
+    Image[] btn_combine_mode_image = new Image[3];
+    Text[] btn_combine_mode_str_text = new Text[3];
+    [SerializeField]
+    private GameObject shopTotalPanel;
+    [SerializeField]
+    private GameObject[] shopBtn;
+    [SerializeField]
+    private GameObject[] shopBtnIcon;
+    [SerializeField]
+    private GameObject[] shopBtnStr;
+    Image[] shopBtnImage = new Image[2];
+    Image[] shopBtnIconImage = new Image[2];
+    Text[] shopBtnStrText = new Text[2];
+    [SerializeField]
+    private GameObject shopMainPanel;
+    [SerializeField]
+    private GameObject shopBoardPanel;
+    private COItemBoard shopBoardPanelCanvas;
+    [SerializeField]
+    private GameObject shopItemInfoPanel;
+    [SerializeField]
+    private GameObject abyssShopCursor;
+    Image abyssShopCursorImage = null;
+    [SerializeField]
+    private GameObject shopRefreshBtn;
+    [SerializeField]
+    private GameObject abyssStartLayoutSaveBtn;
+    [SerializeField]
+    private GameObject abyssStartLayoutLoadBtn;
+
+    [SerializeField]
+    private GameObject shopItemNameStr;
+    Text shopItemNameStrText = null;
+    [SerializeField]
+    private GameObject shopItemPriceStr;
+    Text shopItemPriceStrText = null;
+    [SerializeField]
+    private GameObject shopItemDescStr;
+    Text shopItemDescStrText = null;
+    [SerializeField]
+    private GameObject shopItemConfirmStr;
+    Text shopItemConfirmStrText = null;
+    [SerializeField]
+    private GameObject shopMoneyStr;
+    Text shopMoneyStrText = null;
+    [SerializeField]
+    private GameObject shousu;
+    Text shousuText = null;
+    
+    [SerializeField]
+    private GameObject playingBackLayer_mask;
+    Image playingBackLayer_mask_image = null;
+    [SerializeField]
+    private List<GameObject> playingBackLayer_list;
+
+    int preSceneBackId = 0;
+    bool isSwitchingPlayingBackCR = false;
+   
+    [SerializeField]
+    private GameObject zoomingEndingTree;
+    [SerializeField]
+    private GameObject endingListMoreInfoBtn;
+    [SerializeField]
+    private GameObject endingListScrollView;
+    ScrollRect endingListScrollViewScrollRect;
+    Vector3 endingListMoreInfoBtnPositionBeforeZoom;
+    bool IsTouchedInEndingList = false;
+    float startTouchDistanceInEndingList = 0;
+    Vector3 pre_zoomingEndingTree_scale = new Vector3(1.0f,1.0f,1.0f);
+    Vector3 endingTreeTargetPositionBeforeZoom;
+    Touch[] startTouchInEndingList = new Touch[2];
+
+    [SerializeField]
+    private List<GameObject> otherModePanel;
+    [SerializeField]
+    private List<Vector3> otherModePanelHidePosition;
+    [SerializeField]
+    private List<Vector3> otherModePanelShowPosition;
+    [SerializeField]
+    private GameObject otherModeExitBack;
+    #endregion
+
+    float abyssNextHitDieWarningCD = 0f;
+    float lowWaterLevelHintCD = 0f;
+    bool hasTrySuckWaterWithOutShake = false;
+    bool isInAbyssLayoutAutoSaving = false;
+    private void OutputOtherInfo()
+    {
+        for(int i = 1;i <= GameSlot.AbyssHeroCount; i++)
+        {
+            if(PlayerPrefs.HasKey("abyss_hero_unlock_"+i))
+            Debug.Log(PlayerPrefs.HasKey("abyss_hero_unlock_"+i));
+            else
+            {
+                Debug.Log("not exist abyss_hero_unlock_"+i);
             }
-            else if (GameSlot.systemOrderFunctionList[0].funType == SystemFunctionType.updateBagValues) {
-                UpdateCurrentBagValue();
-                GameSlot.isSystemOrderFunctionOn = false;
-            }
-            else if (GameSlot.systemOrderFunctionList[0].funType == SystemFunctionType.autoDissolveUntilTargetLevel) {
-                AutoDissolveUntilDisappear();
-                GameSlot.isSystemOrderFunctionOn = false;
-            }
-            else if (GameSlot.systemOrderFunctionList[0].funType == SystemFunctionType.autoDissolveUntileTargetLevel_instantly) {
-                GameSlot.dissolveUntilTargetLv = true;
-                Debug.Log("target lv =" + GameSlot.targetDissolveLv);
-                TryDissolveToEndStep2();
-                GameSlot.isSystemOrderFunctionOn = false;
-            }
-            else if (GameSlot.systemOrderFunctionList[0].funType == SystemFunctionType.forceUpdateAllItemIcon) {
-                bagCellBoardCanvas.UpdateItemCell();
-                GameSlot.isSystemOrderFunctionOn = false;
-            }
-            else if (GameSlot.systemOrderFunctionList[0].funType == SystemFunctionType.updateItemPanel) {
-                UpdateCurrentItemValue(0);
-                GameSlot.isSystemOrderFunctionOn = false;
-            }
-            else if (GameSlot.systemOrderFunctionList[0].funType == SystemFunctionType.updateSlotBrief) {
-                UpdateSaveLoadSlotBriefText();
-                GameSlot.isSystemOrderFunctionOn = false;
-            }
-            else if (GameSlot.systemOrderFunctionList[0].funType == SystemFunctionType.advancedCrystalDissolveWarning) {
-                GameSlot.lastProtectDissolveWarned = false;
-                Debug.Log("target lv =" + GameSlot.targetDissolveLv);
-                GameSlot.isSystemOrderFunctionOn = false;
-            }
-            else if (GameSlot.systemOrderFunctionList[0].funType == SystemFunctionType.forge) {
-                Forge();
-                GameSlot.isSystemOrderFunctionOn = false;
-            }
-            else if (GameSlot.systemOrderFunctionList[0].funType == SystemFunctionType.confirmThrowItem) {
-                ConfirmThrowItem();
-                GameSlot.isSystemOrderFunctionOn = false;
-            }
-            else if (GameSlot.systemOrderFunctionList[0].funType == SystemFunctionType.cellCoverProtect) {
-                CellCoverProtect(GameSlot.systemOrderFunctionList[0].coef[0], GameSlot.systemOrderFunctionList[0].coef[1]);
-                GameSlot.isSystemOrderFunctionOn = false;
-            }
-            else if (GameSlot.systemOrderFunctionList[0].funType == SystemFunctionType.abyssMonsterDropAfterTake) {
-                SystemDropNewItem(GameSlot.systemOrderFunctionList[0].coef[0], GameSlot.systemOrderFunctionList[0].coef[1], GameSlot.systemOrderFunctionList[0].coef[2], true);
-                GameSlot.isSystemOrderFunctionOn = false;
-            }
-            else if (GameSlot.systemOrderFunctionList[0].funType == SystemFunctionType.showPlayingUIItemAndMission) {
-                if (Vector3.Distance(playingPanelItemCell.transform.localPosition, playingPanelItemCellShowPosition) > 100f) {
-                    StopCoroutine("HidePlayingUIItemAndMissionCR");
-                    StopCoroutine("ShowPlayingUIItemAndMissionCR");
-                    StartCoroutine("ShowPlayingUIItemAndMissionCR");
-                }
-                GameSlot.isSystemOrderFunctionOn = false;
-            }
-            else if (GameSlot.systemOrderFunctionList[0].funType == SystemFunctionType.hidePlayingUIItemAndMission) {
-                if (Vector3.Distance(playingPanelItemCell.transform.localPosition, playingPanelItemCellShowPosition) < 100f) {
-                    StopCoroutine("ShowPlayingUIItemAndMissionCR");
-                    StopCoroutine("HidePlayingUIItemAndMissionCR");
-                    StartCoroutine("HidePlayingUIItemAndMissionCR");
-                }
-                GameSlot.isSystemOrderFunctionOn = false;
-            }
-            else if (GameSlot.systemOrderFunctionList[0].funType == SystemFunctionType.clearAllBubble) {
-                ClearAllBubble();
-                GameSlot.isSystemOrderFunctionOn = false;
-            }
-            else if (GameSlot.systemOrderFunctionList[0].funType == SystemFunctionType.closeInfoPanel) {
-                CloseInfoPanel();
-                GameSlot.isSystemOrderFunctionOn = false;
-            }
-            else if (GameSlot.systemOrderFunctionList[0].funType == SystemFunctionType.skipStory) {
-                GameSlot.preIsManualReadState = GameSlot.isManualRead;
-                GameSlot.isManualRead = false;
-                Time.timeScale = 0.5f / (0.02f + GameSlot.defaultReadSpeed);
-                ExitSpeedSkipCurtain.transform.localScale = Vector3.one;
-                GameSlot.isSystemOrderFunctionOn = false;
-            }
-            else if (GameSlot.systemOrderFunctionList[0].funType == SystemFunctionType.removeExitSpeedSkipCurtain) {
-                ExitSpeedSkipCurtain.transform.localScale = Vector3.zero;
-                Debug.Log("system call #42");
-                GameSlot.isSystemOrderFunctionOn = false;
-            }
-            else if (GameSlot.systemOrderFunctionList[0].funType == SystemFunctionType.removeExitSpeedSkipCurtain2) {
-                ExitSpeedSkipCurtain.transform.localScale = Vector3.zero;
-                Debug.Log("system call #43");
-                GameSlot.isSystemOrderFunctionOn = false;
-            }
-            else if (GameSlot.systemOrderFunctionList[0].funType == SystemFunctionType.fromPlayingToEndingList) {
-                FromPlayingToEndingList();
-                GameSlot.isSystemOrderFunctionOn = false;
-            }
-            else if (GameSlot.systemOrderFunctionList[0].funType == SystemFunctionType.startNewAbyssGame) {
-                StartNewAbyssGame(0);
-                GameSlot.isSystemOrderFunctionOn = false;
-            }
-            else if (GameSlot.systemOrderFunctionList[0].funType == SystemFunctionType.abyssNextStage) {
-                AbyssNextStage();
-                GameSlot.isSystemOrderFunctionOn = false;
-            }
-            else if (GameSlot.systemOrderFunctionList[0].funType == SystemFunctionType.GetResultAndExitAbyss) {
-                GetResultBeforeExitAbyss();
-                ExitAbyssAfterSaved();
-                GameSlot.isSystemOrderFunctionOn = false;
-            }
-            else if (GameSlot.systemOrderFunctionList[0].funType == SystemFunctionType.PauseAbyssAndReturnTitle) {
-                PauseAbyssAndReturnTitle();
-                GameSlot.isSystemOrderFunctionOn = false;
-            }
-            else if (GameSlot.systemOrderFunctionList[0].funType == SystemFunctionType.UpdateAbyssBasicValue) {
-                UpdateAbyssBasicValue();
-                GameSlot.isSystemOrderFunctionOn = false;
-            }
-            else if (GameSlot.systemOrderFunctionList[0].funType == SystemFunctionType.AbyssNextMonster) {
-                Debug.Log("打败了一个怪物，进入下一个怪物//被引用位置：无？");
-                AbyssNextMonster();
-                GameSlot.isSystemOrderFunctionOn = false;
-            }
-            else if (GameSlot.systemOrderFunctionList[0].funType == SystemFunctionType.UpdateAbyssSettingText) {
-                UpdateAbyssSettingText();
-                GameSlot.isSystemOrderFunctionOn = false;
-            }
-            else if (GameSlot.systemOrderFunctionList[0].funType == SystemFunctionType.StartNewAbyssGameWithLevelOne) {
-                StartNewAbyssGame(1);
-                GameSlot.isSystemOrderFunctionOn = false;
-            }
-            else if (GameSlot.systemOrderFunctionList[0].funType == SystemFunctionType.GiveUpAndExitAbyss) {
-                GiveUpToExitAbyss();
-                GameSlot.isSystemOrderFunctionOn = false;
-            }
-            else if (GameSlot.systemOrderFunctionList[0].funType == SystemFunctionType.EnterAbyssModeChooseList) {
-                EnterAbyssModeChooseList();
-                GameSlot.isSystemOrderFunctionOn = false;
-            }
-            else if (GameSlot.systemOrderFunctionList[0].funType == SystemFunctionType.StartSurvey) {
-                StartSurvey();
-                GameSlot.isSystemOrderFunctionOn = false;
-            }
-            else if (GameSlot.systemOrderFunctionList[0].funType == SystemFunctionType.ContinueAbyssGame) {
-                ContinueAbyssGame(false);
-                GameSlot.isSystemOrderFunctionOn = false;
-            }
-            else if (GameSlot.systemOrderFunctionList[0].funType == SystemFunctionType.EnterAbyssModeChooseList2) {
-                EnterAbyssModeChooseList();
-                GameSlot.isSystemOrderFunctionOn = false;
-            }
-            else if (GameSlot.systemOrderFunctionList[0].funType == SystemFunctionType.PayToRefreshShopItems) {
-                PayToRefreshShopItems();
-                GameSlot.isSystemOrderFunctionOn = false;
-            }
-            else if (GameSlot.systemOrderFunctionList[0].funType == SystemFunctionType.UpdateAbyssBuffsIcon) {
-                UpdateAbyssBuffsIcon();
-                GameSlot.isSystemOrderFunctionOn = false;
-            }
-            else if (GameSlot.systemOrderFunctionList[0].funType == SystemFunctionType.restartAbyss) {
-                RestartAbyss();
-                GameSlot.isSystemOrderFunctionOn = false;
-            }
-            else if (GameSlot.systemOrderFunctionList[0].funType == SystemFunctionType.recoverToBasicItem) {
-                GameSlot.dataBag.item[GameSlot.returnTargetOrderId - 1].id = GameSlot.returnToItemId;
-                GameSlot.dataBag.boardHasChanged[GameSlot.returnTargetPositionId - 1] = true;
-                GameSlot.isSystemOrderFunctionOn = false;
-            }
-            else if (GameSlot.systemOrderFunctionList[0].funType == SystemFunctionType.recoverToCrystal) {
-                GameSlot.dataBag.item[GameSlot.returnTargetOrderId - 1].id = GameSlot.returnToCrystalId;
-                GameSlot.dataBag.boardHasChanged[GameSlot.returnTargetPositionId - 1] = true;
-                GameSlot.isSystemOrderFunctionOn = false;
-            }
-            else if (GameSlot.systemOrderFunctionList[0].funType == SystemFunctionType.timelineIconChange) {
-                TextBullet.printErrorInfoBullet("时间线图标变动");
-            }
-            else if (GameSlot.systemOrderFunctionList[0].funType == SystemFunctionType.showSpiritComputerScreenAnimation) {
-                TextBullet.printErrorInfoBullet("精灵界标题出现");
-            }
-            else if (GameSlot.systemOrderFunctionList[0].funType == SystemFunctionType.recoverMindAni_1 || 
-                GameSlot.systemOrderFunctionList[0].funType == SystemFunctionType.recoverMindAni_2 || 
-                GameSlot.systemOrderFunctionList[0].funType == SystemFunctionType.stopChangeAni_1 || 
-                GameSlot.systemOrderFunctionList[0].funType == SystemFunctionType.stopChangeAni_2) {
-            }
-            else if (GameSlot.systemOrderFunctionList[0].funType == SystemFunctionType.openLoadMenuInTitle) {
-                OpenLoadMenuInTitle_step2();
-                GameSlot.isSystemOrderFunctionOn = false;
-            }
-            else if (GameSlot.systemOrderFunctionList[0].funType == SystemFunctionType.link_to_abyss_secret_club) {
-                COAbyssRankingList.JumpToSecreteQQGroup_Static();
-                GameSlot.isSystemOrderFunctionOn = false;
-            }
-            else if (GameSlot.systemOrderFunctionList[0].funType == SystemFunctionType.abyss_secret_club_failed) {
-                COMsgbox.newMsgBoxList.Add(new MsgBox(SentenceBank.GetStr("abyss_secret_offer_fix_title"),
-                                                      SentenceBank.GetStr("abyss_secret_offer_fix_desc") + MyLinks.SecretQQGroupStr,
-                                                      SystemFunctionType.abyss_secret_club_fix_copy, true));
-                GameSlot.isSystemOrderFunctionOn = false;
-            }
-            else if (GameSlot.systemOrderFunctionList[0].funType == SystemFunctionType.abyss_secret_club_fix_copy) {
-                GUIUtility.systemCopyBuffer = MyLinks.SecretQQGroupStr;
-                COMsgbox.newMsgBoxList.Add(new MsgBox(SentenceBank.GetStr("complete"), SentenceBank.GetStr("abyss_secret_offer_fix_complete"), SystemFunctionType.none));
-                GameSlot.isSystemOrderFunctionOn = false;
-            }
-            else if (GameSlot.systemOrderFunctionList[0].funType == SystemFunctionType.abyss_endless_mode_open) {
-                PlayerPrefs.SetInt("abyss_endless_mode_open", MyMathf.StdDay());
-                GameSlot.isSystemOrderFunctionOn = false;
-            }
-            else if (GameSlot.systemOrderFunctionList[0].funType == SystemFunctionType.abyss_code_continue) {
-                ContinueAbyssGame(true);
-                GameSlot.isSystemOrderFunctionOn = false;
-            }
-            else if (GameSlot.systemOrderFunctionList[0].funType == SystemFunctionType.saveSlot) {
-                GameSlot.SaveSlot(GameSlot.systemOrderFunctionList[0].coef[0]);
-                UpdateSaveLoadSlotBriefText();
-                GameSlot.isSystemOrderFunctionOn = false;
-            }
-            else if (GameSlot.systemOrderFunctionList[0].funType == SystemFunctionType.loadSlot) {
-                StopCoroutine("CloseLoadListCR");
-                StartCoroutine("CloseLoadListCR");
-                StopCoroutine("ExitPausePlayingCR");
-                StartCoroutine("ExitPausePlayingCR");
-                StopCoroutine("CurtainLeafInOutInPlaying");
-                StartCoroutine("CurtainLeafInOutInPlaying");
-                ResetPlayingUIUnits();
-                GameSlot.LoadSingleSlot(GameSlot.systemOrderFunctionList[0].coef[0]);
-                StartGameAndStartNewSentence();
-                bagCellBoardCanvas.UpdateItemCell();
-                UpdateCurrentBagValue();
-                GameSlot.isSystemOrderFunctionOn = false;
-            }
-            else if (GameSlot.systemOrderFunctionList[0].funType == SystemFunctionType.saveLayout) {
-                GameSlot.SaveLayout(GameSlot.systemOrderFunctionList[0].coef[0]);
-                UpdateSaveLoadSlotBriefText();
-                GameSlot.isSystemOrderFunctionOn = false;
-            }
-            else if (GameSlot.systemOrderFunctionList[0].funType == SystemFunctionType.loadLayout) {
-                StopCoroutine("CloseLoadListCR");
-                StartCoroutine("CloseLoadListCR");
-                GameSlot.LoadSingleLayout(GameSlot.systemOrderFunctionList[0].coef[0]);
-                GameStatus.CurrentSceneState = SceneState.abyss_shop_sell;
-                UpdateShopItemInfo();
-                bagCellBoardCanvas.UpdateItemCell();
-                GameSlot.isSystemOrderFunctionOn = false;
-            }
-            else if (GameSlot.systemOrderFunctionList[0].funType == SystemFunctionType.StartGameFromKnot) {
-                StartGameFromKnot(GameSlot.systemOrderFunctionList[0].coef[0], GameSlot.systemOrderFunctionList[0].coef[1]);
-            }
-            else if (GameSlot.systemOrderFunctionList[0].funType == SystemFunctionType.StartGameFromKnotAtSwitchMission) {
-                StartGameFromKnotAtSwitchMission(GameSlot.systemOrderFunctionList[0].coef[0], GameSlot.systemOrderFunctionList[0].coef[1]);
-            }
-            else if (GameSlot.systemOrderFunctionList[0].funType == SystemFunctionType.jumpToSentence) {
-                int type = GameSlot.systemOrderFunctionList[0].coef[0];
-                int id = GameSlot.systemOrderFunctionList[0].coef[1];
-                int knotType = GameSlot.systemOrderFunctionList[0].coef[2];
-                GameSlot.StoryJumpTo(type, id, knotType, false);
-                GameSlot.StartNewSentence();
-                GameSlot.isSystemOrderFunctionOn = false;
-            }
-            else {
-                Debug.Log("function not in copanellist");
-                return;
-            }
-            GameSlot.systemOrderFunctionList.RemoveAt(0);
         }
     }
 }
