@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Issue 5's jobs from the start program: the bag board, the drag hint, the item info panel, idle production.
+/// <summary>The item bag from the start program: the board, the drag hint, the item info panel, idle production.
 /// Cells: column c, row r (row 1 at the top) is at x = 30 + 120c - 60, y = 630 - 120r + 60.</summary>
 public class ItemTests
 {

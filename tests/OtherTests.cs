@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Issue 9's jobs from the start program: positive coins, links, the survey, cheat codes, the polygon hotspot.</summary>
+/// <summary>The other functions from the start program: positive coins, links, the survey, cheat codes, the polygon hotspot.</summary>
 public class OtherTests
 {
     /// <summary>Starts with positive coins stored as the game stores them (if given) and closes the title's offline box.</summary>

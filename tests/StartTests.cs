@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-/// <summary>Issue 3's jobs from the start program: loading, the title, its menus, settings, sound, boxes, floating texts.</summary>
+/// <summary>From the start program: loading, the title, its menus, settings, sound, boxes, floating texts.</summary>
 public class StartTests
 {
     [Fact]

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Issue 4's jobs from the start program: a new story, its playback, pause and back to the title, save/load/delete slots.
+/// <summary>The story mode from the start program: a new story, its playback, pause and back to the title, save/load/delete slots.
 /// An empty bag cell for the manual-read click: column 4, row 4 (450, 210).</summary>
 public class StoryTests
 {
