@@ -1946,9 +1946,8 @@ public class DataBag
             {
                 hero.attackCD -= hero.AttackDelta;
 
-                float monsterRealEvadeRate = 0;
-                monsterRealEvadeRate = Mathf.Max(20, Mathf.Min(100, 100 - monster.TotalEvadeWithEquipment));
-                if (Random.Range(1, 101) <= monsterRealEvadeRate)
+                float heroHitRate = Mathf.Max(20, Mathf.Min(100, 100 - monster.TotalEvadeWithEquipment));
+                if (Random.Range(1, 101) <= heroHitRate)
                 {
                     #region 抛物攻击
                     int heroThrowOrderId = hero.FirstThrowId;
@@ -2050,9 +2049,8 @@ public class DataBag
             if (monster.attackCD > monster.AttackDelta)
             {
                 monster.attackCD -= monster.AttackDelta;
-                float monsterRealMissRate = 0;
-                monsterRealMissRate = Mathf.Max(20, Mathf.Min(100, 100 - hero.TotalEvadeWithEquipment));
-                if (Random.Range(1, 101) <= monsterRealMissRate)
+                float monsterHitRate = Mathf.Max(20, Mathf.Min(100, 100 - hero.TotalEvadeWithEquipment));
+                if (Random.Range(1, 101) <= monsterHitRate)
                 {
                     #region 抛物攻击
                     int monsterThrowOrderId = monster.FirstThrowId;
