@@ -2654,7 +2654,7 @@ public class DataBag
             DataItem equipmentItem = new DataItem(item[itemOrderId - 1]);
             RemoveItemByOrder(itemOrderId);
             int monsterId = monster.id;
-            bool mIWear = MapDataLib.abyss.abyssHeroList[monsterId - 1].canWear;
+            bool monsterCanWear = MapDataLib.abyss.abyssHeroList[monsterId - 1].canWear;
 
             if (pId == 1)//武器直接掷出
             {
@@ -2665,10 +2665,10 @@ public class DataBag
                 monster.GetPoison(equipmentItem);
                 return;
             }
-            else if (mIWear)
+            else if (monsterCanWear)
             {
-                int indexEquipment = monster.equip[pId - 1].lv;
-                if (equipmentItem.lv >= indexEquipment)
+                int monsterEquipLv = monster.equip[pId - 1].lv;
+                if (equipmentItem.lv >= monsterEquipLv)
                 {
                     string formerEquipName = monster.equip[pId - 1].Name;
                     if (monster.hasList.Count < 4)
