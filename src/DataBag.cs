@@ -1965,9 +1965,9 @@ public class DataBag
                         hero.hasList.RemoveAt(heroThrowOrderId - 1);
 
 
-                        string thI = SentenceBank.GetStr("abyss_chess_throw", "$i", name);
+                        string throwText = SentenceBank.GetStr("abyss_chess_throw", "$i", name);
                         SuperTextBullet.superTextBulletList.Add(
-                            new SuperTextBullet(thI, 22, new Color(0.7f, 0.2f, 0.2f), new Vector3(-50, 240, 0)));
+                            new SuperTextBullet(throwText, 22, new Color(0.7f, 0.2f, 0.2f), new Vector3(-50, 240, 0)));
                     }
                     #endregion
                     #region 攻击
@@ -2067,9 +2067,9 @@ public class DataBag
 
                         monster.hasList.RemoveAt(monsterThrowOrderId - 1);
 
-                        string thI = SentenceBank.GetStr("abyss_chess_throw", "$i", name);
+                        string throwText = SentenceBank.GetStr("abyss_chess_throw", "$i", name);
                         SuperTextBullet.superTextBulletList.Add(
-                            new SuperTextBullet(thI, 22, new Color(0.7f, 0.2f, 0.2f), new Vector3(50, 240, 0)));
+                            new SuperTextBullet(throwText, 22, new Color(0.7f, 0.2f, 0.2f), new Vector3(50, 240, 0)));
                     }
                     #endregion
                     #region 攻击
@@ -2398,9 +2398,9 @@ public class DataBag
             int wormLv = Mathf.RoundToInt(lv*0.6f);
             int orderCode = AddNewItem(164, wormLv, 0);
             GameSlot.AddSystemOrderFunction(SystemFunctionType.cellCoverProtect, new int[] { orderCode , 1 });
-            string sstr = SentenceBank.GetStr("abyss_bag_absorb_worm", "", "");
+            string wormText = SentenceBank.GetStr("abyss_bag_absorb_worm", "", "");
             SuperTextBullet.superTextBulletList.Add(
-                new SuperTextBullet(sstr, 39, new Color(0.7f, 0.2f, 0.2f), new Vector3(0, -100, 0),"worm"));
+                new SuperTextBullet(wormText, 39, new Color(0.7f, 0.2f, 0.2f), new Vector3(0, -100, 0),"worm"));
         }
         else
         {
