@@ -2217,19 +2217,19 @@ public class DataBag
 
     private void CheckEnvironment()
     {
-        MapDataAbyssStage CurrentAbyssStage = this.CurrentAbyssStage;
+        MapDataAbyssStage currentStage = CurrentAbyssStage;
         environmentCD += Time.deltaTime;
         if (environmentCD > environmentDelta)
         {
             environmentCD -= environmentDelta;
-            int sceneAttriCount = CurrentAbyssStage.sceneAttriList.Count;
+            int sceneAttriCount = currentStage.sceneAttriList.Count;
             if (sceneAttriCount > 0)
             {
                 //boss层飘字动画间隔
                 float flyDeltaX = 300.0f / sceneAttriCount;
                 float flyDeltaY = 150.0f / sceneAttriCount;
                 int tempFlyCount = 0;
-                if (CurrentAbyssStage.HasSceneAttriType(SceneWeatherType.hot))
+                if (currentStage.HasSceneAttriType(SceneWeatherType.hot))
                 {
                     if (CurrentIsAbyssBossStage)
                     {
@@ -2250,17 +2250,17 @@ public class DataBag
                                 "", 0.5f, false, 14));
 
                         //BOSS层每次地形效果作用3次
-                        hero.GetPoison(AttributeType.hot_poison_lv, CurrentAbyssStage.GetSceneAttriValue(SceneWeatherType.hot));
-                        hero.GetPoison(AttributeType.hot_poison_lv, CurrentAbyssStage.GetSceneAttriValue(SceneWeatherType.hot));
-                        hero.GetPoison(AttributeType.hot_poison_lv, CurrentAbyssStage.GetSceneAttriValue(SceneWeatherType.hot));
+                        hero.GetPoison(AttributeType.hot_poison_lv, currentStage.GetSceneAttriValue(SceneWeatherType.hot));
+                        hero.GetPoison(AttributeType.hot_poison_lv, currentStage.GetSceneAttriValue(SceneWeatherType.hot));
+                        hero.GetPoison(AttributeType.hot_poison_lv, currentStage.GetSceneAttriValue(SceneWeatherType.hot));
                         tempFlyCount++;//增量叠加
                     }
                     else
                     {
-                        hero.GetPoison(AttributeType.hot_poison_lv, CurrentAbyssStage.GetSceneAttriValue(SceneWeatherType.hot));
+                        hero.GetPoison(AttributeType.hot_poison_lv, currentStage.GetSceneAttriValue(SceneWeatherType.hot));
                     }
                 }
-                if (CurrentAbyssStage.HasSceneAttriType(SceneWeatherType.cold))
+                if (currentStage.HasSceneAttriType(SceneWeatherType.cold))
                 {
                     if (CurrentIsAbyssBossStage)
                     {
@@ -2281,18 +2281,18 @@ public class DataBag
                                 "", 0.5f, false, 15));
 
                         //BOSS层每次地形效果作用3次
-                        hero.GetPoison(AttributeType.cold_poison_lv, CurrentAbyssStage.GetSceneAttriValue(SceneWeatherType.cold));
-                        hero.GetPoison(AttributeType.cold_poison_lv, CurrentAbyssStage.GetSceneAttriValue(SceneWeatherType.cold));
-                        hero.GetPoison(AttributeType.cold_poison_lv, CurrentAbyssStage.GetSceneAttriValue(SceneWeatherType.cold));
+                        hero.GetPoison(AttributeType.cold_poison_lv, currentStage.GetSceneAttriValue(SceneWeatherType.cold));
+                        hero.GetPoison(AttributeType.cold_poison_lv, currentStage.GetSceneAttriValue(SceneWeatherType.cold));
+                        hero.GetPoison(AttributeType.cold_poison_lv, currentStage.GetSceneAttriValue(SceneWeatherType.cold));
                         tempFlyCount++;//增量叠加
                     }
                     else
                     {
-                        hero.GetPoison(AttributeType.cold_poison_lv, CurrentAbyssStage.GetSceneAttriValue(SceneWeatherType.cold));
+                        hero.GetPoison(AttributeType.cold_poison_lv, currentStage.GetSceneAttriValue(SceneWeatherType.cold));
                     }
                 }
 
-                if (CurrentAbyssStage.HasSceneAttriType(SceneWeatherType.stone))//石头
+                if (currentStage.HasSceneAttriType(SceneWeatherType.stone))//石头
                 {
                     GameSound.PlayStorySound(26);
 
@@ -2318,7 +2318,7 @@ public class DataBag
                     COWeather.IsToAddWindStone = true;
                 }
 
-                if (CurrentAbyssStage.HasSceneAttriType(SceneWeatherType.water))
+                if (currentStage.HasSceneAttriType(SceneWeatherType.water))
                 {
                     if (CurrentIsAbyssBossStage)
                     {
@@ -2338,12 +2338,12 @@ public class DataBag
                                 , 43, new Color(0.5f, 0.5f, 0.9f), new Vector3(1100 + tempFlyCount * flyDeltaX, -100 - tempFlyCount * flyDeltaY, 0),
                                 "", 0.5f, false, 36));
                         //BOSS层涨水时效果作用3次
-                        COWeather.rainPoolTargetLevel += CurrentAbyssStage.GetSceneAttriValue(SceneWeatherType.water) * 3;
+                        COWeather.rainPoolTargetLevel += currentStage.GetSceneAttriValue(SceneWeatherType.water) * 3;
                         tempFlyCount++;
                     }
                     else
                     {
-                        COWeather.rainPoolTargetLevel += CurrentAbyssStage.GetSceneAttriValue(SceneWeatherType.water);
+                        COWeather.rainPoolTargetLevel += currentStage.GetSceneAttriValue(SceneWeatherType.water);
                     }
 
                     if (COWeather.rainPoolTargetLevel > 960f)
@@ -2352,7 +2352,7 @@ public class DataBag
                     }
                 }
 
-                if (CurrentAbyssStage.HasSceneAttriType(SceneWeatherType.worm))
+                if (currentStage.HasSceneAttriType(SceneWeatherType.worm))
                 {
                     if (CurrentIsAbyssBossStage)
                     {
@@ -2372,14 +2372,14 @@ public class DataBag
                                 , 43, new Color(0.7f, 0.3f, 0.2f), new Vector3(1100 + tempFlyCount * flyDeltaX, -100 - tempFlyCount * flyDeltaY, 0),
                                 "", 0.5f, false, 164));
                         //BOSS层虫子降临效果作用3次
-                        GetWorm(CurrentAbyssStage.GetSceneAttriValue(SceneWeatherType.worm));
-                        GetWorm(CurrentAbyssStage.GetSceneAttriValue(SceneWeatherType.worm));
-                        GetWorm(CurrentAbyssStage.GetSceneAttriValue(SceneWeatherType.worm));
+                        GetWorm(currentStage.GetSceneAttriValue(SceneWeatherType.worm));
+                        GetWorm(currentStage.GetSceneAttriValue(SceneWeatherType.worm));
+                        GetWorm(currentStage.GetSceneAttriValue(SceneWeatherType.worm));
                         tempFlyCount++;
                     }
                     else
                     {
-                        GetWorm(CurrentAbyssStage.GetSceneAttriValue(SceneWeatherType.worm));
+                        GetWorm(currentStage.GetSceneAttriValue(SceneWeatherType.worm));
                     }
                 }
             }
