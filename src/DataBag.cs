@@ -1815,29 +1815,29 @@ public class DataBag
         }
         else
         {
-            int n = 1;
+            int leastOrderId = 1;
             for (int i = 2; i <= item.Count; i++)
             {
-                if (item[i - 1].lv < item[n - 1].lv)
+                if (item[i - 1].lv < item[leastOrderId - 1].lv)
                 {
-                    n = i;
+                    leastOrderId = i;
                 }
             }
-            return item[n-1].pId;
+            return item[leastOrderId-1].pId;
         }
     }
 
     public int GetPotionCount()
     {
-        int num=0;
+        int count=0;
         for (int i = 1; i <= item.Count; i++)
         {
             if (item[i - 1].id == 10)
             {
-                num++;
+                count++;
             }
         }
-        return num;
+        return count;
     }
     //矿物合并的奖励数值计算器
     public int ValueOfCombine(int j)
