@@ -1167,14 +1167,14 @@ public class DataBag
     }
 
     //2021-4-1
-    public string GenerateShortCode(int heroId, int lv, int stageId,float time1, int version, AbyssPlayMode playMode)
+    public string GenerateShortCode(int heroId, int lv, int stageId,float roundTime, int version, AbyssPlayMode playMode)
     {
         string dataStr = "";
         dataStr += (version + "#" + version + "$");
         dataStr += ("30#0#99999$");
         //起始给4块板
         dataStr += ("4#300#0#13#0,4#300#0#14#0,4#300#0#15#0,8#13#0#16#0$");
-        dataStr += (stageId + "#0#1#25#777#0#"+time1+"#0#5#0#"+time1+"#"+(stageId-1) + "#0$");
+        dataStr += (stageId + "#0#1#25#777#0#"+roundTime+"#0#5#0#"+roundTime+"#"+(stageId-1) + "#0$");
         dataStr += ((int)playMode + "$");
         dataStr += (heroId + "," + lv + ",9999,-1,0.5,0.5,");
         dataStr += ("22#999#0#1#0|28#999#0#2#0|25#999#0#3#0|26#999#0#4#0|27#999#0#5#0,,");
@@ -1589,10 +1589,10 @@ public class DataBag
         }
     }
 
-    public int GetProgressLeft(int i)
+    public int GetProgressLeft(int orderId)
     {
-        int exp = item[i - 1].exp;
-        int lv = item[i - 1].lv;
+        int exp = item[orderId - 1].exp;
+        int lv = item[orderId - 1].lv;
         int nextLvExpNeed = MapDataLib.mdItemLib.GetExpNeedByLv(lv);
         return nextLvExpNeed - exp; 
     }
@@ -1840,11 +1840,11 @@ public class DataBag
         return count;
     }
     //矿物合并的奖励数值计算器
-    public int ValueOfCombine(int j)
+    public int ValueOfCombine(int orderId)
     {
         int valueStart = Mathf.RoundToInt(MapDataLib.mdItemLib.startExpNeed * 0.5f);
-        int lv = item[j - 1].lv;
-        int exp = item[j - 1].exp;
+        int lv = item[orderId - 1].lv;
+        int exp = item[orderId - 1].exp;
         if (lv <= 1)
         {
             valueStart += exp;
