@@ -26,7 +26,7 @@ public class DataBag
                 bagLevel++;
                 SuperTextBullet.superTextBulletList.Add(new SuperTextBullet(SentenceBank.GetStr("bagLv", "", "") + "+1", 39, new Color(0.7f, 0.2f, 0.2f), GameStatus.bagLvUpReportPosition, "", 0.5f, false, 0));
                 GameSlot.AddSystemOrderFunction(SystemFunctionType.updateBagValues);
-                if (bagLevel > 30) bagLevel = 30;
+                if (bagLevel > MaxLevel) bagLevel = MaxLevel;
 			}
 		}
 	}
