@@ -26,7 +26,7 @@ public class DataBag
                 bagLevel++;
                 SuperTextBullet.superTextBulletList.Add(new SuperTextBullet(SentenceBank.GetStr("bagLv", "", "") + "+1", 39, new Color(0.7f, 0.2f, 0.2f), GameStatus.bagLvUpReportPosition, "", 0.5f, false, 0));
                 GameSlot.AddSystemOrderFunction(SystemFunctionType.updateBagValues);
-                if (bagLevel > 30) bagLevel = 30;
+                if (bagLevel > MaxLevel) bagLevel = MaxLevel;
 			}
 		}
 	}
@@ -1167,14 +1167,14 @@ public class DataBag
     }
 
     //2021-4-1
-    public string GenerateShortCode(int heroId, int lv, int stageId,float time1, int version, AbyssPlayMode playMode)
+    public string GenerateShortCode(int heroId, int lv, int stageId,float roundTime, int version, AbyssPlayMode playMode)
     {
         string dataStr = "";
         dataStr += (version + "#" + version + "$");
         dataStr += ("30#0#99999$");
         //起始给4块板
         dataStr += ("4#300#0#13#0,4#300#0#14#0,4#300#0#15#0,8#13#0#16#0$");
-        dataStr += (stageId + "#0#1#25#777#0#"+time1+"#0#5#0#"+time1+"#"+(stageId-1) + "#0$");
+        dataStr += (stageId + "#0#1#25#777#0#"+roundTime+"#0#5#0#"+roundTime+"#"+(stageId-1) + "#0$");
         dataStr += ((int)playMode + "$");
         dataStr += (heroId + "," + lv + ",9999,-1,0.5,0.5,");
         dataStr += ("22#999#0#1#0|28#999#0#2#0|25#999#0#3#0|26#999#0#4#0|27#999#0#5#0,,");
@@ -1589,10 +1589,10 @@ public class DataBag
         }
     }
 
-    public int GetProgressLeft(int i)
+    public int GetProgressLeft(int orderId)
     {
-        int exp = item[i - 1].exp;
-        int lv = item[i - 1].lv;
+        int exp = item[orderId - 1].exp;
+        int lv = item[orderId - 1].lv;
         int nextLvExpNeed = MapDataLib.mdItemLib.GetExpNeedByLv(lv);
         return nextLvExpNeed - exp; 
     }
@@ -1815,36 +1815,36 @@ public class DataBag
         }
         else
         {
-            int n = 1;
+            int leastOrderId = 1;
             for (int i = 2; i <= item.Count; i++)
             {
-                if (item[i - 1].lv < item[n - 1].lv)
+                if (item[i - 1].lv < item[leastOrderId - 1].lv)
                 {
-                    n = i;
+                    leastOrderId = i;
                 }
             }
-            return item[n-1].pId;
+            return item[leastOrderId-1].pId;
         }
     }
 
     public int GetPotionCount()
     {
-        int num=0;
+        int count=0;
         for (int i = 1; i <= item.Count; i++)
         {
             if (item[i - 1].id == 10)
             {
-                num++;
+                count++;
             }
         }
-        return num;
+        return count;
     }
     //矿物合并的奖励数值计算器
-    public int ValueOfCombine(int j)
+    public int ValueOfCombine(int orderId)
     {
         int valueStart = Mathf.RoundToInt(MapDataLib.mdItemLib.startExpNeed * 0.5f);
-        int lv = item[j - 1].lv;
-        int exp = item[j - 1].exp;
+        int lv = item[orderId - 1].lv;
+        int exp = item[orderId - 1].exp;
         if (lv <= 1)
         {
             valueStart += exp;
@@ -1946,9 +1946,8 @@ public class DataBag
             {
                 hero.attackCD -= hero.AttackDelta;
 
-                float monsterRealEvadeRate = 0;
-                monsterRealEvadeRate = Mathf.Max(20, Mathf.Min(100, 100 - monster.TotalEvadeWithEquipment));
-                if (Random.Range(1, 101) <= monsterRealEvadeRate)
+                float heroHitRate = Mathf.Max(20, Mathf.Min(100, 100 - monster.TotalEvadeWithEquipment));
+                if (Random.Range(1, 101) <= heroHitRate)
                 {
                     #region 抛物攻击
                     int heroThrowOrderId = hero.FirstThrowId;
@@ -1966,9 +1965,9 @@ public class DataBag
                         hero.hasList.RemoveAt(heroThrowOrderId - 1);
 
 
-                        string thI = SentenceBank.GetStr("abyss_chess_throw", "$i", name);
+                        string throwText = SentenceBank.GetStr("abyss_chess_throw", "$i", name);
                         SuperTextBullet.superTextBulletList.Add(
-                            new SuperTextBullet(thI, 22, new Color(0.7f, 0.2f, 0.2f), new Vector3(-50, 240, 0)));
+                            new SuperTextBullet(throwText, 22, new Color(0.7f, 0.2f, 0.2f), new Vector3(-50, 240, 0)));
                     }
                     #endregion
                     #region 攻击
@@ -2050,9 +2049,8 @@ public class DataBag
             if (monster.attackCD > monster.AttackDelta)
             {
                 monster.attackCD -= monster.AttackDelta;
-                float monsterRealMissRate = 0;
-                monsterRealMissRate = Mathf.Max(20, Mathf.Min(100, 100 - hero.TotalEvadeWithEquipment));
-                if (Random.Range(1, 101) <= monsterRealMissRate)
+                float monsterHitRate = Mathf.Max(20, Mathf.Min(100, 100 - hero.TotalEvadeWithEquipment));
+                if (Random.Range(1, 101) <= monsterHitRate)
                 {
                     #region 抛物攻击
                     int monsterThrowOrderId = monster.FirstThrowId;
@@ -2069,9 +2067,9 @@ public class DataBag
 
                         monster.hasList.RemoveAt(monsterThrowOrderId - 1);
 
-                        string thI = SentenceBank.GetStr("abyss_chess_throw", "$i", name);
+                        string throwText = SentenceBank.GetStr("abyss_chess_throw", "$i", name);
                         SuperTextBullet.superTextBulletList.Add(
-                            new SuperTextBullet(thI, 22, new Color(0.7f, 0.2f, 0.2f), new Vector3(50, 240, 0)));
+                            new SuperTextBullet(throwText, 22, new Color(0.7f, 0.2f, 0.2f), new Vector3(50, 240, 0)));
                     }
                     #endregion
                     #region 攻击
@@ -2219,19 +2217,19 @@ public class DataBag
 
     private void CheckEnvironment()
     {
-        MapDataAbyssStage CurrentAbyssStage = this.CurrentAbyssStage;
+        MapDataAbyssStage currentStage = CurrentAbyssStage;
         environmentCD += Time.deltaTime;
         if (environmentCD > environmentDelta)
         {
             environmentCD -= environmentDelta;
-            int sceneAttriCount = CurrentAbyssStage.sceneAttriList.Count;
+            int sceneAttriCount = currentStage.sceneAttriList.Count;
             if (sceneAttriCount > 0)
             {
                 //boss层飘字动画间隔
                 float flyDeltaX = 300.0f / sceneAttriCount;
                 float flyDeltaY = 150.0f / sceneAttriCount;
                 int tempFlyCount = 0;
-                if (CurrentAbyssStage.HasSceneAttriType(SceneWeatherType.hot))
+                if (currentStage.HasSceneAttriType(SceneWeatherType.hot))
                 {
                     if (CurrentIsAbyssBossStage)
                     {
@@ -2252,17 +2250,17 @@ public class DataBag
                                 "", 0.5f, false, 14));
 
                         //BOSS层每次地形效果作用3次
-                        hero.GetPoison(AttributeType.hot_poison_lv, CurrentAbyssStage.GetSceneAttriValue(SceneWeatherType.hot));
-                        hero.GetPoison(AttributeType.hot_poison_lv, CurrentAbyssStage.GetSceneAttriValue(SceneWeatherType.hot));
-                        hero.GetPoison(AttributeType.hot_poison_lv, CurrentAbyssStage.GetSceneAttriValue(SceneWeatherType.hot));
+                        hero.GetPoison(AttributeType.hot_poison_lv, currentStage.GetSceneAttriValue(SceneWeatherType.hot));
+                        hero.GetPoison(AttributeType.hot_poison_lv, currentStage.GetSceneAttriValue(SceneWeatherType.hot));
+                        hero.GetPoison(AttributeType.hot_poison_lv, currentStage.GetSceneAttriValue(SceneWeatherType.hot));
                         tempFlyCount++;//增量叠加
                     }
                     else
                     {
-                        hero.GetPoison(AttributeType.hot_poison_lv, CurrentAbyssStage.GetSceneAttriValue(SceneWeatherType.hot));
+                        hero.GetPoison(AttributeType.hot_poison_lv, currentStage.GetSceneAttriValue(SceneWeatherType.hot));
                     }
                 }
-                if (CurrentAbyssStage.HasSceneAttriType(SceneWeatherType.cold))
+                if (currentStage.HasSceneAttriType(SceneWeatherType.cold))
                 {
                     if (CurrentIsAbyssBossStage)
                     {
@@ -2283,18 +2281,18 @@ public class DataBag
                                 "", 0.5f, false, 15));
 
                         //BOSS层每次地形效果作用3次
-                        hero.GetPoison(AttributeType.cold_poison_lv, CurrentAbyssStage.GetSceneAttriValue(SceneWeatherType.cold));
-                        hero.GetPoison(AttributeType.cold_poison_lv, CurrentAbyssStage.GetSceneAttriValue(SceneWeatherType.cold));
-                        hero.GetPoison(AttributeType.cold_poison_lv, CurrentAbyssStage.GetSceneAttriValue(SceneWeatherType.cold));
+                        hero.GetPoison(AttributeType.cold_poison_lv, currentStage.GetSceneAttriValue(SceneWeatherType.cold));
+                        hero.GetPoison(AttributeType.cold_poison_lv, currentStage.GetSceneAttriValue(SceneWeatherType.cold));
+                        hero.GetPoison(AttributeType.cold_poison_lv, currentStage.GetSceneAttriValue(SceneWeatherType.cold));
                         tempFlyCount++;//增量叠加
                     }
                     else
                     {
-                        hero.GetPoison(AttributeType.cold_poison_lv, CurrentAbyssStage.GetSceneAttriValue(SceneWeatherType.cold));
+                        hero.GetPoison(AttributeType.cold_poison_lv, currentStage.GetSceneAttriValue(SceneWeatherType.cold));
                     }
                 }
 
-                if (CurrentAbyssStage.HasSceneAttriType(SceneWeatherType.stone))//石头
+                if (currentStage.HasSceneAttriType(SceneWeatherType.stone))//石头
                 {
                     GameSound.PlayStorySound(26);
 
@@ -2320,7 +2318,7 @@ public class DataBag
                     COWeather.IsToAddWindStone = true;
                 }
 
-                if (CurrentAbyssStage.HasSceneAttriType(SceneWeatherType.water))
+                if (currentStage.HasSceneAttriType(SceneWeatherType.water))
                 {
                     if (CurrentIsAbyssBossStage)
                     {
@@ -2340,12 +2338,12 @@ public class DataBag
                                 , 43, new Color(0.5f, 0.5f, 0.9f), new Vector3(1100 + tempFlyCount * flyDeltaX, -100 - tempFlyCount * flyDeltaY, 0),
                                 "", 0.5f, false, 36));
                         //BOSS层涨水时效果作用3次
-                        COWeather.rainPoolTargetLevel += CurrentAbyssStage.GetSceneAttriValue(SceneWeatherType.water) * 3;
+                        COWeather.rainPoolTargetLevel += currentStage.GetSceneAttriValue(SceneWeatherType.water) * 3;
                         tempFlyCount++;
                     }
                     else
                     {
-                        COWeather.rainPoolTargetLevel += CurrentAbyssStage.GetSceneAttriValue(SceneWeatherType.water);
+                        COWeather.rainPoolTargetLevel += currentStage.GetSceneAttriValue(SceneWeatherType.water);
                     }
 
                     if (COWeather.rainPoolTargetLevel > 960f)
@@ -2354,7 +2352,7 @@ public class DataBag
                     }
                 }
 
-                if (CurrentAbyssStage.HasSceneAttriType(SceneWeatherType.worm))
+                if (currentStage.HasSceneAttriType(SceneWeatherType.worm))
                 {
                     if (CurrentIsAbyssBossStage)
                     {
@@ -2374,14 +2372,14 @@ public class DataBag
                                 , 43, new Color(0.7f, 0.3f, 0.2f), new Vector3(1100 + tempFlyCount * flyDeltaX, -100 - tempFlyCount * flyDeltaY, 0),
                                 "", 0.5f, false, 164));
                         //BOSS层虫子降临效果作用3次
-                        GetWorm(CurrentAbyssStage.GetSceneAttriValue(SceneWeatherType.worm));
-                        GetWorm(CurrentAbyssStage.GetSceneAttriValue(SceneWeatherType.worm));
-                        GetWorm(CurrentAbyssStage.GetSceneAttriValue(SceneWeatherType.worm));
+                        GetWorm(currentStage.GetSceneAttriValue(SceneWeatherType.worm));
+                        GetWorm(currentStage.GetSceneAttriValue(SceneWeatherType.worm));
+                        GetWorm(currentStage.GetSceneAttriValue(SceneWeatherType.worm));
                         tempFlyCount++;
                     }
                     else
                     {
-                        GetWorm(CurrentAbyssStage.GetSceneAttriValue(SceneWeatherType.worm));
+                        GetWorm(currentStage.GetSceneAttriValue(SceneWeatherType.worm));
                     }
                 }
             }
@@ -2400,9 +2398,9 @@ public class DataBag
             int wormLv = Mathf.RoundToInt(lv*0.6f);
             int orderCode = AddNewItem(164, wormLv, 0);
             GameSlot.AddSystemOrderFunction(SystemFunctionType.cellCoverProtect, new int[] { orderCode , 1 });
-            string sstr = SentenceBank.GetStr("abyss_bag_absorb_worm", "", "");
+            string wormText = SentenceBank.GetStr("abyss_bag_absorb_worm", "", "");
             SuperTextBullet.superTextBulletList.Add(
-                new SuperTextBullet(sstr, 39, new Color(0.7f, 0.2f, 0.2f), new Vector3(0, -100, 0),"worm"));
+                new SuperTextBullet(wormText, 39, new Color(0.7f, 0.2f, 0.2f), new Vector3(0, -100, 0),"worm"));
         }
         else
         {
@@ -2656,7 +2654,7 @@ public class DataBag
             DataItem equipmentItem = new DataItem(item[itemOrderId - 1]);
             RemoveItemByOrder(itemOrderId);
             int monsterId = monster.id;
-            bool mIWear = MapDataLib.abyss.abyssHeroList[monsterId - 1].canWear;
+            bool monsterCanWear = MapDataLib.abyss.abyssHeroList[monsterId - 1].canWear;
 
             if (pId == 1)//武器直接掷出
             {
@@ -2667,10 +2665,10 @@ public class DataBag
                 monster.GetPoison(equipmentItem);
                 return;
             }
-            else if (mIWear)
+            else if (monsterCanWear)
             {
-                int indexEquipment = monster.equip[pId - 1].lv;
-                if (equipmentItem.lv >= indexEquipment)
+                int monsterEquipLv = monster.equip[pId - 1].lv;
+                if (equipmentItem.lv >= monsterEquipLv)
                 {
                     string formerEquipName = monster.equip[pId - 1].Name;
                     if (monster.hasList.Count < 4)
