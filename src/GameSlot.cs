@@ -1138,15 +1138,15 @@ public class GameSlot {
 	}
 	public static int AbyssBestStageTotal {
 		get {
-			int num=0;
-			int num2=0;
+			int normalBestStage=0;
+			int endlessBestStage=0;
 			if (abyssRecordList[0].Count > 0) {
-				num = abyssRecordList[0][0].reachedStage;
+				normalBestStage = abyssRecordList[0][0].reachedStage;
 			}
 			if (abyssRecordList[2].Count > 0) {
-				num2 = abyssRecordList[2][0].reachedStage;
+				endlessBestStage = abyssRecordList[2][0].reachedStage;
 			}
-			return Mathf.Max(num, num2);
+			return Mathf.Max(normalBestStage, endlessBestStage);
 		}
 	}
 	public static Vector2Int AbyssBestStageNormal {
