@@ -1556,13 +1556,13 @@ public class GameSlot {
 				toShowMissionList.Clear();
 				missionListChanged = true;
 				manualThrowOutItem.Clear();
-				for (int i = xmlDocument1.GetElementsByTagName("throwId").Count, ii = 1; ii <= i; ii++) {
-					manualThrowOutItem.Add(new Vector2Int(int.Parse(xmlDocument1.GetElementsByTagName("throwId")[ii - 1].InnerText), int.Parse(xmlDocument1.GetElementsByTagName("throwLv")[ii - 1].InnerText)));
+				for (int throwCount = xmlDocument1.GetElementsByTagName("throwId").Count, i = 1; i <= throwCount; i++) {
+					manualThrowOutItem.Add(new Vector2Int(int.Parse(xmlDocument1.GetElementsByTagName("throwId")[i - 1].InnerText), int.Parse(xmlDocument1.GetElementsByTagName("throwLv")[i - 1].InnerText)));
 				}
 				playerReadRushPower = defaultReadSpeed;
 				if (xmlDocument1.GetElementsByTagName("checkString").Count > 0 && dataBag.currentAbyssStageId == 0) {
-					string str2 = xmlDocument1.GetElementsByTagName("checkString")[0].InnerText;
-					if (MapStory.GetSentence(currentStoryTimeLine, currentStoryKnot, currentStoryPartSmall, currentSentenceId).Sentence != str2) {
+					string savedCheckString = xmlDocument1.GetElementsByTagName("checkString")[0].InnerText;
+					if (MapStory.GetSentence(currentStoryTimeLine, currentStoryKnot, currentStoryPartSmall, currentSentenceId).Sentence != savedCheckString) {
 						PlayerPrefs.DeleteKey("ProgressSlotStr3_" + currentReadSlotId);
 						currentStoryPartSmall = 1;
 						currentSentenceId = 1;
