@@ -314,12 +314,12 @@ public class GameSlot {
 
 	public static string IsEquipBriefInfoWindowOn_str {
 		get {
-			return SentenceBank.GetStr($"{(isEquipBriefInfoWindowOn ? "on" : "off")}", "", "");
+			return SentenceBank.GetStr(isEquipBriefInfoWindowOn ? "on" : "off", "", "");
 		}
 	}
 	public static string IsForgeEffectOn_str {
 		get {
-			return SentenceBank.GetStr($"{(isForgeEffectOn ? "on" : "off")}", "", "");
+			return SentenceBank.GetStr(isForgeEffectOn ? "on" : "off", "", "");
 		}
 	}
 	public static string SettingStr {
