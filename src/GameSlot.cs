@@ -772,7 +772,7 @@ public class GameSlot {
 		get {
 			int unlockCount = 0;
 			for (int i = 1; i <= AbyssHeroCount; i++) {
-				if (PlayerPrefs.HasKey(string.Concat("abyss_hero_unlock_", i))) {
+				if (PlayerPrefs.HasKey("abyss_hero_unlock_" + i)) {
 					unlockCount++;
 				}
 			}
