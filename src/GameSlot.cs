@@ -1054,7 +1054,7 @@ public class GameSlot {
 			}
 		}
 		if (currentAbyssRankingId > 0) {
-			COAbyssRankingList.pageId = Mathf.CeilToInt(currentAbyssRankingId / 15f);
+			COAbyssRankingList.pageId = Mathf.CeilToInt(currentAbyssRankingId / (float)maxAbyssRankingRecordShowCount);
 		}
 		if (saveAndUpload) {
 			SaveAbyssGlobalData();
@@ -1206,7 +1206,7 @@ public class GameSlot {
 	public static int currentSlotPage = 1;
 	public static int MaxAbyssRecordListPage(int type) {
 		if (type <= 3) {
-			return Mathf.Max(1, Mathf.CeilToInt(abyssRecordList[type - 1].Count / 15f));
+			return Mathf.Max(1, Mathf.CeilToInt(abyssRecordList[type - 1].Count / (float)maxAbyssRankingRecordShowCount));
 		}
 		return 1;
 	}
