@@ -171,7 +171,7 @@ public class MapStorySentence{
 
     public bool IsAllFunctionClose {
         get {
-            if (functionOpenState == 11111)
+            if (functionOpenState == MapStory.lockAllFunctionNum)
                 return true;
             return false;
         }
