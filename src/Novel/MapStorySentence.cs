@@ -766,25 +766,25 @@ public class SentenceBank {
     }
     public static void LoadData(string dataStr) {
         bool blankLine = false;
-        string[] S1 = dataStr.Split('\n');
-        int S1Len = S1.Length;
-        if (S1[S1Len-1] == ""|| S1[S1Len - 1] == "\r") {
+        string[] lines = dataStr.Split('\n');
+        int lineCount = lines.Length;
+        if (lines[lineCount-1] == ""|| lines[lineCount - 1] == "\r") {
             Debug.Log("last is blank line");
             blankLine = true;
-            S1Len--;
+            lineCount--;
         }
-        Debug.Log("pack len = " + S1Len);
-        for (int i = 1; i <= S1Len; i++) {
+        Debug.Log("pack len = " + lineCount);
+        for (int i = 1; i <= lineCount; i++) {
             try {
-                int thisStrLen = S1[i - 1].Length;
-                string temstpStr = "";
-                if (blankLine == false && i == S1Len) {
-                    temstpStr = S1[i - 1].Substring(0, thisStrLen);
+                int thisStrLen = lines[i - 1].Length;
+                string lineStr = "";
+                if (blankLine == false && i == lineCount) {
+                    lineStr = lines[i - 1].Substring(0, thisStrLen);
                 }else {
-                    temstpStr = S1[i - 1].TrimEnd('\r');
+                    lineStr = lines[i - 1].TrimEnd('\r');
                 }
-                string[] SL = temstpStr.Split(new char[] { ',' }, 2);
-                pack.sentences.Add(SL[0], SL[1]);
+                string[] keyAndSentence = lineStr.Split(new char[] { ',' }, 2);
+                pack.sentences.Add(keyAndSentence[0], keyAndSentence[1]);
                 
             }
             catch {
@@ -796,25 +796,25 @@ public class SentenceBank {
         }
     }
     public static string GetStr(string str, string old1 = "", string new1 = "") {
-        string stpstr;
+        string result;
         if (old1 == "") {
             try {
-                stpstr = pack.sentences[str].ToString();
+                result = pack.sentences[str].ToString();
             }
             catch {
-                stpstr = "[未知句子1:" + str + "]";
+                result = "[未知句子1:" + str + "]";
             }
         }
         else {
             try {
-                stpstr = pack.sentences[str].ToString().Replace(old1, new1);
+                result = pack.sentences[str].ToString().Replace(old1, new1);
             }
             catch {
-                stpstr = "[未知句子1:" + str + "]";
+                result = "[未知句子1:" + str + "]";
             }
         }
 
-        return stpstr;
+        return result;
     }
 
     public static string GetStr(string str, string old1, int new1) {
