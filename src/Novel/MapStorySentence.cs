@@ -746,7 +746,6 @@ public class DiaBox2JumpData {
     }
 
     public static bool ReachUnlockCase(int t1, int v1) {
-        bool tempBool = true;
         if (t1 == 1) {
             Debug.Log("GameSlot.BigEndingGotCount=" + GameSlot.BigEndingGotCount + ",v1=" + v1);
             if (GameSlot.BigEndingGotCount >= v1) {
@@ -754,7 +753,7 @@ public class DiaBox2JumpData {
             }
             return false;
         }
-        return tempBool;
+        return true;
         
     }
 
