@@ -313,7 +313,6 @@ public class MapStory
 
     private static void CheckBagShowHide()
     {
-        int c1=0, c2=0,  c3=0;
         sentences[0].isHideBagPanel = true;
         sentences[sentences.Count - 1].isHideBagPanel = true;
         for (int uid = 2; uid <= sentences.Count-1; uid++)
@@ -321,7 +320,6 @@ public class MapStory
             if(sentences[uid-1].knotId == 1 && sentences[uid - 1].timeLineId == 1)
             {
                 sentences[uid - 1].isHideBagPanel = false;
-                c1++;
             }
             else if (sentences[uid - 1].sentenceType == 4)
             {
@@ -363,12 +361,10 @@ public class MapStory
             else if (sentences[uid - 1].functionOpenState == lockAllFunctionNum)
             {
                 sentences[uid - 1].isHideBagPanel = true;
-                c2++;
             }
             else
             {
                 sentences[uid - 1].isHideBagPanel = false;
-                c3++;
             }
         }
     }
