@@ -360,7 +360,7 @@ public class GameSlot {
 	}
 	public static int CompletePctInt10000 {
 		get {
-			return Mathf.RoundToInt((KnotReachCount - 1) * 10000 / (359));
+			return Mathf.RoundToInt((KnotReachCount - 1) * 10000 / 359);
 		}
 	}
 	public static int CompletePctInt1000 {
