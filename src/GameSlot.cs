@@ -2321,7 +2321,7 @@ public class GameSlot {
 		}
 	}
 	public static void StoryJumpToAndSkipToSwitchMission(int timeLineId, int knotId, int smallPartId, int sentenceId = 1) {
-		SentencePosition firstMission = MapStory.GetFirstMissionId(timeLineId, knotId, smallPartId, sentenceId);
+		SentencePosition firstMission = MapStory.GetFirstMissionPosition(timeLineId, knotId, smallPartId, sentenceId);
 		currentStoryTimeLine = firstMission.timeLineId;
 		currentStoryKnot = firstMission.knotId;
 		currentStoryPartSmall = firstMission.smallPartId;

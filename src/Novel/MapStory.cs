@@ -519,7 +519,7 @@ public class MapStory
      * 根据跳转信息获取当前到达的位置
      * from到to的过程中针对bag要发生的事件
      */
-    public static SentencePosition GetFirstMissionId(int timeLineId, int knotId, int smallPartId,int orderId = 1)
+    public static SentencePosition GetFirstMissionPosition(int timeLineId, int knotId, int smallPartId,int orderId = 1)
     {
         int targetId = 0;
         try
