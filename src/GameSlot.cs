@@ -314,12 +314,12 @@ public class GameSlot {
 
 	public static string IsEquipBriefInfoWindowOn_str {
 		get {
-			return SentenceBank.GetStr($"{(isEquipBriefInfoWindowOn ? "on" : "off")}", "", "");
+			return SentenceBank.GetStr(isEquipBriefInfoWindowOn ? "on" : "off", "", "");
 		}
 	}
 	public static string IsForgeEffectOn_str {
 		get {
-			return SentenceBank.GetStr($"{(isForgeEffectOn ? "on" : "off")}", "", "");
+			return SentenceBank.GetStr(isForgeEffectOn ? "on" : "off", "", "");
 		}
 	}
 	public static string SettingStr {
@@ -360,7 +360,7 @@ public class GameSlot {
 	}
 	public static int CompletePctInt10000 {
 		get {
-			return Mathf.RoundToInt((KnotReachCount - 1) * 10000 / (359));
+			return Mathf.RoundToInt((KnotReachCount - 1) * 10000 / 359);
 		}
 	}
 	public static int CompletePctInt1000 {
@@ -772,7 +772,7 @@ public class GameSlot {
 		get {
 			int unlockCount = 0;
 			for (int i = 1; i <= AbyssHeroCount; i++) {
-				if (PlayerPrefs.HasKey(string.Concat("abyss_hero_unlock_", i))) {
+				if (PlayerPrefs.HasKey("abyss_hero_unlock_" + i)) {
 					unlockCount++;
 				}
 			}
@@ -1054,7 +1054,7 @@ public class GameSlot {
 			}
 		}
 		if (currentAbyssRankingId > 0) {
-			COAbyssRankingList.pageId = Mathf.CeilToInt(currentAbyssRankingId / 15f);
+			COAbyssRankingList.pageId = Mathf.CeilToInt(currentAbyssRankingId / (float)maxAbyssRankingRecordShowCount);
 		}
 		if (saveAndUpload) {
 			SaveAbyssGlobalData();
@@ -1138,15 +1138,15 @@ public class GameSlot {
 	}
 	public static int AbyssBestStageTotal {
 		get {
-			int num=0;
-			int num2=0;
+			int normalBestStage=0;
+			int endlessBestStage=0;
 			if (abyssRecordList[0].Count > 0) {
-				num = abyssRecordList[0][0].reachedStage;
+				normalBestStage = abyssRecordList[0][0].reachedStage;
 			}
 			if (abyssRecordList[2].Count > 0) {
-				num2 = abyssRecordList[2][0].reachedStage;
+				endlessBestStage = abyssRecordList[2][0].reachedStage;
 			}
-			return Mathf.Max(num, num2);
+			return Mathf.Max(normalBestStage, endlessBestStage);
 		}
 	}
 	public static Vector2Int AbyssBestStageNormal {
@@ -1206,7 +1206,7 @@ public class GameSlot {
 	public static int currentSlotPage = 1;
 	public static int MaxAbyssRecordListPage(int type) {
 		if (type <= 3) {
-			return Mathf.Max(1, Mathf.CeilToInt(abyssRecordList[type - 1].Count / 15f));
+			return Mathf.Max(1, Mathf.CeilToInt(abyssRecordList[type - 1].Count / (float)maxAbyssRankingRecordShowCount));
 		}
 		return 1;
 	}
@@ -1556,13 +1556,13 @@ public class GameSlot {
 				toShowMissionList.Clear();
 				missionListChanged = true;
 				manualThrowOutItem.Clear();
-				for (int i = xmlDocument1.GetElementsByTagName("throwId").Count, ii = 1; ii <= i; ii++) {
-					manualThrowOutItem.Add(new Vector2Int(int.Parse(xmlDocument1.GetElementsByTagName("throwId")[ii - 1].InnerText), int.Parse(xmlDocument1.GetElementsByTagName("throwLv")[ii - 1].InnerText)));
+				for (int throwCount = xmlDocument1.GetElementsByTagName("throwId").Count, i = 1; i <= throwCount; i++) {
+					manualThrowOutItem.Add(new Vector2Int(int.Parse(xmlDocument1.GetElementsByTagName("throwId")[i - 1].InnerText), int.Parse(xmlDocument1.GetElementsByTagName("throwLv")[i - 1].InnerText)));
 				}
 				playerReadRushPower = defaultReadSpeed;
 				if (xmlDocument1.GetElementsByTagName("checkString").Count > 0 && dataBag.currentAbyssStageId == 0) {
-					string str2 = xmlDocument1.GetElementsByTagName("checkString")[0].InnerText;
-					if (MapStory.GetSentence(currentStoryTimeLine, currentStoryKnot, currentStoryPartSmall, currentSentenceId).Sentence != str2) {
+					string savedCheckString = xmlDocument1.GetElementsByTagName("checkString")[0].InnerText;
+					if (MapStory.GetSentence(currentStoryTimeLine, currentStoryKnot, currentStoryPartSmall, currentSentenceId).Sentence != savedCheckString) {
 						PlayerPrefs.DeleteKey("ProgressSlotStr3_" + currentReadSlotId);
 						currentStoryPartSmall = 1;
 						currentSentenceId = 1;
@@ -2321,7 +2321,7 @@ public class GameSlot {
 		}
 	}
 	public static void StoryJumpToAndSkipToSwitchMission(int timeLineId, int knotId, int smallPartId, int sentenceId = 1) {
-		SentencePosition firstMission = MapStory.GetFirstMissionId(timeLineId, knotId, smallPartId, sentenceId);
+		SentencePosition firstMission = MapStory.GetFirstMissionPosition(timeLineId, knotId, smallPartId, sentenceId);
 		currentStoryTimeLine = firstMission.timeLineId;
 		currentStoryKnot = firstMission.knotId;
 		currentStoryPartSmall = firstMission.smallPartId;
