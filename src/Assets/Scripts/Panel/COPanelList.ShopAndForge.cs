@@ -28,10 +28,10 @@ public partial class COPanelList : MonoBehaviour
 				if (Vector3.Distance(COPanelList.startPosition, COPanelList.endPosition) <= 30f)
 				{
 					COPanelList.startPositionId = this.GetCellClickPosition(Input.mousePosition);
-					bool flag = false;
+					bool isSameCellAgain = false;
 					if (COPanelList.startPositionId == COPanelList.prePositionId)
 					{
-						flag = true;
+						isSameCellAgain = true;
 					}
 					COPanelList.prePositionId = COPanelList.startPositionId;
 					COPanelList.prePositionCD = 0.3f;
@@ -44,26 +44,26 @@ public partial class COPanelList : MonoBehaviour
 						else
 						{
 							GameSlot.shop.currentChoosedPositionId = COPanelList.startPositionId;
-							if (flag)
+							if (isSameCellAgain)
 							{
 								this.ClickYesInShop();
 							}
 							else
 							{
-								string text = "";
+								string shopkeeperLine = "";
 								if (GameSlot.shop.CurrentItem.PriceCoef < 0.1f)
 								{
-									text = text + SentenceBank.GetStr("abyss_shoper", "", "") + ":\"" + SentenceBank.GetStr("abyss_trash_item_buy", "", "") + "\"";
+									shopkeeperLine = shopkeeperLine + SentenceBank.GetStr("abyss_shoper", "", "") + ":\"" + SentenceBank.GetStr("abyss_trash_item_buy", "", "") + "\"";
 								}
 								else if (GameSlot.shop.CurrentItem.PriceCoef < 0.99f)
 								{
-									text = text + SentenceBank.GetStr("abyss_shoper", "", "") + ":\"" + SentenceBank.GetStr("abyss_bad_item_buy", "", "") + "\"";
+									shopkeeperLine = shopkeeperLine + SentenceBank.GetStr("abyss_shoper", "", "") + ":\"" + SentenceBank.GetStr("abyss_bad_item_buy", "", "") + "\"";
 								}
 								else if (GameSlot.shop.CurrentItem.PriceCoef > 1.01f)
 								{
-									text = text + SentenceBank.GetStr("abyss_shoper", "", "") + ":\"" + SentenceBank.GetStr("abyss_good_item_buy", "", "") + "\"";
+									shopkeeperLine = shopkeeperLine + SentenceBank.GetStr("abyss_shoper", "", "") + ":\"" + SentenceBank.GetStr("abyss_good_item_buy", "", "") + "\"";
 								}
-								SuperTextBullet.superTextBulletList.Add(new SuperTextBullet(text, 32, new Color(0.7f, 0.2f, 0.2f), new Vector3(0f, -100f, 0f), "", 0.5f, false, 0));
+								SuperTextBullet.superTextBulletList.Add(new SuperTextBullet(shopkeeperLine, 32, new Color(0.7f, 0.2f, 0.2f), new Vector3(0f, -100f, 0f), "", 0.5f, false, 0));
 							}
 						}
 					}
@@ -74,34 +74,34 @@ public partial class COPanelList : MonoBehaviour
 					else
 					{
 						GameSlot.dataBag.currentChoosedPositionId = COPanelList.startPositionId;
-						if (flag)
+						if (isSameCellAgain)
 						{
 							this.ClickYesInShop();
 						}
 						else
 						{
-							string text2 = "";
+							string shopkeeperLine = "";
 							if (GameSlot.dataBag.CurrentItem.id <= 9)
 							{
-								text2 = text2 + SentenceBank.GetStr("abyss_shoper", "", "") + ":\"" + SentenceBank.GetStr("abyss_refuse_buy_crystal", "", "") + "\"";
+								shopkeeperLine = shopkeeperLine + SentenceBank.GetStr("abyss_shoper", "", "") + ":\"" + SentenceBank.GetStr("abyss_refuse_buy_crystal", "", "") + "\"";
 							}
 							else if (GameSlot.dataBag.CurrentItem.IsLive > 0)
 							{
-								text2 = text2 + SentenceBank.GetStr("abyss_shoper", "", "") + ":\"" + SentenceBank.GetStr("abyss_shop_cannot_sell_alive", "", "") + "\"";
+								shopkeeperLine = shopkeeperLine + SentenceBank.GetStr("abyss_shoper", "", "") + ":\"" + SentenceBank.GetStr("abyss_shop_cannot_sell_alive", "", "") + "\"";
 							}
 							else if (GameSlot.dataBag.CurrentItem.PriceCoef < 0.1f)
 							{
-								text2 = text2 + SentenceBank.GetStr("abyss_shoper", "", "") + ":\"" + SentenceBank.GetStr("abyss_trash_item_sell", "", "") + "\"";
+								shopkeeperLine = shopkeeperLine + SentenceBank.GetStr("abyss_shoper", "", "") + ":\"" + SentenceBank.GetStr("abyss_trash_item_sell", "", "") + "\"";
 							}
 							else if (GameSlot.dataBag.CurrentItem.PriceCoef < 0.99f)
 							{
-								text2 = text2 + SentenceBank.GetStr("abyss_shoper", "", "") + ":\"" + SentenceBank.GetStr("abyss_bad_item_sell", "", "") + "\"";
+								shopkeeperLine = shopkeeperLine + SentenceBank.GetStr("abyss_shoper", "", "") + ":\"" + SentenceBank.GetStr("abyss_bad_item_sell", "", "") + "\"";
 							}
 							else if (GameSlot.dataBag.CurrentItem.PriceCoef > 1.01f)
 							{
-								text2 = text2 + SentenceBank.GetStr("abyss_shoper", "", "") + ":\"" + SentenceBank.GetStr("abyss_good_item_sell", "", "") + "\"";
+								shopkeeperLine = shopkeeperLine + SentenceBank.GetStr("abyss_shoper", "", "") + ":\"" + SentenceBank.GetStr("abyss_good_item_sell", "", "") + "\"";
 							}
-							SuperTextBullet.superTextBulletList.Add(new SuperTextBullet(text2, 32, new Color(0.7f, 0.2f, 0.2f), new Vector3(0f, -100f, 0f), "", 0.5f, false, 0));
+							SuperTextBullet.superTextBulletList.Add(new SuperTextBullet(shopkeeperLine, 32, new Color(0.7f, 0.2f, 0.2f), new Vector3(0f, -100f, 0f), "", 0.5f, false, 0));
 						}
 					}
 					this.UpdateShopItemInfo();
