@@ -34,7 +34,7 @@ public partial class COPanelList : MonoBehaviour
 						isSameCellAgain = true;
 					}
 					COPanelList.prePositionId = COPanelList.startPositionId;
-					COPanelList.prePositionCD = 0.3f;
+					COPanelList.prePositionCD = COPanelList.doubleClickDelta;
 					if (GameStatus.CurrentSceneState == SceneState.abyss_shop_buy)
 					{
 						if (GameSlot.shop.GetItemOrderId(COPanelList.startPositionId) == 0)
