@@ -264,13 +264,13 @@ public partial class COPanelList : MonoBehaviour
 		}
 		else if (GameStatus.CurrentPlayMode == PlayMode.scene)
 		{
-			int num = 0;
+			int throwJumpResult = 0;
 			if (GameSlot.current_mss.throwJumpToList.Count > 0)
 			{
 				Debug.Log("has throw switch");
-				num = GameSlot.current_mss.CheckThrowJump(id, lv);
+				throwJumpResult = GameSlot.current_mss.CheckThrowJump(id, lv);
 			}
-			if (num == 0)
+			if (throwJumpResult == 0)
 			{
 				Debug.Log("not match throw switch");
 				GameSlot.manualThrowOutItem.Add(new Vector2Int(id, lv));
