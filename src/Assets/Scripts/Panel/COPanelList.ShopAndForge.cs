@@ -283,29 +283,28 @@ public partial class COPanelList : MonoBehaviour
 		int itemOrderId = GameSlot.dataBag.GetItemOrderId(costPositionId);
 		int itemId = GameSlot.dataBag.GetItemId(costPositionId);
 		int itemId2 = GameSlot.dataBag.GetItemId(leftPositionId);
-		int lv = 0;
+		int combineValue = 0;
 		int itemOrderId2 = GameSlot.dataBag.GetItemOrderId(leftPositionId);
 		int lv2 = GameSlot.dataBag.item[itemOrderId2 - 1].lv;
 		int exp = GameSlot.dataBag.item[itemOrderId2 - 1].exp;
-		lv = GameSlot.dataBag.ValueOfCombine(itemOrderId);
-		int num = costPositionId;
+		combineValue = GameSlot.dataBag.ValueOfCombine(itemOrderId);
 		GameStatus.itemPanelEffectList.Add(new ItemPanelEffect(ParticleEffectsType.dissolve, 2f, Vector3.zero));
 		GameStatus.itemPanelEffectList.Add(new ItemPanelEffect(ParticleEffectsType.forge, 1f, Vector3.zero));
-		int c = MapDataLib.mdItemLib.GetNewItemId(itemId, itemId2).c;
-		ItemNewData newItemData = MapDataLib.mdItemLib.GetNewItemData(lv2, exp, lv, GameSlot.dataBag.bagLevel * 10, 1);
-		int num2 = 9999;
-		if (MapDataLib.mdItemLib.item[c - 1].IsEquipment && !MapDataLib.mdItemLib.item[c - 1].IsWeapon)
+		int newItemId = MapDataLib.mdItemLib.GetNewItemId(itemId, itemId2).c;
+		ItemNewData newItemData = MapDataLib.mdItemLib.GetNewItemData(lv2, exp, combineValue, GameSlot.dataBag.bagLevel * 10, 1);
+		int maxLevel = 9999;
+		if (MapDataLib.mdItemLib.item[newItemId - 1].IsEquipment && !MapDataLib.mdItemLib.item[newItemId - 1].IsWeapon)
 		{
-			num2 = 999;
+			maxLevel = 999;
 		}
-		if (MapDataLib.mdItemLib.item[c - 1].IsArrowBag)
+		if (MapDataLib.mdItemLib.item[newItemId - 1].IsArrowBag)
 		{
-			num2 = 999;
+			maxLevel = 999;
 		}
-		if (newItemData.level > num2)
+		if (newItemData.level > maxLevel)
 		{
-			newItemData.level = num2;
-			newItemData.progress = Mathf.Min(newItemData.progress, MapDataLib.mdItemLib.GetExpNeedByLv(num2));
+			newItemData.level = maxLevel;
+			newItemData.progress = Mathf.Min(newItemData.progress, MapDataLib.mdItemLib.GetExpNeedByLv(maxLevel));
 		}
 		GameSlot.dataBag.item[itemOrderId2 - 1].lv = newItemData.level;
 		GameSlot.dataBag.item[itemOrderId2 - 1].exp = newItemData.progress;
@@ -324,42 +323,42 @@ public partial class COPanelList : MonoBehaviour
 			this.BagAddEnergy(newItemData.overflow, false);
 		}
 		// 为真时，新合成的道具替换原位置的道具
-		bool flag = false;
-		if (c != itemId2)
+		bool replaceWithNewItem = false;
+		if (newItemId != itemId2)
 		{
 			if (itemId > 9 && itemId2 <= 9)
 			{
-				flag = false;
+				replaceWithNewItem = false;
 			}
 			else if (side == 1)
 			{
-				flag = true;
+				replaceWithNewItem = true;
 			}
 			else
 			{
-				flag = false;
+				replaceWithNewItem = false;
 			}
 		}
 		else
 		{
-			flag = false;
+			replaceWithNewItem = false;
 		}
-		if (flag)
+		if (replaceWithNewItem)
 		{
-			GameSlot.dataBag.item[itemOrderId2 - 1].id = c;
+			GameSlot.dataBag.item[itemOrderId2 - 1].id = newItemId;
 			GameSlot.dataBag.boardHasChanged[leftPositionId - 1] = true;
-			this.RemoveItem(num);
+			this.RemoveItem(costPositionId);
 		}
 		else
 		{
-			this.RemoveItem(num);
+			this.RemoveItem(costPositionId);
 			this.bagCellBoardCanvas.itemIconUnitList[COPanelList.endPositionId - 1].ChangeValue();
 		}
-		this.bagCellBoardCanvas.combineCostPositionId = num;
+		this.bagCellBoardCanvas.combineCostPositionId = costPositionId;
 		this.UpdateCurrentBagValue();
-		if (flag)
+		if (replaceWithNewItem)
 		{
-			if (c <= 9)
+			if (newItemId <= 9)
 			{
 				GameSound.PlayCombineCrystalSound();
 				return;
