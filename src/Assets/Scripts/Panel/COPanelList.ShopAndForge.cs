@@ -316,7 +316,7 @@ public partial class COPanelList : MonoBehaviour
 				"+",
 				newItemData.level - lv2
 			}), 39, new Color(0.7f, 0.2f, 0.2f), this.bagCellBoardCanvas.cellCenterPosition[COPanelList.endPositionId - 1], "", 0.5f, false, 0));
-			this.BagAddExp(COPanelList.endPositionId, Mathf.RoundToInt((float)newItemData.getExp * (float)(100 + GameSlot.dataBag.GetTotalExpBonus()) / 100f), false);
+			this.BagAddExp(COPanelList.endPositionId, Mathf.RoundToInt((float)newItemData.getExp * (100 + GameSlot.dataBag.GetTotalExpBonus()) / 100f), false);
 		}
 		if (newItemData.overflow > 0)
 		{
