@@ -444,8 +444,8 @@ public partial class COPanelList : MonoBehaviour
 			base.StopCoroutine("OpenPanelAutoForgeCR");
 			base.StopCoroutine("OpenPanelAutoDissolveCR");
 			int lv = GameSlot.dataBag.CurrentItem.lv;
-			float d = 0f;
-			for (int num = this.TryForge(true); num == 0; num = this.TryForge(true))
+			float timeStep = 0f;
+			for (int result = this.TryForge(true); result == 0; result = this.TryForge(true))
 			{
 				if (GameStatus.CurrentSceneState != SceneState.playing_infopanel)
 				{
@@ -455,13 +455,13 @@ public partial class COPanelList : MonoBehaviour
 				{
 					if (GameSlot.IsOpenPanelRealTime)
 					{
-						d = 0.16f;
+						timeStep = 0.16f;
 					}
 					else
 					{
-						d = 0.016f;
+						timeStep = 0.016f;
 					}
-					GameSlot.missionCompleteCheckCD -= d;
+					GameSlot.missionCompleteCheckCD -= timeStep;
 					if (GameSlot.missionCompleteCheckCD < 0f)
 					{
 						this.CloseInfoPanel();
@@ -502,21 +502,21 @@ public partial class COPanelList : MonoBehaviour
 		{
 			return;
 		}
-		int num = this.TryDissolve(true);
-		float d = 0f;
-		while (num == 0)
+		int result = this.TryDissolve(true);
+		float timeStep = 0f;
+		while (result == 0)
 		{
 			if (GameSlot.toShowMissionList.Count > 0 && GameSlot.IsLimitTimeStaticMission && GameSlot.missionCompleteCheckCD < 1E+08f)
 			{
 				if (GameSlot.IsOpenPanelRealTime)
 				{
-					d = 0.16f;
+					timeStep = 0.16f;
 				}
 				else
 				{
-					d = 0.016f;
+					timeStep = 0.016f;
 				}
-				GameSlot.missionCompleteCheckCD -= d;
+				GameSlot.missionCompleteCheckCD -= timeStep;
 				if (GameSlot.missionCompleteCheckCD < 0f)
 				{
 					this.CloseInfoPanel();
@@ -527,7 +527,7 @@ public partial class COPanelList : MonoBehaviour
 			{
 				break;
 			}
-			num = this.TryDissolve(true);
+			result = this.TryDissolve(true);
 		}
 		if (GameSlot.dissolveUntilTargetLv)
 		{
