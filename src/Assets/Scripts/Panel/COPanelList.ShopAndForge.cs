@@ -588,15 +588,15 @@ public partial class COPanelList : MonoBehaviour
 	{
 		if (GameStatus.CurrentPlayMode == PlayMode.scene)
 		{
-			float f = 0f;
-			while (f <= 0.5f)
+			float t = 0f;
+			while (t <= 0.5f)
 			{
 				this.btnForgePanelPic.transform.localPosition = Vector3.Lerp(this.btnForgePanelPic.transform.localPosition, new Vector3(20f, 0f, 0f), this.info_panel_trans_speed1 * Time.deltaTime);
 				this.btnAutoForgeToEndPanelPic.transform.localPosition = Vector3.Lerp(this.btnAutoForgeToEndPanelPic.transform.localPosition, new Vector3(-100f, 0f, 0f), this.info_panel_trans_speed1 * Time.deltaTime);
 				this.btnDissolvePanelPic.transform.localPosition = Vector3.Lerp(this.btnDissolvePanelPic.transform.localPosition, Vector3.zero, this.info_panel_trans_speed1 * Time.deltaTime);
 				this.btnAutoDissolveToEndPanelPic.transform.localPosition = Vector3.Lerp(this.btnAutoDissolveToEndPanelPic.transform.localPosition, Vector3.zero, this.info_panel_trans_speed1 * Time.deltaTime);
 				yield return 0;
-				f += Time.deltaTime;
+				t += Time.deltaTime;
 			}
 		}
 		yield break;
@@ -807,12 +807,12 @@ public partial class COPanelList : MonoBehaviour
 
 	private Vector3 GetRelativePosition(Vector3 inputPosition, List<Vector3> fatherPositionList)
 	{
-		Vector3 a = inputPosition - new Vector3(270f, 480f);
+		Vector3 relativePosition = inputPosition - new Vector3(270f, 480f);
 		for (int i = 1; i <= fatherPositionList.Count; i++)
 		{
-			a -= fatherPositionList[i - 1];
+			relativePosition -= fatherPositionList[i - 1];
 		}
-		return a;
+		return relativePosition;
 	}
 
 	public void Forge()
