@@ -304,10 +304,10 @@ public partial class COPanelList : MonoBehaviour {
                 }
                 if (GameStatus.CurrentSceneState == SceneState.abyss_shop_sell) {
                     if (GameSlot.dataBag.item.Count > 0) {
-                        int num = GameSlot.dataBag.item.Count;
-                        if (GameSlot.dataBag.item[0].id == 4 && GameSlot.dataBag.item[num - 1].id == 4) {
+                        int itemCount = GameSlot.dataBag.item.Count;
+                        if (GameSlot.dataBag.item[0].id == 4 && GameSlot.dataBag.item[itemCount - 1].id == 4) {
                             if (LoadManager.isInEditor) {
-                                for (int i = 1; i <= num; i++) {
+                                for (int i = 1; i <= itemCount; i++) {
                                     GameSlot.dataBag.item[i - 1].lv++;
                                     if (GameSlot.dataBag.item[i - 1].lv > 990) {
                                         GameSlot.dataBag.item[i - 1].lv = 990;
