@@ -49,7 +49,7 @@ public partial class COPanelList : MonoBehaviour
 
         GameSlot.dataBag.item[orderId - 1].exp = itemNewData.progress;
 
-        Vector3 dropStr = new Vector3(UnityEngine.Random.Range(-150, 150), UnityEngine.Random.Range(-270, 270), 0);
+        Vector3 dropEffectPosition = new Vector3(UnityEngine.Random.Range(-150, 150), UnityEngine.Random.Range(-270, 270), 0);
 
         if (!isAuto && !isMute)
         {
@@ -62,7 +62,7 @@ public partial class COPanelList : MonoBehaviour
             }
             else
             {
-                if (GameSlot.isForgeEffectOn) GameStatus.itemPanelEffectList.Add(new ItemPanelEffect(ParticleEffectsType.dissolve, 1f, dropStr));
+                if (GameSlot.isForgeEffectOn) GameStatus.itemPanelEffectList.Add(new ItemPanelEffect(ParticleEffectsType.dissolve, 1f, dropEffectPosition));
                 GameSound.PlayForgeSoundByMode(1, 2);
                 SuperTextBullet.superTextBulletList.Add(new SuperTextBullet(SuperTextBulletType.drop, forgeAtk.ToString(), 39, new Color(0.2f, 0.5f, 0.2f), this.forgeResultPosition, "", 0.5f));
             }
@@ -73,14 +73,14 @@ public partial class COPanelList : MonoBehaviour
             if (!isMute)
             {
                 //自动Forge的Lv提示Text显示在物品旁边，否则显示在itemReport那里
-                string nums = SentenceBank.GetStr("lv", "") + "+" + (itemNewData.level - lvBeforeAdd);
+                string lvUpStr = SentenceBank.GetStr("lv", "") + "+" + (itemNewData.level - lvBeforeAdd);
                 if (isAuto)
                 {
-                    SuperTextBullet.superTextBulletList.Add(new SuperTextBullet(nums, 39, new Color(0.7f, 0.2f, 0.2f), this.bagCellBoardCanvas.cellCenterPosition[addPositionId - 1], "", 0.5f));
+                    SuperTextBullet.superTextBulletList.Add(new SuperTextBullet(lvUpStr, 39, new Color(0.7f, 0.2f, 0.2f), this.bagCellBoardCanvas.cellCenterPosition[addPositionId - 1], "", 0.5f));
                 }
                 else
                 {
-                    SuperTextBullet.superTextBulletList.Add(new SuperTextBullet(nums, 39, new Color(0.7f, 0.2f, 0.2f), this.itemLvUpReportPosition, "", 0.5f));
+                    SuperTextBullet.superTextBulletList.Add(new SuperTextBullet(lvUpStr, 39, new Color(0.7f, 0.2f, 0.2f), this.itemLvUpReportPosition, "", 0.5f));
 
                     if (GameSlot.isForgeEffectOn) GameStatus.itemPanelEffectList.Add(new ItemPanelEffect(ParticleEffectsType.forge, 2f, Vector3.zero));
                 }
@@ -95,7 +95,7 @@ public partial class COPanelList : MonoBehaviour
 
             if (!isMute)
             {
-                if (GameSlot.isForgeEffectOn) GameStatus.itemPanelEffectList.Add(new ItemPanelEffect(ParticleEffectsType.dissolve, 2f, dropStr));
+                if (GameSlot.isForgeEffectOn) GameStatus.itemPanelEffectList.Add(new ItemPanelEffect(ParticleEffectsType.dissolve, 2f, dropEffectPosition));
             }
 
             //熔解至零级，移除物品
