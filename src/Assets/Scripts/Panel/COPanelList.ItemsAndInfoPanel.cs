@@ -320,9 +320,9 @@ public partial class COPanelList : MonoBehaviour
         this.bagLvText.text = bagLevel.ToString();
 
     }
-    void RemoveItem(int removePositionId1)
+    void RemoveItem(int removePositionId)
     {
-        int orderId = GameSlot.dataBag.GetItemOrderId(removePositionId1);
+        int orderId = GameSlot.dataBag.GetItemOrderId(removePositionId);
         GameSlot.dataBag.RemoveItemByOrder(orderId);
 
     }
@@ -521,9 +521,9 @@ public partial class COPanelList : MonoBehaviour
             if (Mathf.Abs(itemProgressBar.transform.localScale.x - GameStatus.targetItemProgressList[0].x * 1f / GameStatus.targetItemProgressList[0].y) > 0.001f)
             {
                 itemProgressBar.transform.localScale = Vector3.Lerp(itemProgressBar.transform.localScale, new Vector3(GameStatus.targetItemProgressList[0].x * 1f / GameStatus.targetItemProgressList[0].y, 1f, 1f), Mathf.Min(1f, bar_trans_speed * Time.deltaTime * GameStatus.targetItemProgressList.Count));
-                int a = Mathf.RoundToInt(itemProgressBar.transform.localScale.x * GameStatus.targetItemProgressList[0].y);
-                int b = GameStatus.targetItemProgressList[0].y;
-                itemProgressValueText.text = a + "/" + b;
+                int shownValue = Mathf.RoundToInt(itemProgressBar.transform.localScale.x * GameStatus.targetItemProgressList[0].y);
+                int maxValue = GameStatus.targetItemProgressList[0].y;
+                itemProgressValueText.text = shownValue + "/" + maxValue;
             }
             else
             {
@@ -540,9 +540,9 @@ public partial class COPanelList : MonoBehaviour
             if (Mathf.Abs(bagEnergyBar.transform.localScale.x - GameStatus.targetBagEnergyList[0].x * 1f / GameStatus.targetBagEnergyList[0].y) > 0.001f)
             {
                 bagEnergyBar.transform.localScale = Vector3.Lerp(bagEnergyBar.transform.localScale, new Vector3(GameStatus.targetBagEnergyList[0].x * 1f / GameStatus.targetBagEnergyList[0].y, 1f, 1f), Mathf.Min(1f, bar_trans_speed * Time.deltaTime * GameStatus.targetBagEnergyList.Count));
-                int a = Mathf.RoundToInt(bagEnergyBar.transform.localScale.x * GameStatus.targetBagEnergyList[0].y);
-                int b = GameStatus.targetBagEnergyList[0].y;
-                bagEnergyText.text = a + "/" + b;
+                int shownValue = Mathf.RoundToInt(bagEnergyBar.transform.localScale.x * GameStatus.targetBagEnergyList[0].y);
+                int maxValue = GameStatus.targetBagEnergyList[0].y;
+                bagEnergyText.text = shownValue + "/" + maxValue;
             }
             else
             {
@@ -556,9 +556,9 @@ public partial class COPanelList : MonoBehaviour
             if (Mathf.Abs(bagExpBar.transform.localScale.x - GameStatus.targetBagExpList[0].x * 1f / GameStatus.targetBagExpList[0].y) > 0.001f)
             {
                 bagExpBar.transform.localScale = Vector3.Lerp(bagExpBar.transform.localScale, new Vector3(GameStatus.targetBagExpList[0].x * 1f / GameStatus.targetBagExpList[0].y, 1f, 1f), Mathf.Min(1f, bar_trans_speed * Time.deltaTime * GameStatus.targetBagExpList.Count));
-                int a = Mathf.RoundToInt(bagExpBar.transform.localScale.x * GameStatus.targetBagExpList[0].y);
-                int b = GameStatus.targetBagExpList[0].y;
-                bagExpText.text = a + "/" + b;
+                int shownValue = Mathf.RoundToInt(bagExpBar.transform.localScale.x * GameStatus.targetBagExpList[0].y);
+                int maxValue = GameStatus.targetBagExpList[0].y;
+                bagExpText.text = shownValue + "/" + maxValue;
             }
             else
             {
