@@ -102,7 +102,7 @@ public partial class COPanelList : MonoBehaviour
                                 var energyStr = SentenceBank.GetStr("feed_exp", "");
                                 var levelStr = SentenceBank.GetStr("to_lv", "$n", levelTo);
                                 CombineRule combResult = MapDataLib.mdItemLib.GetNewItemId(dragFromId, placeDragToId);
-                                var newItemT1 = combResult.c;
+                                var newItemId = combResult.c;
                                 var needFurtherCheck = false;
                                 if (placeDragToId <= 9 && dragFromId > 9)
                                     needFurtherCheck = true;
@@ -111,7 +111,7 @@ public partial class COPanelList : MonoBehaviour
                                 else if (needFurtherCheck)
                                     bagCellBoardCanvas.dragHintId = new Vector2Int(startPositionId, placeDragToId);
                                 else
-                                    bagCellBoardCanvas.dragHintId = new Vector2Int(startPositionId, newItemT1);
+                                    bagCellBoardCanvas.dragHintId = new Vector2Int(startPositionId, newItemId);
                                 if (dragFromId == 8 && placeDragToId != 8)
                                 {
                                     if (MapDataLib.mdItemLib.item[placeDragToId - 1].isLive == 0
@@ -129,10 +129,10 @@ public partial class COPanelList : MonoBehaviour
                                 {
                                     var targetItemName = SentenceBank.GetStr(combResult.hintType.ToString()) +
                                                          SentenceBank.GetStr("lv_n", "$n", levelTo);
-                                    var targetName = MapDataLib.mdItemLib.item[newItemT1 - 1].name;
-                                    var str1 = targetItemName + targetName;
-                                    var str2 = energyStr + "\n" + levelStr;
-                                    if (newItemT1 != placeDragToId)
+                                    var targetName = MapDataLib.mdItemLib.item[newItemId - 1].name;
+                                    var combineHint = targetItemName + targetName;
+                                    var feedHint = energyStr + "\n" + levelStr;
+                                    if (newItemId != placeDragToId)
                                     {
                                         if (GameSlot.IsOpenAdvanceCombine)
                                         {
@@ -142,14 +142,14 @@ public partial class COPanelList : MonoBehaviour
                                                 dragHintBack[1].transform.localScale = Vector3.one;
                                                 dragHintBack[1].transform.localPosition =
                                                     nowDragCenterPosition + new Vector3(0, 100f, 0);
-                                                dragHintText[1].text = str2;
+                                                dragHintText[1].text = feedHint;
                                             }
                                             else if (GameStatus.currentCombineMode == CombineBtnMode.stable)
                                             {
                                                 if (resultInt == 1 || resultInt == 2)
                                                 {
-                                                    dragHintText[0].text = str1;
-                                                    dragHintText[1].text = str2;
+                                                    dragHintText[0].text = combineHint;
+                                                    dragHintText[1].text = feedHint;
                                                     if (resultInt == 1)
                                                     {
                                                         dragHintBack[0].transform.localPosition =
@@ -160,7 +160,7 @@ public partial class COPanelList : MonoBehaviour
                                                         dragHintBack[0].transform.localScale = Vector3.one * 1.2f;
                                                         dragHintBack[1].transform.localScale = Vector3.one * 0.8f;
                                                         bagCellBoardCanvas.dragHintId =
-                                                            new Vector2Int(startPositionId, newItemT1);
+                                                            new Vector2Int(startPositionId, newItemId);
                                                     }
                                                     else if (resultInt == 2)
                                                     {
@@ -185,7 +185,7 @@ public partial class COPanelList : MonoBehaviour
                                             {
                                                 dragHintBack[0].transform.localPosition =
                                                     nowDragCenterPosition + new Vector3(0, 100f, 0);
-                                                dragHintText[0].text = str1;
+                                                dragHintText[0].text = combineHint;
                                                 dragHintBack[0].transform.localScale = Vector3.one;
                                                 dragHintBack[1].transform.localScale = Vector3.zero;
                                             }
@@ -195,7 +195,7 @@ public partial class COPanelList : MonoBehaviour
                                                 dragHintBack[1].transform.localScale = Vector3.one;
                                                 dragHintBack[1].transform.localPosition =
                                                     nowDragCenterPosition + new Vector3(0, 100f, 0);
-                                                dragHintText[1].text = str2;
+                                                dragHintText[1].text = feedHint;
                                                 bagCellBoardCanvas.dragHintId =
                                                     new Vector2Int(startPositionId, placeDragToId);
                                             }
@@ -206,7 +206,7 @@ public partial class COPanelList : MonoBehaviour
                                             {
                                                 dragHintBack[0].transform.localPosition =
                                                     nowDragCenterPosition + new Vector3(0, 100f, 0);
-                                                dragHintText[0].text = str1;
+                                                dragHintText[0].text = combineHint;
                                                 dragHintBack[0].transform.localScale = Vector3.one;
                                                 dragHintBack[1].transform.localScale = Vector3.zero;
                                             }
@@ -216,7 +216,7 @@ public partial class COPanelList : MonoBehaviour
                                                 dragHintBack[1].transform.localScale = Vector3.one;
                                                 dragHintBack[1].transform.localPosition =
                                                     nowDragCenterPosition + new Vector3(0, 100f, 0);
-                                                dragHintText[1].text = str2;
+                                                dragHintText[1].text = feedHint;
                                                 Debug.Log("会遇到这个分支吗？");
                                             }
                                         }
@@ -227,7 +227,7 @@ public partial class COPanelList : MonoBehaviour
                                         dragHintBack[1].transform.localScale = Vector3.one;
                                         dragHintBack[1].transform.localPosition =
                                             nowDragCenterPosition + new Vector3(0, 100f, 0);
-                                        dragHintText[1].text = str2;
+                                        dragHintText[1].text = feedHint;
                                     }
                                 }
                                 else
