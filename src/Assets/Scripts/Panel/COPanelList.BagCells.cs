@@ -85,7 +85,7 @@ public partial class COPanelList : MonoBehaviour
                 {
                     endPosition = Input.mousePosition;
                     endPositionId = GetCellClickPosition(Input.mousePosition);
-                    var resultInt = GetUpOrDown(Input.mousePosition);
+                    var dropSide = GetUpOrDown(Input.mousePosition);
                     var dragFromId = GameSlot.dataBag.GetItemId(startPositionId);
                     var placeDragToId = GameSlot.dataBag.GetItemId(endPositionId);
                     var orderIdNow = GameSlot.dataBag.GetItemOrderId(endPositionId);
@@ -146,11 +146,11 @@ public partial class COPanelList : MonoBehaviour
                                             }
                                             else if (GameStatus.currentCombineMode == CombineBtnMode.stable)
                                             {
-                                                if (resultInt == 1 || resultInt == 2)
+                                                if (dropSide == 1 || dropSide == 2)
                                                 {
                                                     dragHintText[0].text = combineHint;
                                                     dragHintText[1].text = feedHint;
-                                                    if (resultInt == 1)
+                                                    if (dropSide == 1)
                                                     {
                                                         dragHintBack[0].transform.localPosition =
                                                             nowDragCenterPosition + new Vector3(0, 100f, 0);
@@ -162,7 +162,7 @@ public partial class COPanelList : MonoBehaviour
                                                         bagCellBoardCanvas.dragHintId =
                                                             new Vector2Int(startPositionId, newItemId);
                                                     }
-                                                    else if (resultInt == 2)
+                                                    else if (dropSide == 2)
                                                     {
                                                         dragHintBack[0].transform.localPosition
                                                             = new Vector3(-180f + (endPositionId - 1) % 4 * 120f,
@@ -295,7 +295,7 @@ public partial class COPanelList : MonoBehaviour
                 ) //is click down then up, not cancle drag from left button
                 {
                     hasClickDown = false;
-                    var resultInt = GetUpOrDown(Input.mousePosition);
+                    var dropSide = GetUpOrDown(Input.mousePosition);
                     endPosition = Input.mousePosition;
                     if (Vector3.Distance(startPosition, endPosition) <= 30f) //not so far
                     {
@@ -414,13 +414,13 @@ public partial class COPanelList : MonoBehaviour
                                     }
 
                                     if (!GameSlot.IsOpenAdvanceCombine)
-                                        resultInt = 1;
+                                        dropSide = 1;
                                     else if (GameStatus.currentCombineMode != CombineBtnMode.stable)
                                     {
                                         if (GameStatus.currentCombineMode == CombineBtnMode.combine_first)
-                                            resultInt = 1;
+                                            dropSide = 1;
                                         else if (GameStatus.currentCombineMode == CombineBtnMode.feed_first)
-                                            resultInt = 2;
+                                            dropSide = 2;
                                     }
 
                                     var combineHintType =
@@ -429,12 +429,12 @@ public partial class COPanelList : MonoBehaviour
                                         combineHintType == CombineHintType.none
                                     )
                                     {
-                                        CombineTwoItem(startPositionId, endPositionId, resultInt);
+                                        CombineTwoItem(startPositionId, endPositionId, dropSide);
                                     }
                                     else
                                     {
                                         if (GameSlot.IsOpenAdvanceCombine)
-                                            CombineTwoItem(startPositionId, endPositionId, resultInt);
+                                            CombineTwoItem(startPositionId, endPositionId, dropSide);
                                         else
                                             //only, when OpenAdavnceCombine is false,we force combine caombineTest fails.
                                             CombineTwoItem(startPositionId, endPositionId, 2);
