@@ -7,11 +7,11 @@ public partial class COPanelList : MonoBehaviour
         var result = 0;
         if (cp.x > 30f && cp.x < 510f && cp.y > 150f && cp.y < 630f)
         {
-            var module = ((Mathf.RoundToInt(cp.y) - bubbleHeight) % 120);
+            var yInCell = ((Mathf.RoundToInt(cp.y) - bubbleHeight) % 120);
 
-            if (module >= 1 && module <= 60)
+            if (yInCell >= 1 && yInCell <= 60)
                 result = 2; //up
-            else if (module >= 61 && module <= 118) result = 1; //down
+            else if (yInCell >= 61 && yInCell <= 118) result = 1; //down
             return result;
         }
 
