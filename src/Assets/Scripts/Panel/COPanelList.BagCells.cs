@@ -500,15 +500,15 @@ public partial class COPanelList : MonoBehaviour
                         }
                         else
                         {
-                            var getLv = GameSlot.dataBag.item[orderId - 1].lv;
-                            var getName = GameSlot.dataBag.item[orderId - 1].Name;
+                            var thrownItemLv = GameSlot.dataBag.item[orderId - 1].lv;
+                            var thrownItemName = GameSlot.dataBag.item[orderId - 1].Name;
                             if (endPosition.y < 480f)
                             {
                                 GameSlot.ToConfirmThrowItemOrderId =
                                     GameSlot.dataBag.GetItemOrderId(startPositionId);
                                 var itemName = GameSlot.dataBag.item[GameSlot.ToConfirmThrowItemOrderId - 1].Name;
                                 COMsgbox.newMsgBoxList.Add(new MsgBox(SentenceBank.GetStr("confirm_throw_title"),
-                                    SentenceBank.GetStr("confirm_throw_sentence2", "$i", getName),
+                                    SentenceBank.GetStr("confirm_throw_sentence2", "$i", thrownItemName),
                                     SystemFunctionType.confirmThrowItem));
                             }
                             else if (endPosition.x <= 270f) //left bottom
@@ -541,7 +541,7 @@ public partial class COPanelList : MonoBehaviour
                                     var tempItem = new DataItem(GameSlot.dataBag.item[orderId - 1]);
                                     GameSlot.dataBag.RemoveItemByOrder(orderId);
                                     GameSlot.dataBag.hero.RemoveHP(
-                                        MapDataLib.mdItemLib.GetThrowAtkValueByIdAndLv(itemId, getLv) * 2,
+                                        MapDataLib.mdItemLib.GetThrowAtkValueByIdAndLv(itemId, thrownItemLv) * 2,
                                         Random.Range(2, 6), 0, true, 1f, 21);
                                     SuperTextBullet.superTextBulletList.Add(new SuperTextBullet(
                                         SentenceBank.GetStr("abyss_throw_attack"), 39, new Color(0.7f, 0.2f, 0.2f),
@@ -569,14 +569,14 @@ public partial class COPanelList : MonoBehaviour
                                                 COMsgbox.newMsgBoxList.Add(new MsgBox(
                                                     SentenceBank.GetStr("abyss_eat_wrong_ignore_title"),
                                                     SentenceBank.GetStr("abyss_eat_wrong_ignore_desc", "$n",
-                                                        masterMonsterName).Replace("$f", getName),
+                                                        masterMonsterName).Replace("$f", thrownItemName),
                                                     SystemFunctionType.none));
                                             else
                                             {
                                                 COMsgbox.newMsgBoxList.Add(new MsgBox(
                                                     SentenceBank.GetStr("abyss_eat_wrong_title"),
                                                     SentenceBank.GetStr("abyss_eat_wrong_desc", "$n", masterMonsterName)
-                                                        .Replace("$f", getName),
+                                                        .Replace("$f", thrownItemName),
                                                     SystemFunctionType.none));
                                                 GameSlot.dataBag.hero.RecoverFromFood(tempItem, ThrowItemFromType.bag);
                                                 UpdateAbyssBasicValue();
@@ -622,7 +622,7 @@ public partial class COPanelList : MonoBehaviour
                                     var tempItem = new DataItem(GameSlot.dataBag.item[orderId - 1]);
                                     GameSlot.dataBag.RemoveItemByOrder(orderId);
                                     GameSlot.dataBag.monster.RemoveHP(
-                                        MapDataLib.mdItemLib.GetThrowAtkValueByIdAndLv(itemId, getLv) * 2,
+                                        MapDataLib.mdItemLib.GetThrowAtkValueByIdAndLv(itemId, thrownItemLv) * 2,
                                         Random.Range(2, 6), 0, true, 1f, 21);
                                     SuperTextBullet.superTextBulletList.Add(new SuperTextBullet(
                                         SentenceBank.GetStr("abyss_throw_attack"), 39, new Color(0.7f, 0.2f, 0.2f),
@@ -649,7 +649,7 @@ public partial class COPanelList : MonoBehaviour
                                             COMsgbox.newMsgBoxList.Add(new MsgBox(
                                                 SentenceBank.GetStr("abyss_monster_pick_up_fail_title"),
                                                 SentenceBank.GetStr("abyss_monster_pick_up_food_ignore", "$n",
-                                                    targetedMonsterName).Replace("$f", getName),
+                                                    targetedMonsterName).Replace("$f", thrownItemName),
                                                 SystemFunctionType.none));
                                         }
                                         else
@@ -657,7 +657,7 @@ public partial class COPanelList : MonoBehaviour
                                             COMsgbox.newMsgBoxList.Add(new MsgBox(
                                                 SentenceBank.GetStr("abyss_monster_pick_up_title"),
                                                 SentenceBank.GetStr("abyss_monster_pick_up_food", "$n",
-                                                    targetedMonsterName).Replace("$f", getName),
+                                                    targetedMonsterName).Replace("$f", thrownItemName),
                                                 SystemFunctionType.none));
                                             GameSlot.dataBag.monster.RecoverFromFood(tempItem, ThrowItemFromType.bag);
                                             UpdateAbyssBasicValue();
