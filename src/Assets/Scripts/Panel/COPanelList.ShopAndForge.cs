@@ -451,7 +451,7 @@ public partial class COPanelList : MonoBehaviour
 				{
 					break;
 				}
-				if (GameSlot.toShowMissionList.Count > 0 && GameSlot.IsLimitTimeStaticMission && GameSlot.missionCompleteCheckCD < 1E+08f)
+				if (GameSlot.toShowMissionList.Count > 0 && GameSlot.IsLimitTimeStaticMission && GameSlot.missionCompleteCheckCD < 100000000f)
 				{
 					if (GameSlot.IsOpenPanelRealTime)
 					{
@@ -506,7 +506,7 @@ public partial class COPanelList : MonoBehaviour
 		float timeStep = 0f;
 		while (result == 0)
 		{
-			if (GameSlot.toShowMissionList.Count > 0 && GameSlot.IsLimitTimeStaticMission && GameSlot.missionCompleteCheckCD < 1E+08f)
+			if (GameSlot.toShowMissionList.Count > 0 && GameSlot.IsLimitTimeStaticMission && GameSlot.missionCompleteCheckCD < 100000000f)
 			{
 				if (GameSlot.IsOpenPanelRealTime)
 				{
