@@ -553,7 +553,7 @@ public partial class COPanelList : MonoBehaviour
 	public void OpenPanelAutoForge()
 	{
 		GameSlot.shousu_time.Add(Time.time);
-		if (GameSlot.shousu_time.Count > 10)
+		if (GameSlot.shousu_time.Count > GameSlot.ShouSuTimeListMaxCount)
 		{
 			GameSlot.shousu_time.RemoveAt(0);
 			this.shousuText.text = "每秒点击次数=" + GameSlot.ClickPerSecond;
@@ -643,7 +643,7 @@ public partial class COPanelList : MonoBehaviour
 	public void OpenPanelAutoDissolve()
 	{
 		GameSlot.shousu_time.Add(Time.time);
-		if (GameSlot.shousu_time.Count > 10)
+		if (GameSlot.shousu_time.Count > GameSlot.ShouSuTimeListMaxCount)
 		{
 			GameSlot.shousu_time.RemoveAt(0);
 			this.shousuText.text = "每秒点击次数=" + GameSlot.ClickPerSecond;
