@@ -310,12 +310,7 @@ public partial class COPanelList : MonoBehaviour
 		GameSlot.dataBag.item[itemOrderId2 - 1].exp = newItemData.progress;
 		if (newItemData.level > lv2)
 		{
-			SuperTextBullet.superTextBulletList.Add(new SuperTextBullet(string.Concat(new object[]
-			{
-				SentenceBank.GetStr("lv", "", ""),
-				"+",
-				newItemData.level - lv2
-			}), 39, new Color(0.7f, 0.2f, 0.2f), this.bagCellBoardCanvas.cellCenterPosition[COPanelList.endPositionId - 1], "", 0.5f, false, 0));
+			SuperTextBullet.superTextBulletList.Add(new SuperTextBullet(SentenceBank.GetStr("lv", "", "") + "+" + (newItemData.level - lv2), 39, new Color(0.7f, 0.2f, 0.2f), this.bagCellBoardCanvas.cellCenterPosition[COPanelList.endPositionId - 1], "", 0.5f, false, 0));
 			this.BagAddExp(COPanelList.endPositionId, Mathf.RoundToInt((float)newItemData.getExp * (100 + GameSlot.dataBag.GetTotalExpBonus()) / 100f), false);
 		}
 		if (newItemData.overflow > 0)
