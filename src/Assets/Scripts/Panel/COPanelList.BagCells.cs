@@ -96,8 +96,6 @@ public partial class COPanelList : MonoBehaviour
                             hasDrag = true;
                             if (placeDragToId > 0)
                             {
-                                var orderIdFrom = GameSlot.dataBag.GetItemOrderId(startPositionId);
-                                var orderIdTo = GameSlot.dataBag.GetItemOrderId(endPositionId);
                                 var levelTo = GameSlot.dataBag.item[orderIdNow - 1].previewCombineResult.level;
                                 var energyStr = SentenceBank.GetStr("feed_exp", "");
                                 var levelStr = SentenceBank.GetStr("to_lv", "$n", levelTo);

@@ -13,7 +13,6 @@ public partial class COPanelList : MonoBehaviour
     {
         int posId = addPositionId;
         int orderId = GameSlot.dataBag.GetItemOrderId(posId);
-        int itemId = GameSlot.dataBag.GetItemId(posId);
         int lvBeforeAdd = GameSlot.dataBag.item[orderId - 1].lv;//forge前的lv
         int progress = GameSlot.dataBag.item[orderId - 1].exp;//forge前的progress值
         int progressBorderValue = GameSlot.dataBag.item[orderId - 1].exp;
@@ -215,7 +214,6 @@ public partial class COPanelList : MonoBehaviour
     {
         int posId = GameSlot.dataBag.currentChoosedPositionId;
         int orderId = GameSlot.dataBag.GetItemOrderId(posId);
-        int itemId = GameSlot.dataBag.GetItemId(posId);
         int lvBeforeAdd = GameSlot.dataBag.item[orderId - 1].lv;//forge前的lv
         if (GameStatus.CurrentSceneState != SceneState.playing_infopanel) return 1;
 
@@ -229,7 +227,6 @@ public partial class COPanelList : MonoBehaviour
         if (GameStatus.CurrentSceneState != SceneState.playing_infopanel) return;
         int posId = GameSlot.dataBag.currentChoosedPositionId;
         int orderId = GameSlot.dataBag.GetItemOrderId(posId);
-        int itemId = GameSlot.dataBag.GetItemId(posId);
         int lvBeforeAdd = GameSlot.dataBag.item[orderId - 1].lv;//forge前的lv
 
         int dissolveValue = (GameSlot.dataBag.GetTotalForgeAtkPlus() + 1) * 2;
@@ -283,7 +280,6 @@ public partial class COPanelList : MonoBehaviour
         //这种情况是pos为空，且没滑动过
         if (posId == 0) return;
 
-        GameSlot.dataBag.GetItemId(posId);
         itemLv = GameSlot.dataBag.item[itemOrderId - 1].lv;
 
         itemNameText.text = GameSlot.dataBag.item[itemOrderId - 1].Name;

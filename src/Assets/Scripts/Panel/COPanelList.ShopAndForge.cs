@@ -779,7 +779,6 @@ public partial class COPanelList : MonoBehaviour
 	{
 		int currentChoosedPositionId = GameSlot.dataBag.currentChoosedPositionId;
 		int itemOrderId = GameSlot.dataBag.GetItemOrderId(currentChoosedPositionId);
-		int id = GameSlot.dataBag.GetItemId(currentChoosedPositionId);
 		int lv = GameSlot.dataBag.item[itemOrderId - 1].lv;
 		if (GameStatus.CurrentSceneState != SceneState.playing_infopanel)
 		{
@@ -818,7 +817,6 @@ public partial class COPanelList : MonoBehaviour
 		}
 		int currentChoosedPositionId = GameSlot.dataBag.currentChoosedPositionId;
 		int itemOrderId = GameSlot.dataBag.GetItemOrderId(currentChoosedPositionId);
-		int id = GameSlot.dataBag.GetItemId(currentChoosedPositionId);
 		int lv = GameSlot.dataBag.item[itemOrderId - 1].lv;
 		if (lv >= 300)
 		{
