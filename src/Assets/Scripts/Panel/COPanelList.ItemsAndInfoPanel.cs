@@ -11,8 +11,7 @@ public partial class COPanelList : MonoBehaviour
 
     int ItemAddProgress(int addPositionId, int forgeAtk, bool isAuto = false, bool isMute = false, bool isBite = false, int maxLv = -1, int minLv = -1)
     {
-        int posId = addPositionId;
-        int orderId = GameSlot.dataBag.GetItemOrderId(posId);
+        int orderId = GameSlot.dataBag.GetItemOrderId(addPositionId);
         int lvBeforeAdd = GameSlot.dataBag.item[orderId - 1].lv;//forge前的lv
         int progress = GameSlot.dataBag.item[orderId - 1].exp;//forge前的progress值
         int progressBorderValue = GameSlot.dataBag.item[orderId - 1].exp;
