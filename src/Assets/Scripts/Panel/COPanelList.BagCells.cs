@@ -7,11 +7,11 @@ public partial class COPanelList : MonoBehaviour
         var result = 0;
         if (cp.x > 30f && cp.x < 510f && cp.y > 150f && cp.y < 630f)
         {
-            var module = ((Mathf.RoundToInt(cp.y) - bubbleHeight) % 120);
+            var yInCell = ((Mathf.RoundToInt(cp.y) - bubbleHeight) % 120);
 
-            if (module >= 1 && module <= 60)
+            if (yInCell >= 1 && yInCell <= 60)
                 result = 2; //up
-            else if (module >= 61 && module <= 118) result = 1; //down
+            else if (yInCell >= 61 && yInCell <= 118) result = 1; //down
             return result;
         }
 
@@ -85,7 +85,7 @@ public partial class COPanelList : MonoBehaviour
                 {
                     endPosition = Input.mousePosition;
                     endPositionId = GetCellClickPosition(Input.mousePosition);
-                    var resultInt = GetUpOrDown(Input.mousePosition);
+                    var dropSide = GetUpOrDown(Input.mousePosition);
                     var dragFromId = GameSlot.dataBag.GetItemId(startPositionId);
                     var placeDragToId = GameSlot.dataBag.GetItemId(endPositionId);
                     var orderIdNow = GameSlot.dataBag.GetItemOrderId(endPositionId);
@@ -96,13 +96,11 @@ public partial class COPanelList : MonoBehaviour
                             hasDrag = true;
                             if (placeDragToId > 0)
                             {
-                                var orderIdFrom = GameSlot.dataBag.GetItemOrderId(startPositionId);
-                                var orderIdTo = GameSlot.dataBag.GetItemOrderId(endPositionId);
                                 var levelTo = GameSlot.dataBag.item[orderIdNow - 1].previewCombineResult.level;
                                 var energyStr = SentenceBank.GetStr("feed_exp", "");
                                 var levelStr = SentenceBank.GetStr("to_lv", "$n", levelTo);
                                 CombineRule combResult = MapDataLib.mdItemLib.GetNewItemId(dragFromId, placeDragToId);
-                                var newItemT1 = combResult.c;
+                                var newItemId = combResult.c;
                                 var needFurtherCheck = false;
                                 if (placeDragToId <= 9 && dragFromId > 9)
                                     needFurtherCheck = true;
@@ -111,7 +109,7 @@ public partial class COPanelList : MonoBehaviour
                                 else if (needFurtherCheck)
                                     bagCellBoardCanvas.dragHintId = new Vector2Int(startPositionId, placeDragToId);
                                 else
-                                    bagCellBoardCanvas.dragHintId = new Vector2Int(startPositionId, newItemT1);
+                                    bagCellBoardCanvas.dragHintId = new Vector2Int(startPositionId, newItemId);
                                 if (dragFromId == 8 && placeDragToId != 8)
                                 {
                                     if (MapDataLib.mdItemLib.item[placeDragToId - 1].isLive == 0
@@ -129,10 +127,10 @@ public partial class COPanelList : MonoBehaviour
                                 {
                                     var targetItemName = SentenceBank.GetStr(combResult.hintType.ToString()) +
                                                          SentenceBank.GetStr("lv_n", "$n", levelTo);
-                                    var targetName = MapDataLib.mdItemLib.item[newItemT1 - 1].name;
-                                    var str1 = targetItemName + targetName;
-                                    var str2 = energyStr + "\n" + levelStr;
-                                    if (newItemT1 != placeDragToId)
+                                    var targetName = MapDataLib.mdItemLib.item[newItemId - 1].name;
+                                    var combineHint = targetItemName + targetName;
+                                    var feedHint = energyStr + "\n" + levelStr;
+                                    if (newItemId != placeDragToId)
                                     {
                                         if (GameSlot.IsOpenAdvanceCombine)
                                         {
@@ -142,15 +140,15 @@ public partial class COPanelList : MonoBehaviour
                                                 dragHintBack[1].transform.localScale = Vector3.one;
                                                 dragHintBack[1].transform.localPosition =
                                                     nowDragCenterPosition + new Vector3(0, 100f, 0);
-                                                dragHintText[1].text = str2;
+                                                dragHintText[1].text = feedHint;
                                             }
                                             else if (GameStatus.currentCombineMode == CombineBtnMode.stable)
                                             {
-                                                if (resultInt == 1 || resultInt == 2)
+                                                if (dropSide == 1 || dropSide == 2)
                                                 {
-                                                    dragHintText[0].text = str1;
-                                                    dragHintText[1].text = str2;
-                                                    if (resultInt == 1)
+                                                    dragHintText[0].text = combineHint;
+                                                    dragHintText[1].text = feedHint;
+                                                    if (dropSide == 1)
                                                     {
                                                         dragHintBack[0].transform.localPosition =
                                                             nowDragCenterPosition + new Vector3(0, 100f, 0);
@@ -160,9 +158,9 @@ public partial class COPanelList : MonoBehaviour
                                                         dragHintBack[0].transform.localScale = Vector3.one * 1.2f;
                                                         dragHintBack[1].transform.localScale = Vector3.one * 0.8f;
                                                         bagCellBoardCanvas.dragHintId =
-                                                            new Vector2Int(startPositionId, newItemT1);
+                                                            new Vector2Int(startPositionId, newItemId);
                                                     }
-                                                    else if (resultInt == 2)
+                                                    else if (dropSide == 2)
                                                     {
                                                         dragHintBack[0].transform.localPosition
                                                             = new Vector3(-180f + (endPositionId - 1) % 4 * 120f,
@@ -185,7 +183,7 @@ public partial class COPanelList : MonoBehaviour
                                             {
                                                 dragHintBack[0].transform.localPosition =
                                                     nowDragCenterPosition + new Vector3(0, 100f, 0);
-                                                dragHintText[0].text = str1;
+                                                dragHintText[0].text = combineHint;
                                                 dragHintBack[0].transform.localScale = Vector3.one;
                                                 dragHintBack[1].transform.localScale = Vector3.zero;
                                             }
@@ -195,7 +193,7 @@ public partial class COPanelList : MonoBehaviour
                                                 dragHintBack[1].transform.localScale = Vector3.one;
                                                 dragHintBack[1].transform.localPosition =
                                                     nowDragCenterPosition + new Vector3(0, 100f, 0);
-                                                dragHintText[1].text = str2;
+                                                dragHintText[1].text = feedHint;
                                                 bagCellBoardCanvas.dragHintId =
                                                     new Vector2Int(startPositionId, placeDragToId);
                                             }
@@ -206,7 +204,7 @@ public partial class COPanelList : MonoBehaviour
                                             {
                                                 dragHintBack[0].transform.localPosition =
                                                     nowDragCenterPosition + new Vector3(0, 100f, 0);
-                                                dragHintText[0].text = str1;
+                                                dragHintText[0].text = combineHint;
                                                 dragHintBack[0].transform.localScale = Vector3.one;
                                                 dragHintBack[1].transform.localScale = Vector3.zero;
                                             }
@@ -216,7 +214,7 @@ public partial class COPanelList : MonoBehaviour
                                                 dragHintBack[1].transform.localScale = Vector3.one;
                                                 dragHintBack[1].transform.localPosition =
                                                     nowDragCenterPosition + new Vector3(0, 100f, 0);
-                                                dragHintText[1].text = str2;
+                                                dragHintText[1].text = feedHint;
                                                 Debug.Log("会遇到这个分支吗？");
                                             }
                                         }
@@ -227,7 +225,7 @@ public partial class COPanelList : MonoBehaviour
                                         dragHintBack[1].transform.localScale = Vector3.one;
                                         dragHintBack[1].transform.localPosition =
                                             nowDragCenterPosition + new Vector3(0, 100f, 0);
-                                        dragHintText[1].text = str2;
+                                        dragHintText[1].text = feedHint;
                                     }
                                 }
                                 else
@@ -295,7 +293,7 @@ public partial class COPanelList : MonoBehaviour
                 ) //is click down then up, not cancle drag from left button
                 {
                     hasClickDown = false;
-                    var resultInt = GetUpOrDown(Input.mousePosition);
+                    var dropSide = GetUpOrDown(Input.mousePosition);
                     endPosition = Input.mousePosition;
                     if (Vector3.Distance(startPosition, endPosition) <= 30f) //not so far
                     {
@@ -414,13 +412,13 @@ public partial class COPanelList : MonoBehaviour
                                     }
 
                                     if (!GameSlot.IsOpenAdvanceCombine)
-                                        resultInt = 1;
+                                        dropSide = 1;
                                     else if (GameStatus.currentCombineMode != CombineBtnMode.stable)
                                     {
                                         if (GameStatus.currentCombineMode == CombineBtnMode.combine_first)
-                                            resultInt = 1;
+                                            dropSide = 1;
                                         else if (GameStatus.currentCombineMode == CombineBtnMode.feed_first)
-                                            resultInt = 2;
+                                            dropSide = 2;
                                     }
 
                                     var combineHintType =
@@ -429,12 +427,12 @@ public partial class COPanelList : MonoBehaviour
                                         combineHintType == CombineHintType.none
                                     )
                                     {
-                                        CombineTwoItem(startPositionId, endPositionId, resultInt);
+                                        CombineTwoItem(startPositionId, endPositionId, dropSide);
                                     }
                                     else
                                     {
                                         if (GameSlot.IsOpenAdvanceCombine)
-                                            CombineTwoItem(startPositionId, endPositionId, resultInt);
+                                            CombineTwoItem(startPositionId, endPositionId, dropSide);
                                         else
                                             //only, when OpenAdavnceCombine is false,we force combine caombineTest fails.
                                             CombineTwoItem(startPositionId, endPositionId, 2);
@@ -500,15 +498,15 @@ public partial class COPanelList : MonoBehaviour
                         }
                         else
                         {
-                            var getLv = GameSlot.dataBag.item[orderId - 1].lv;
-                            var getName = GameSlot.dataBag.item[orderId - 1].Name;
+                            var thrownItemLv = GameSlot.dataBag.item[orderId - 1].lv;
+                            var thrownItemName = GameSlot.dataBag.item[orderId - 1].Name;
                             if (endPosition.y < 480f)
                             {
                                 GameSlot.ToConfirmThrowItemOrderId =
                                     GameSlot.dataBag.GetItemOrderId(startPositionId);
                                 var itemName = GameSlot.dataBag.item[GameSlot.ToConfirmThrowItemOrderId - 1].Name;
                                 COMsgbox.newMsgBoxList.Add(new MsgBox(SentenceBank.GetStr("confirm_throw_title"),
-                                    SentenceBank.GetStr("confirm_throw_sentence2", "$i", getName),
+                                    SentenceBank.GetStr("confirm_throw_sentence2", "$i", thrownItemName),
                                     SystemFunctionType.confirmThrowItem));
                             }
                             else if (endPosition.x <= 270f) //left bottom
@@ -541,7 +539,7 @@ public partial class COPanelList : MonoBehaviour
                                     var tempItem = new DataItem(GameSlot.dataBag.item[orderId - 1]);
                                     GameSlot.dataBag.RemoveItemByOrder(orderId);
                                     GameSlot.dataBag.hero.RemoveHP(
-                                        MapDataLib.mdItemLib.GetThrowAtkValueByIdAndLv(itemId, getLv) * 2,
+                                        MapDataLib.mdItemLib.GetThrowAtkValueByIdAndLv(itemId, thrownItemLv) * 2,
                                         Random.Range(2, 6), 0, true, 1f, 21);
                                     SuperTextBullet.superTextBulletList.Add(new SuperTextBullet(
                                         SentenceBank.GetStr("abyss_throw_attack"), 39, new Color(0.7f, 0.2f, 0.2f),
@@ -569,14 +567,14 @@ public partial class COPanelList : MonoBehaviour
                                                 COMsgbox.newMsgBoxList.Add(new MsgBox(
                                                     SentenceBank.GetStr("abyss_eat_wrong_ignore_title"),
                                                     SentenceBank.GetStr("abyss_eat_wrong_ignore_desc", "$n",
-                                                        masterMonsterName).Replace("$f", getName),
+                                                        masterMonsterName).Replace("$f", thrownItemName),
                                                     SystemFunctionType.none));
                                             else
                                             {
                                                 COMsgbox.newMsgBoxList.Add(new MsgBox(
                                                     SentenceBank.GetStr("abyss_eat_wrong_title"),
                                                     SentenceBank.GetStr("abyss_eat_wrong_desc", "$n", masterMonsterName)
-                                                        .Replace("$f", getName),
+                                                        .Replace("$f", thrownItemName),
                                                     SystemFunctionType.none));
                                                 GameSlot.dataBag.hero.RecoverFromFood(tempItem, ThrowItemFromType.bag);
                                                 UpdateAbyssBasicValue();
@@ -622,7 +620,7 @@ public partial class COPanelList : MonoBehaviour
                                     var tempItem = new DataItem(GameSlot.dataBag.item[orderId - 1]);
                                     GameSlot.dataBag.RemoveItemByOrder(orderId);
                                     GameSlot.dataBag.monster.RemoveHP(
-                                        MapDataLib.mdItemLib.GetThrowAtkValueByIdAndLv(itemId, getLv) * 2,
+                                        MapDataLib.mdItemLib.GetThrowAtkValueByIdAndLv(itemId, thrownItemLv) * 2,
                                         Random.Range(2, 6), 0, true, 1f, 21);
                                     SuperTextBullet.superTextBulletList.Add(new SuperTextBullet(
                                         SentenceBank.GetStr("abyss_throw_attack"), 39, new Color(0.7f, 0.2f, 0.2f),
@@ -649,7 +647,7 @@ public partial class COPanelList : MonoBehaviour
                                             COMsgbox.newMsgBoxList.Add(new MsgBox(
                                                 SentenceBank.GetStr("abyss_monster_pick_up_fail_title"),
                                                 SentenceBank.GetStr("abyss_monster_pick_up_food_ignore", "$n",
-                                                    targetedMonsterName).Replace("$f", getName),
+                                                    targetedMonsterName).Replace("$f", thrownItemName),
                                                 SystemFunctionType.none));
                                         }
                                         else
@@ -657,7 +655,7 @@ public partial class COPanelList : MonoBehaviour
                                             COMsgbox.newMsgBoxList.Add(new MsgBox(
                                                 SentenceBank.GetStr("abyss_monster_pick_up_title"),
                                                 SentenceBank.GetStr("abyss_monster_pick_up_food", "$n",
-                                                    targetedMonsterName).Replace("$f", getName),
+                                                    targetedMonsterName).Replace("$f", thrownItemName),
                                                 SystemFunctionType.none));
                                             GameSlot.dataBag.monster.RecoverFromFood(tempItem, ThrowItemFromType.bag);
                                             UpdateAbyssBasicValue();

@@ -11,9 +11,7 @@ public partial class COPanelList : MonoBehaviour
 
     int ItemAddProgress(int addPositionId, int forgeAtk, bool isAuto = false, bool isMute = false, bool isBite = false, int maxLv = -1, int minLv = -1)
     {
-        int posId = addPositionId;
-        int orderId = GameSlot.dataBag.GetItemOrderId(posId);
-        int itemId = GameSlot.dataBag.GetItemId(posId);
+        int orderId = GameSlot.dataBag.GetItemOrderId(addPositionId);
         int lvBeforeAdd = GameSlot.dataBag.item[orderId - 1].lv;//forge前的lv
         int progress = GameSlot.dataBag.item[orderId - 1].exp;//forge前的progress值
         int progressBorderValue = GameSlot.dataBag.item[orderId - 1].exp;
@@ -49,7 +47,7 @@ public partial class COPanelList : MonoBehaviour
 
         GameSlot.dataBag.item[orderId - 1].exp = itemNewData.progress;
 
-        Vector3 dropStr = new Vector3(UnityEngine.Random.Range(-150, 150), UnityEngine.Random.Range(-270, 270), 0);
+        Vector3 dropEffectPosition = new Vector3(UnityEngine.Random.Range(-150, 150), UnityEngine.Random.Range(-270, 270), 0);
 
         if (!isAuto && !isMute)
         {
@@ -62,7 +60,7 @@ public partial class COPanelList : MonoBehaviour
             }
             else
             {
-                if (GameSlot.isForgeEffectOn) GameStatus.itemPanelEffectList.Add(new ItemPanelEffect(ParticleEffectsType.dissolve, 1f, dropStr));
+                if (GameSlot.isForgeEffectOn) GameStatus.itemPanelEffectList.Add(new ItemPanelEffect(ParticleEffectsType.dissolve, 1f, dropEffectPosition));
                 GameSound.PlayForgeSoundByMode(1, 2);
                 SuperTextBullet.superTextBulletList.Add(new SuperTextBullet(SuperTextBulletType.drop, forgeAtk.ToString(), 39, new Color(0.2f, 0.5f, 0.2f), this.forgeResultPosition, "", 0.5f));
             }
@@ -73,14 +71,14 @@ public partial class COPanelList : MonoBehaviour
             if (!isMute)
             {
                 //自动Forge的Lv提示Text显示在物品旁边，否则显示在itemReport那里
-                string nums = SentenceBank.GetStr("lv", "") + "+" + (itemNewData.level - lvBeforeAdd);
+                string lvUpStr = SentenceBank.GetStr("lv", "") + "+" + (itemNewData.level - lvBeforeAdd);
                 if (isAuto)
                 {
-                    SuperTextBullet.superTextBulletList.Add(new SuperTextBullet(nums, 39, new Color(0.7f, 0.2f, 0.2f), this.bagCellBoardCanvas.cellCenterPosition[addPositionId - 1], "", 0.5f));
+                    SuperTextBullet.superTextBulletList.Add(new SuperTextBullet(lvUpStr, 39, new Color(0.7f, 0.2f, 0.2f), this.bagCellBoardCanvas.cellCenterPosition[addPositionId - 1], "", 0.5f));
                 }
                 else
                 {
-                    SuperTextBullet.superTextBulletList.Add(new SuperTextBullet(nums, 39, new Color(0.7f, 0.2f, 0.2f), this.itemLvUpReportPosition, "", 0.5f));
+                    SuperTextBullet.superTextBulletList.Add(new SuperTextBullet(lvUpStr, 39, new Color(0.7f, 0.2f, 0.2f), this.itemLvUpReportPosition, "", 0.5f));
 
                     if (GameSlot.isForgeEffectOn) GameStatus.itemPanelEffectList.Add(new ItemPanelEffect(ParticleEffectsType.forge, 2f, Vector3.zero));
                 }
@@ -95,7 +93,7 @@ public partial class COPanelList : MonoBehaviour
 
             if (!isMute)
             {
-                if (GameSlot.isForgeEffectOn) GameStatus.itemPanelEffectList.Add(new ItemPanelEffect(ParticleEffectsType.dissolve, 2f, dropStr));
+                if (GameSlot.isForgeEffectOn) GameStatus.itemPanelEffectList.Add(new ItemPanelEffect(ParticleEffectsType.dissolve, 2f, dropEffectPosition));
             }
 
             //熔解至零级，移除物品
@@ -215,7 +213,6 @@ public partial class COPanelList : MonoBehaviour
     {
         int posId = GameSlot.dataBag.currentChoosedPositionId;
         int orderId = GameSlot.dataBag.GetItemOrderId(posId);
-        int itemId = GameSlot.dataBag.GetItemId(posId);
         int lvBeforeAdd = GameSlot.dataBag.item[orderId - 1].lv;//forge前的lv
         if (GameStatus.CurrentSceneState != SceneState.playing_infopanel) return 1;
 
@@ -229,7 +226,6 @@ public partial class COPanelList : MonoBehaviour
         if (GameStatus.CurrentSceneState != SceneState.playing_infopanel) return;
         int posId = GameSlot.dataBag.currentChoosedPositionId;
         int orderId = GameSlot.dataBag.GetItemOrderId(posId);
-        int itemId = GameSlot.dataBag.GetItemId(posId);
         int lvBeforeAdd = GameSlot.dataBag.item[orderId - 1].lv;//forge前的lv
 
         int dissolveValue = (GameSlot.dataBag.GetTotalForgeAtkPlus() + 1) * 2;
@@ -283,7 +279,6 @@ public partial class COPanelList : MonoBehaviour
         //这种情况是pos为空，且没滑动过
         if (posId == 0) return;
 
-        GameSlot.dataBag.GetItemId(posId);
         itemLv = GameSlot.dataBag.item[itemOrderId - 1].lv;
 
         itemNameText.text = GameSlot.dataBag.item[itemOrderId - 1].Name;
@@ -320,9 +315,9 @@ public partial class COPanelList : MonoBehaviour
         this.bagLvText.text = bagLevel.ToString();
 
     }
-    void RemoveItem(int removePositionId1)
+    void RemoveItem(int removePositionId)
     {
-        int orderId = GameSlot.dataBag.GetItemOrderId(removePositionId1);
+        int orderId = GameSlot.dataBag.GetItemOrderId(removePositionId);
         GameSlot.dataBag.RemoveItemByOrder(orderId);
 
     }
@@ -521,9 +516,9 @@ public partial class COPanelList : MonoBehaviour
             if (Mathf.Abs(itemProgressBar.transform.localScale.x - GameStatus.targetItemProgressList[0].x * 1f / GameStatus.targetItemProgressList[0].y) > 0.001f)
             {
                 itemProgressBar.transform.localScale = Vector3.Lerp(itemProgressBar.transform.localScale, new Vector3(GameStatus.targetItemProgressList[0].x * 1f / GameStatus.targetItemProgressList[0].y, 1f, 1f), Mathf.Min(1f, bar_trans_speed * Time.deltaTime * GameStatus.targetItemProgressList.Count));
-                int a = Mathf.RoundToInt(itemProgressBar.transform.localScale.x * GameStatus.targetItemProgressList[0].y);
-                int b = GameStatus.targetItemProgressList[0].y;
-                itemProgressValueText.text = a + "/" + b;
+                int shownValue = Mathf.RoundToInt(itemProgressBar.transform.localScale.x * GameStatus.targetItemProgressList[0].y);
+                int maxValue = GameStatus.targetItemProgressList[0].y;
+                itemProgressValueText.text = shownValue + "/" + maxValue;
             }
             else
             {
@@ -540,9 +535,9 @@ public partial class COPanelList : MonoBehaviour
             if (Mathf.Abs(bagEnergyBar.transform.localScale.x - GameStatus.targetBagEnergyList[0].x * 1f / GameStatus.targetBagEnergyList[0].y) > 0.001f)
             {
                 bagEnergyBar.transform.localScale = Vector3.Lerp(bagEnergyBar.transform.localScale, new Vector3(GameStatus.targetBagEnergyList[0].x * 1f / GameStatus.targetBagEnergyList[0].y, 1f, 1f), Mathf.Min(1f, bar_trans_speed * Time.deltaTime * GameStatus.targetBagEnergyList.Count));
-                int a = Mathf.RoundToInt(bagEnergyBar.transform.localScale.x * GameStatus.targetBagEnergyList[0].y);
-                int b = GameStatus.targetBagEnergyList[0].y;
-                bagEnergyText.text = a + "/" + b;
+                int shownValue = Mathf.RoundToInt(bagEnergyBar.transform.localScale.x * GameStatus.targetBagEnergyList[0].y);
+                int maxValue = GameStatus.targetBagEnergyList[0].y;
+                bagEnergyText.text = shownValue + "/" + maxValue;
             }
             else
             {
@@ -556,9 +551,9 @@ public partial class COPanelList : MonoBehaviour
             if (Mathf.Abs(bagExpBar.transform.localScale.x - GameStatus.targetBagExpList[0].x * 1f / GameStatus.targetBagExpList[0].y) > 0.001f)
             {
                 bagExpBar.transform.localScale = Vector3.Lerp(bagExpBar.transform.localScale, new Vector3(GameStatus.targetBagExpList[0].x * 1f / GameStatus.targetBagExpList[0].y, 1f, 1f), Mathf.Min(1f, bar_trans_speed * Time.deltaTime * GameStatus.targetBagExpList.Count));
-                int a = Mathf.RoundToInt(bagExpBar.transform.localScale.x * GameStatus.targetBagExpList[0].y);
-                int b = GameStatus.targetBagExpList[0].y;
-                bagExpText.text = a + "/" + b;
+                int shownValue = Mathf.RoundToInt(bagExpBar.transform.localScale.x * GameStatus.targetBagExpList[0].y);
+                int maxValue = GameStatus.targetBagExpList[0].y;
+                bagExpText.text = shownValue + "/" + maxValue;
             }
             else
             {

@@ -28,13 +28,13 @@ public partial class COPanelList : MonoBehaviour
 				if (Vector3.Distance(COPanelList.startPosition, COPanelList.endPosition) <= 30f)
 				{
 					COPanelList.startPositionId = this.GetCellClickPosition(Input.mousePosition);
-					bool flag = false;
+					bool isSameCellAgain = false;
 					if (COPanelList.startPositionId == COPanelList.prePositionId)
 					{
-						flag = true;
+						isSameCellAgain = true;
 					}
 					COPanelList.prePositionId = COPanelList.startPositionId;
-					COPanelList.prePositionCD = 0.3f;
+					COPanelList.prePositionCD = COPanelList.doubleClickDelta;
 					if (GameStatus.CurrentSceneState == SceneState.abyss_shop_buy)
 					{
 						if (GameSlot.shop.GetItemOrderId(COPanelList.startPositionId) == 0)
@@ -44,26 +44,26 @@ public partial class COPanelList : MonoBehaviour
 						else
 						{
 							GameSlot.shop.currentChoosedPositionId = COPanelList.startPositionId;
-							if (flag)
+							if (isSameCellAgain)
 							{
 								this.ClickYesInShop();
 							}
 							else
 							{
-								string text = "";
+								string shopkeeperLine = "";
 								if (GameSlot.shop.CurrentItem.PriceCoef < 0.1f)
 								{
-									text = text + SentenceBank.GetStr("abyss_shoper", "", "") + ":\"" + SentenceBank.GetStr("abyss_trash_item_buy", "", "") + "\"";
+									shopkeeperLine = shopkeeperLine + SentenceBank.GetStr("abyss_shoper", "", "") + ":\"" + SentenceBank.GetStr("abyss_trash_item_buy", "", "") + "\"";
 								}
 								else if (GameSlot.shop.CurrentItem.PriceCoef < 0.99f)
 								{
-									text = text + SentenceBank.GetStr("abyss_shoper", "", "") + ":\"" + SentenceBank.GetStr("abyss_bad_item_buy", "", "") + "\"";
+									shopkeeperLine = shopkeeperLine + SentenceBank.GetStr("abyss_shoper", "", "") + ":\"" + SentenceBank.GetStr("abyss_bad_item_buy", "", "") + "\"";
 								}
 								else if (GameSlot.shop.CurrentItem.PriceCoef > 1.01f)
 								{
-									text = text + SentenceBank.GetStr("abyss_shoper", "", "") + ":\"" + SentenceBank.GetStr("abyss_good_item_buy", "", "") + "\"";
+									shopkeeperLine = shopkeeperLine + SentenceBank.GetStr("abyss_shoper", "", "") + ":\"" + SentenceBank.GetStr("abyss_good_item_buy", "", "") + "\"";
 								}
-								SuperTextBullet.superTextBulletList.Add(new SuperTextBullet(text, 32, new Color(0.7f, 0.2f, 0.2f), new Vector3(0f, -100f, 0f), "", 0.5f, false, 0));
+								SuperTextBullet.superTextBulletList.Add(new SuperTextBullet(shopkeeperLine, 32, new Color(0.7f, 0.2f, 0.2f), new Vector3(0f, -100f, 0f), "", 0.5f, false, 0));
 							}
 						}
 					}
@@ -74,34 +74,34 @@ public partial class COPanelList : MonoBehaviour
 					else
 					{
 						GameSlot.dataBag.currentChoosedPositionId = COPanelList.startPositionId;
-						if (flag)
+						if (isSameCellAgain)
 						{
 							this.ClickYesInShop();
 						}
 						else
 						{
-							string text2 = "";
+							string shopkeeperLine = "";
 							if (GameSlot.dataBag.CurrentItem.id <= 9)
 							{
-								text2 = text2 + SentenceBank.GetStr("abyss_shoper", "", "") + ":\"" + SentenceBank.GetStr("abyss_refuse_buy_crystal", "", "") + "\"";
+								shopkeeperLine = shopkeeperLine + SentenceBank.GetStr("abyss_shoper", "", "") + ":\"" + SentenceBank.GetStr("abyss_refuse_buy_crystal", "", "") + "\"";
 							}
 							else if (GameSlot.dataBag.CurrentItem.IsLive > 0)
 							{
-								text2 = text2 + SentenceBank.GetStr("abyss_shoper", "", "") + ":\"" + SentenceBank.GetStr("abyss_shop_cannot_sell_alive", "", "") + "\"";
+								shopkeeperLine = shopkeeperLine + SentenceBank.GetStr("abyss_shoper", "", "") + ":\"" + SentenceBank.GetStr("abyss_shop_cannot_sell_alive", "", "") + "\"";
 							}
 							else if (GameSlot.dataBag.CurrentItem.PriceCoef < 0.1f)
 							{
-								text2 = text2 + SentenceBank.GetStr("abyss_shoper", "", "") + ":\"" + SentenceBank.GetStr("abyss_trash_item_sell", "", "") + "\"";
+								shopkeeperLine = shopkeeperLine + SentenceBank.GetStr("abyss_shoper", "", "") + ":\"" + SentenceBank.GetStr("abyss_trash_item_sell", "", "") + "\"";
 							}
 							else if (GameSlot.dataBag.CurrentItem.PriceCoef < 0.99f)
 							{
-								text2 = text2 + SentenceBank.GetStr("abyss_shoper", "", "") + ":\"" + SentenceBank.GetStr("abyss_bad_item_sell", "", "") + "\"";
+								shopkeeperLine = shopkeeperLine + SentenceBank.GetStr("abyss_shoper", "", "") + ":\"" + SentenceBank.GetStr("abyss_bad_item_sell", "", "") + "\"";
 							}
 							else if (GameSlot.dataBag.CurrentItem.PriceCoef > 1.01f)
 							{
-								text2 = text2 + SentenceBank.GetStr("abyss_shoper", "", "") + ":\"" + SentenceBank.GetStr("abyss_good_item_sell", "", "") + "\"";
+								shopkeeperLine = shopkeeperLine + SentenceBank.GetStr("abyss_shoper", "", "") + ":\"" + SentenceBank.GetStr("abyss_good_item_sell", "", "") + "\"";
 							}
-							SuperTextBullet.superTextBulletList.Add(new SuperTextBullet(text2, 32, new Color(0.7f, 0.2f, 0.2f), new Vector3(0f, -100f, 0f), "", 0.5f, false, 0));
+							SuperTextBullet.superTextBulletList.Add(new SuperTextBullet(shopkeeperLine, 32, new Color(0.7f, 0.2f, 0.2f), new Vector3(0f, -100f, 0f), "", 0.5f, false, 0));
 						}
 					}
 					this.UpdateShopItemInfo();
@@ -264,13 +264,13 @@ public partial class COPanelList : MonoBehaviour
 		}
 		else if (GameStatus.CurrentPlayMode == PlayMode.scene)
 		{
-			int num = 0;
+			int throwJumpResult = 0;
 			if (GameSlot.current_mss.throwJumpToList.Count > 0)
 			{
 				Debug.Log("has throw switch");
-				num = GameSlot.current_mss.CheckThrowJump(id, lv);
+				throwJumpResult = GameSlot.current_mss.CheckThrowJump(id, lv);
 			}
-			if (num == 0)
+			if (throwJumpResult == 0)
 			{
 				Debug.Log("not match throw switch");
 				GameSlot.manualThrowOutItem.Add(new Vector2Int(id, lv));
@@ -283,83 +283,77 @@ public partial class COPanelList : MonoBehaviour
 		int itemOrderId = GameSlot.dataBag.GetItemOrderId(costPositionId);
 		int itemId = GameSlot.dataBag.GetItemId(costPositionId);
 		int itemId2 = GameSlot.dataBag.GetItemId(leftPositionId);
-		int lv = 0;
+		int combineValue = 0;
 		int itemOrderId2 = GameSlot.dataBag.GetItemOrderId(leftPositionId);
 		int lv2 = GameSlot.dataBag.item[itemOrderId2 - 1].lv;
 		int exp = GameSlot.dataBag.item[itemOrderId2 - 1].exp;
-		lv = GameSlot.dataBag.ValueOfCombine(itemOrderId);
-		int num = costPositionId;
+		combineValue = GameSlot.dataBag.ValueOfCombine(itemOrderId);
 		GameStatus.itemPanelEffectList.Add(new ItemPanelEffect(ParticleEffectsType.dissolve, 2f, Vector3.zero));
 		GameStatus.itemPanelEffectList.Add(new ItemPanelEffect(ParticleEffectsType.forge, 1f, Vector3.zero));
-		int c = MapDataLib.mdItemLib.GetNewItemId(itemId, itemId2).c;
-		ItemNewData newItemData = MapDataLib.mdItemLib.GetNewItemData(lv2, exp, lv, GameSlot.dataBag.bagLevel * 10, 1);
-		int num2 = 9999;
-		if (MapDataLib.mdItemLib.item[c - 1].IsEquipment && !MapDataLib.mdItemLib.item[c - 1].IsWeapon)
+		int newItemId = MapDataLib.mdItemLib.GetNewItemId(itemId, itemId2).c;
+		ItemNewData newItemData = MapDataLib.mdItemLib.GetNewItemData(lv2, exp, combineValue, GameSlot.dataBag.bagLevel * 10, 1);
+		int maxLevel = 9999;
+		if (MapDataLib.mdItemLib.item[newItemId - 1].IsEquipment && !MapDataLib.mdItemLib.item[newItemId - 1].IsWeapon)
 		{
-			num2 = 999;
+			maxLevel = 999;
 		}
-		if (MapDataLib.mdItemLib.item[c - 1].IsArrowBag)
+		if (MapDataLib.mdItemLib.item[newItemId - 1].IsArrowBag)
 		{
-			num2 = 999;
+			maxLevel = 999;
 		}
-		if (newItemData.level > num2)
+		if (newItemData.level > maxLevel)
 		{
-			newItemData.level = num2;
-			newItemData.progress = Mathf.Min(newItemData.progress, MapDataLib.mdItemLib.GetExpNeedByLv(num2));
+			newItemData.level = maxLevel;
+			newItemData.progress = Mathf.Min(newItemData.progress, MapDataLib.mdItemLib.GetExpNeedByLv(maxLevel));
 		}
 		GameSlot.dataBag.item[itemOrderId2 - 1].lv = newItemData.level;
 		GameSlot.dataBag.item[itemOrderId2 - 1].exp = newItemData.progress;
 		if (newItemData.level > lv2)
 		{
-			SuperTextBullet.superTextBulletList.Add(new SuperTextBullet(string.Concat(new object[]
-			{
-				SentenceBank.GetStr("lv", "", ""),
-				"+",
-				newItemData.level - lv2
-			}), 39, new Color(0.7f, 0.2f, 0.2f), this.bagCellBoardCanvas.cellCenterPosition[COPanelList.endPositionId - 1], "", 0.5f, false, 0));
-			this.BagAddExp(COPanelList.endPositionId, Mathf.RoundToInt((float)newItemData.getExp * (float)(100 + GameSlot.dataBag.GetTotalExpBonus()) / 100f), false);
+			SuperTextBullet.superTextBulletList.Add(new SuperTextBullet(SentenceBank.GetStr("lv", "", "") + "+" + (newItemData.level - lv2), 39, new Color(0.7f, 0.2f, 0.2f), this.bagCellBoardCanvas.cellCenterPosition[COPanelList.endPositionId - 1], "", 0.5f, false, 0));
+			this.BagAddExp(COPanelList.endPositionId, Mathf.RoundToInt((float)newItemData.getExp * (100 + GameSlot.dataBag.GetTotalExpBonus()) / 100f), false);
 		}
 		if (newItemData.overflow > 0)
 		{
 			this.BagAddEnergy(newItemData.overflow, false);
 		}
 		// 为真时，新合成的道具替换原位置的道具
-		bool flag = false;
-		if (c != itemId2)
+		bool replaceWithNewItem = false;
+		if (newItemId != itemId2)
 		{
 			if (itemId > 9 && itemId2 <= 9)
 			{
-				flag = false;
+				replaceWithNewItem = false;
 			}
 			else if (side == 1)
 			{
-				flag = true;
+				replaceWithNewItem = true;
 			}
 			else
 			{
-				flag = false;
+				replaceWithNewItem = false;
 			}
 		}
 		else
 		{
-			flag = false;
+			replaceWithNewItem = false;
 		}
-		if (flag)
+		if (replaceWithNewItem)
 		{
-			GameSlot.dataBag.item[itemOrderId2 - 1].id = c;
+			GameSlot.dataBag.item[itemOrderId2 - 1].id = newItemId;
 			GameSlot.dataBag.boardHasChanged[leftPositionId - 1] = true;
-			this.RemoveItem(num);
+			this.RemoveItem(costPositionId);
 		}
 		else
 		{
-			this.RemoveItem(num);
+			this.RemoveItem(costPositionId);
 			this.bagCellBoardCanvas.itemIconUnitList[COPanelList.endPositionId - 1].ChangeValue();
 		}
-		this.bagCellBoardCanvas.combineCostPositionId = num;
+		this.bagCellBoardCanvas.combineCostPositionId = costPositionId;
 		this.UpdateCurrentBagValue();
-		if (flag)
+		if (replaceWithNewItem)
 		{
-			if (c <= 9)
+			if (newItemId <= 9)
 			{
 				GameSound.PlayCombineCrystalSound();
 				return;
@@ -445,24 +439,24 @@ public partial class COPanelList : MonoBehaviour
 			base.StopCoroutine("OpenPanelAutoForgeCR");
 			base.StopCoroutine("OpenPanelAutoDissolveCR");
 			int lv = GameSlot.dataBag.CurrentItem.lv;
-			float d = 0f;
-			for (int num = this.TryForge(true); num == 0; num = this.TryForge(true))
+			float timeStep = 0f;
+			for (int result = this.TryForge(true); result == 0; result = this.TryForge(true))
 			{
 				if (GameStatus.CurrentSceneState != SceneState.playing_infopanel)
 				{
 					break;
 				}
-				if (GameSlot.toShowMissionList.Count > 0 && GameSlot.IsLimitTimeStaticMission && GameSlot.missionCompleteCheckCD < 1E+08f)
+				if (GameSlot.toShowMissionList.Count > 0 && GameSlot.IsLimitTimeStaticMission && GameSlot.missionCompleteCheckCD < 100000000f)
 				{
 					if (GameSlot.IsOpenPanelRealTime)
 					{
-						d = 0.16f;
+						timeStep = 0.16f;
 					}
 					else
 					{
-						d = 0.016f;
+						timeStep = 0.016f;
 					}
-					GameSlot.missionCompleteCheckCD -= d;
+					GameSlot.missionCompleteCheckCD -= timeStep;
 					if (GameSlot.missionCompleteCheckCD < 0f)
 					{
 						this.CloseInfoPanel();
@@ -503,21 +497,21 @@ public partial class COPanelList : MonoBehaviour
 		{
 			return;
 		}
-		int num = this.TryDissolve(true);
-		float d = 0f;
-		while (num == 0)
+		int result = this.TryDissolve(true);
+		float timeStep = 0f;
+		while (result == 0)
 		{
-			if (GameSlot.toShowMissionList.Count > 0 && GameSlot.IsLimitTimeStaticMission && GameSlot.missionCompleteCheckCD < 1E+08f)
+			if (GameSlot.toShowMissionList.Count > 0 && GameSlot.IsLimitTimeStaticMission && GameSlot.missionCompleteCheckCD < 100000000f)
 			{
 				if (GameSlot.IsOpenPanelRealTime)
 				{
-					d = 0.16f;
+					timeStep = 0.16f;
 				}
 				else
 				{
-					d = 0.016f;
+					timeStep = 0.016f;
 				}
-				GameSlot.missionCompleteCheckCD -= d;
+				GameSlot.missionCompleteCheckCD -= timeStep;
 				if (GameSlot.missionCompleteCheckCD < 0f)
 				{
 					this.CloseInfoPanel();
@@ -528,7 +522,7 @@ public partial class COPanelList : MonoBehaviour
 			{
 				break;
 			}
-			num = this.TryDissolve(true);
+			result = this.TryDissolve(true);
 		}
 		if (GameSlot.dissolveUntilTargetLv)
 		{
@@ -554,7 +548,7 @@ public partial class COPanelList : MonoBehaviour
 	public void OpenPanelAutoForge()
 	{
 		GameSlot.shousu_time.Add(Time.time);
-		if (GameSlot.shousu_time.Count > 10)
+		if (GameSlot.shousu_time.Count > GameSlot.ShouSuTimeListMaxCount)
 		{
 			GameSlot.shousu_time.RemoveAt(0);
 			this.shousuText.text = "每秒点击次数=" + GameSlot.ClickPerSecond;
@@ -589,15 +583,15 @@ public partial class COPanelList : MonoBehaviour
 	{
 		if (GameStatus.CurrentPlayMode == PlayMode.scene)
 		{
-			float f = 0f;
-			while (f <= 0.5f)
+			float t = 0f;
+			while (t <= 0.5f)
 			{
 				this.btnForgePanelPic.transform.localPosition = Vector3.Lerp(this.btnForgePanelPic.transform.localPosition, new Vector3(20f, 0f, 0f), this.info_panel_trans_speed1 * Time.deltaTime);
 				this.btnAutoForgeToEndPanelPic.transform.localPosition = Vector3.Lerp(this.btnAutoForgeToEndPanelPic.transform.localPosition, new Vector3(-100f, 0f, 0f), this.info_panel_trans_speed1 * Time.deltaTime);
 				this.btnDissolvePanelPic.transform.localPosition = Vector3.Lerp(this.btnDissolvePanelPic.transform.localPosition, Vector3.zero, this.info_panel_trans_speed1 * Time.deltaTime);
 				this.btnAutoDissolveToEndPanelPic.transform.localPosition = Vector3.Lerp(this.btnAutoDissolveToEndPanelPic.transform.localPosition, Vector3.zero, this.info_panel_trans_speed1 * Time.deltaTime);
 				yield return 0;
-				f += Time.deltaTime;
+				t += Time.deltaTime;
 			}
 		}
 		yield break;
@@ -644,7 +638,7 @@ public partial class COPanelList : MonoBehaviour
 	public void OpenPanelAutoDissolve()
 	{
 		GameSlot.shousu_time.Add(Time.time);
-		if (GameSlot.shousu_time.Count > 10)
+		if (GameSlot.shousu_time.Count > GameSlot.ShouSuTimeListMaxCount)
 		{
 			GameSlot.shousu_time.RemoveAt(0);
 			this.shousuText.text = "每秒点击次数=" + GameSlot.ClickPerSecond;
@@ -785,7 +779,6 @@ public partial class COPanelList : MonoBehaviour
 	{
 		int currentChoosedPositionId = GameSlot.dataBag.currentChoosedPositionId;
 		int itemOrderId = GameSlot.dataBag.GetItemOrderId(currentChoosedPositionId);
-		int id = GameSlot.dataBag.GetItemId(currentChoosedPositionId);
 		int lv = GameSlot.dataBag.item[itemOrderId - 1].lv;
 		if (GameStatus.CurrentSceneState != SceneState.playing_infopanel)
 		{
@@ -808,12 +801,12 @@ public partial class COPanelList : MonoBehaviour
 
 	private Vector3 GetRelativePosition(Vector3 inputPosition, List<Vector3> fatherPositionList)
 	{
-		Vector3 a = inputPosition - new Vector3(270f, 480f);
+		Vector3 relativePosition = inputPosition - new Vector3(270f, 480f);
 		for (int i = 1; i <= fatherPositionList.Count; i++)
 		{
-			a -= fatherPositionList[i - 1];
+			relativePosition -= fatherPositionList[i - 1];
 		}
-		return a;
+		return relativePosition;
 	}
 
 	public void Forge()
@@ -824,7 +817,6 @@ public partial class COPanelList : MonoBehaviour
 		}
 		int currentChoosedPositionId = GameSlot.dataBag.currentChoosedPositionId;
 		int itemOrderId = GameSlot.dataBag.GetItemOrderId(currentChoosedPositionId);
-		int id = GameSlot.dataBag.GetItemId(currentChoosedPositionId);
 		int lv = GameSlot.dataBag.item[itemOrderId - 1].lv;
 		if (lv >= 300)
 		{
