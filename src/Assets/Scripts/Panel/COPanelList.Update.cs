@@ -231,24 +231,24 @@ public partial class COPanelList : MonoBehaviour
 			}
 			if (GameStatus.CurrentSceneState == SceneState.playing || GameStatus.CurrentSceneState == SceneState.playing_infopanel || GameStatus.CurrentSceneState == SceneState.playing_story)
 			{
-				bool flag = false;
-				bool flag2 = false;
+				bool isShiftHeld = false;
+				bool isDragging = false;
 				if (SystemInfo.operatingSystemFamily == OperatingSystemFamily.Windows && Input.GetKey(KeyCode.LeftShift))
 				{
-					flag = true;
+					isShiftHeld = true;
 				}
 				if (GameSlot.currentPlayingDragTime >= 0.1f)
 				{
 					if (GameStatus.CurrentPlayMode == PlayMode.abyss)
 					{
-						flag2 = true;
+						isDragging = true;
 					}
 					else if (GameStatus.CurrentPlayMode == PlayMode.play && !GameSlot.current_mss.IsAllFunctionClose)
 					{
-						flag2 = true;
+						isDragging = true;
 					}
 				}
-				if (flag || flag2)
+				if (isShiftHeld || isDragging)
 				{
 					COWeather.isInSlowMotion = true;
 				}
@@ -264,7 +264,7 @@ public partial class COPanelList : MonoBehaviour
 				{
 					GameSlot.totalAbyssPlayingTime += Time.deltaTime;
 					this.UpdateAbyssTimeHint();
-					if (!COMsgbox.IsMsgBoxOn && !flag2)
+					if (!COMsgbox.IsMsgBoxOn && !isDragging)
 					{
 						GameSlot.dataBag.currentAbyssRoundTime += Time.deltaTime;
 						this.UpdateAbyssFight();
@@ -283,7 +283,7 @@ public partial class COPanelList : MonoBehaviour
 						{
 							this.CheckBagCellClick();
 						}
-						if (!flag2)
+						if (!isDragging)
 						{
 							if (GameStatus.CurrentSceneState == SceneState.playing)
 							{
