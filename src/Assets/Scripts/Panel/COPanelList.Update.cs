@@ -428,38 +428,38 @@ public partial class COPanelList : MonoBehaviour
 
 	private void AutoCrystalForge()
 	{
-		float num = 3f;
+		float autoForgeInterval = 3f;
 		for (int i = 1; i <= 2; i++)
 		{
 			int totalAutoForge = GameSlot.dataBag.GetTotalAutoForge(i);
 			if (totalAutoForge > 0)
 			{
-				int num2 = 0;
-				int num3 = 0;
+				int positionId = 0;
+				int orderId = 0;
 				if (i == 1)
 				{
-					num2 = GameSlot.dataBag.item[0].pId;
+					positionId = GameSlot.dataBag.item[0].pId;
 				}
 				else if (i == 2)
 				{
-					num2 = GameSlot.dataBag.GetLeastLevelId();
-					if (num2 == 0)
+					positionId = GameSlot.dataBag.GetLeastLevelId();
+					if (positionId == 0)
 					{
 						this.autoForgeTitle[i - 1].transform.localPosition = new Vector3(999f, 0f, 0f);
 						continue;
 					}
 				}
-				this.autoForgeTitle[i - 1].transform.localPosition = this.bagCellBoardCanvas.cellCenterPosition[num2 - 1] + new Vector3(0f, 130f + Mathf.Cos(Time.time * 4f) * 6f, 0f);
+				this.autoForgeTitle[i - 1].transform.localPosition = this.bagCellBoardCanvas.cellCenterPosition[positionId - 1] + new Vector3(0f, 130f + Mathf.Cos(Time.time * 4f) * 6f, 0f);
 				if (GameSlot.IsRecoverByReadMode)
 				{
 					GameSlot.autoForgeCD[i - 1] += Time.deltaTime + GameSlot.RealReadRushPower;
 				}
-				if (GameSlot.autoForgeCD[i - 1] >= num)
+				if (GameSlot.autoForgeCD[i - 1] >= autoForgeInterval)
 				{
-					GameSlot.autoForgeCD[i - 1] -= num;
-					GameSlot.dataBag.GetItemId(num2);
-					num3 = GameSlot.dataBag.GetItemOrderId(num2);
-					int lv = GameSlot.dataBag.item[num3 - 1].lv;
+					GameSlot.autoForgeCD[i - 1] -= autoForgeInterval;
+					GameSlot.dataBag.GetItemId(positionId);
+					orderId = GameSlot.dataBag.GetItemOrderId(positionId);
+					int lv = GameSlot.dataBag.item[orderId - 1].lv;
 					if (GameStatus.CurrentSceneState != SceneState.playing_infopanel && GameStatus.CurrentSceneState != SceneState.playing)
 					{
 						break;
@@ -472,8 +472,8 @@ public partial class COPanelList : MonoBehaviour
 					else
 					{
 						this.autoForgeTitleText[i - 1].text = SentenceBank.GetStr("auto", "", "");
-						this.ItemAddProgress(num2, totalAutoForge, true, false, false, -1, -1);
-						GameSlot.dataBag.boardHasChanged[num2 - 1] = true;
+						this.ItemAddProgress(positionId, totalAutoForge, true, false, false, -1, -1);
+						GameSlot.dataBag.boardHasChanged[positionId - 1] = true;
 					}
 				}
 			}
@@ -556,9 +556,9 @@ public partial class COPanelList : MonoBehaviour
 				{
 					GameSlot.dataBag.item[i - 1].generateCD -= (float)GameSlot.dataBag.item[i - 1].MaxGenerateCD;
 					int firstUnattackPid = GameSlot.dataBag.FirstUnattackPid;
-					int num = -1 * GameSlot.dataBag.item[i - 1].GetValueByAttribute(AttributeType.attack_unit_atk_value)[0];
-					Debug.Log("attackPositionId = " + firstUnattackPid + ",forgeAtk=" + num);
-					this.ItemAddProgress(firstUnattackPid, num, true, false, true, -1, -1);
+					int forgeAtk = -1 * GameSlot.dataBag.item[i - 1].GetValueByAttribute(AttributeType.attack_unit_atk_value)[0];
+					Debug.Log("attackPositionId = " + firstUnattackPid + ",forgeAtk=" + forgeAtk);
+					this.ItemAddProgress(firstUnattackPid, forgeAtk, true, false, true, -1, -1);
 					GameSlot.dataBag.boardHasChanged[firstUnattackPid - 1] = true;
 				}
 			}
@@ -571,10 +571,10 @@ public partial class COPanelList : MonoBehaviour
 				if (GameSlot.dataBag.item[i - 1].generateCD > (float)GameSlot.dataBag.item[i - 1].MaxGenerateCD)
 				{
 					GameSlot.dataBag.item[i - 1].generateCD -= (float)GameSlot.dataBag.item[i - 1].MaxGenerateCD;
-					int num2 = GameSlot.dataBag.item[i - 1].GetValueByAttribute(AttributeType.attack_target_unit_atk_value)[1];
-					int targetAttackPid = GameSlot.dataBag.GetTargetAttackPid(num2);
-					int num = -1 * GameSlot.dataBag.item[i - 1].GetValueByAttribute(AttributeType.attack_target_unit_atk_value)[0];
-					this.ItemAddProgress(targetAttackPid, num, true, false, true, -1, -1);
+					int targetId = GameSlot.dataBag.item[i - 1].GetValueByAttribute(AttributeType.attack_target_unit_atk_value)[1];
+					int targetAttackPid = GameSlot.dataBag.GetTargetAttackPid(targetId);
+					int forgeAtk = -1 * GameSlot.dataBag.item[i - 1].GetValueByAttribute(AttributeType.attack_target_unit_atk_value)[0];
+					this.ItemAddProgress(targetAttackPid, forgeAtk, true, false, true, -1, -1);
 					GameSlot.dataBag.boardHasChanged[targetAttackPid - 1] = true;
 				}
 			}
