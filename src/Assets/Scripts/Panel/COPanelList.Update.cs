@@ -501,9 +501,9 @@ public partial class COPanelList : MonoBehaviour
 				{
 					GameSlot.dataBag.item[i - 1].generateCD += Time.deltaTime + GameSlot.RealReadRushPower;
 				}
-				if (GameSlot.dataBag.item[i - 1].generateCD > (float)GameSlot.dataBag.item[i - 1].MaxGenerateCD)
+				if (GameSlot.dataBag.item[i - 1].generateCD > GameSlot.dataBag.item[i - 1].MaxGenerateCD)
 				{
-					GameSlot.dataBag.item[i - 1].generateCD -= (float)GameSlot.dataBag.item[i - 1].MaxGenerateCD;
+					GameSlot.dataBag.item[i - 1].generateCD -= GameSlot.dataBag.item[i - 1].MaxGenerateCD;
 					int firstEmptyPosition = GameSlot.dataBag.GetFirstEmptyPosition();
 					if (firstEmptyPosition <= 0)
 					{
@@ -526,9 +526,9 @@ public partial class COPanelList : MonoBehaviour
 				{
 					GameSlot.dataBag.item[i - 1].generateCD += Time.deltaTime + GameSlot.RealReadRushPower;
 				}
-				if (GameSlot.dataBag.item[i - 1].generateCD > (float)GameSlot.dataBag.item[i - 1].MaxGenerateCD)
+				if (GameSlot.dataBag.item[i - 1].generateCD > GameSlot.dataBag.item[i - 1].MaxGenerateCD)
 				{
-					GameSlot.dataBag.item[i - 1].generateCD -= (float)GameSlot.dataBag.item[i - 1].MaxGenerateCD;
+					GameSlot.dataBag.item[i - 1].generateCD -= GameSlot.dataBag.item[i - 1].MaxGenerateCD;
 					int firstEmptyPosition = GameSlot.dataBag.GetFirstEmptyPosition();
 					if (firstEmptyPosition <= 0)
 					{
@@ -552,9 +552,9 @@ public partial class COPanelList : MonoBehaviour
 				{
 					GameSlot.dataBag.item[i - 1].generateCD += Time.deltaTime + GameSlot.RealReadRushPower;
 				}
-				if (GameSlot.dataBag.item[i - 1].generateCD > (float)GameSlot.dataBag.item[i - 1].MaxGenerateCD)
+				if (GameSlot.dataBag.item[i - 1].generateCD > GameSlot.dataBag.item[i - 1].MaxGenerateCD)
 				{
-					GameSlot.dataBag.item[i - 1].generateCD -= (float)GameSlot.dataBag.item[i - 1].MaxGenerateCD;
+					GameSlot.dataBag.item[i - 1].generateCD -= GameSlot.dataBag.item[i - 1].MaxGenerateCD;
 					int firstUnattackPid = GameSlot.dataBag.FirstUnattackPid;
 					int forgeAtk = -1 * GameSlot.dataBag.item[i - 1].GetValueByAttribute(AttributeType.attack_unit_atk_value)[0];
 					Debug.Log("attackPositionId = " + firstUnattackPid + ",forgeAtk=" + forgeAtk);
@@ -568,9 +568,9 @@ public partial class COPanelList : MonoBehaviour
 				{
 					GameSlot.dataBag.item[i - 1].generateCD += Time.deltaTime + GameSlot.RealReadRushPower;
 				}
-				if (GameSlot.dataBag.item[i - 1].generateCD > (float)GameSlot.dataBag.item[i - 1].MaxGenerateCD)
+				if (GameSlot.dataBag.item[i - 1].generateCD > GameSlot.dataBag.item[i - 1].MaxGenerateCD)
 				{
-					GameSlot.dataBag.item[i - 1].generateCD -= (float)GameSlot.dataBag.item[i - 1].MaxGenerateCD;
+					GameSlot.dataBag.item[i - 1].generateCD -= GameSlot.dataBag.item[i - 1].MaxGenerateCD;
 					int targetId = GameSlot.dataBag.item[i - 1].GetValueByAttribute(AttributeType.attack_target_unit_atk_value)[1];
 					int targetAttackPid = GameSlot.dataBag.GetTargetAttackPid(targetId);
 					int forgeAtk = -1 * GameSlot.dataBag.item[i - 1].GetValueByAttribute(AttributeType.attack_target_unit_atk_value)[0];
