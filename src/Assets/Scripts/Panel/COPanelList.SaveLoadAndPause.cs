@@ -417,7 +417,7 @@ public partial class COPanelList : MonoBehaviour
             btnSaveLoadSlotBriefText[ii - 1].text = GameSlot.GetSlotBriefStr(id);
             btnSaveLoadSlotIdText[ii - 1].text = "#" + id.ToString();
         }
-        saveSlotPageStrText.text = "页：" + GameSlot.currentSlotPage + "/" + 20;
+        saveSlotPageStrText.text = "页：" + GameSlot.currentSlotPage + "/" + GameSlot.maxSlotPage;
     }
 
     public void SwitchSaveLoadSlotPage(int delta)
@@ -425,9 +425,9 @@ public partial class COPanelList : MonoBehaviour
         GameSlot.currentSlotPage += delta;
         if (GameSlot.currentSlotPage < 1)
         {
-            GameSlot.currentSlotPage = 20;
+            GameSlot.currentSlotPage = GameSlot.maxSlotPage;
         }
-        if (GameSlot.currentSlotPage > 20)
+        if (GameSlot.currentSlotPage > GameSlot.maxSlotPage)
         {
             GameSlot.currentSlotPage = 1;
         }
