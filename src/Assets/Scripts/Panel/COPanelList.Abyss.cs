@@ -250,7 +250,7 @@ public partial class COPanelList : MonoBehaviour
                 {
                     hasTrySuckWaterWithOutShake = false;
                     //suck water pool
-                    if (Mathf.RoundToInt(COWeather.rainPoolTargetLevel) >= 804)
+                    if (Mathf.RoundToInt(COWeather.rainPoolTargetLevel) >= COWeather.waterDeepLevel)
                     {
                         COWeather.shakeCD = 10;
                         if (GameSlot.dataBag.item.Count < 16)
