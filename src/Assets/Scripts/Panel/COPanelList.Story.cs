@@ -53,9 +53,9 @@ public partial class COPanelList : MonoBehaviour
         if(!GameSlot.hasSwitchedPlayingBack && !isSwitchingPlayingBackCR){
             GameSlot.hasSwitchedPlayingBack = true;
             preSceneBackId = 0;
-            for(int test = 1; test<=playingBackLayer_list.Count;test++){
-                if(playingBackLayer_list[test-1].transform.localScale.x>0.1f){
-                    preSceneBackId = test;
+            for(int backId = 1; backId<=playingBackLayer_list.Count;backId++){
+                if(playingBackLayer_list[backId-1].transform.localScale.x>0.1f){
+                    preSceneBackId = backId;
                     break;
                 }
             }
@@ -99,8 +99,8 @@ public partial class COPanelList : MonoBehaviour
     void UpdatePlayingBack(){
         
         int switchToId = GameSlot.current_mss.scenePrefabSwitchInt[0];
-        for(int test = 1; test<=playingBackLayer_list.Count;test++){
-            playingBackLayer_list[test-1].transform.localScale = Vector3.zero;
+        for(int backId = 1; backId<=playingBackLayer_list.Count;backId++){
+            playingBackLayer_list[backId-1].transform.localScale = Vector3.zero;
         }
         playingBackLayer_list[switchToId-1].transform.localScale = Vector3.one;
 
@@ -452,13 +452,13 @@ public partial class COPanelList : MonoBehaviour
 
     void ClearAllBubble(){
         
-        for(int fffear = newBubbleList.Count;fffear>=1;fffear--){
+        for(int bubbleId = newBubbleList.Count;bubbleId>=1;bubbleId--){
 
-        ClearBubble(fffear);
+        ClearBubble(bubbleId);
         }
-        for(int fearfear = 1;fearfear<=6;fearfear++){
-            bubbleArray[fearfear-1] = null;
-            bubbleUnitArray[fearfear-1] = null;
+        for(int bubbleId = 1;bubbleId<=6;bubbleId++){
+            bubbleArray[bubbleId-1] = null;
+            bubbleUnitArray[bubbleId-1] = null;
         }
     }
 
