@@ -381,7 +381,7 @@ public partial class COPanelList : MonoBehaviour
         for(int BubbleId = 5;BubbleId>=3;BubbleId--){
             if(bubbleArray[BubbleId-1]!=null){
             bubbleArray[BubbleId-1].transform.localScale = new Vector3(0.7f,0.7f,1);
-            bubbleArray[BubbleId-1].transform.localPosition = bubbleUnitArray[BubbleId-1].startPosition+new Vector3((int)(displaySideWidth*bubbleUnitArray[BubbleId-1].displaySide),-(BubbleId-2)*bubbleHeight-(1-speakDecrease*2)*150,0);
+            bubbleArray[BubbleId-1].transform.localPosition = bubbleUnitArray[BubbleId-1].startPosition+new Vector3(displaySideWidth*bubbleUnitArray[BubbleId-1].displaySide,-(BubbleId-2)*bubbleHeight-(1-speakDecrease*2)*150,0);
             }
             }
             if(bubbleArray[1]!=null){
