@@ -381,12 +381,12 @@ public partial class COPanelList : MonoBehaviour
         for(int BubbleId = 5;BubbleId>=3;BubbleId--){
             if(bubbleArray[BubbleId-1]!=null){
             bubbleArray[BubbleId-1].transform.localScale = new Vector3(0.7f,0.7f,1);
-            bubbleArray[BubbleId-1].transform.localPosition = bubbleUnitArray[BubbleId-1].startPosition+new Vector3(displaySideWidth*bubbleUnitArray[BubbleId-1].displaySide,-(BubbleId-2)*bubbleHeight-(1-speakDecrease*2)*150,0);
+            bubbleArray[BubbleId-1].transform.localPosition = bubbleUnitArray[BubbleId-1].startPosition+new Vector3(displaySideWidth*bubbleUnitArray[BubbleId-1].displaySide,-(BubbleId-2)*bubbleHeight-(1-speakDecrease*2)*bubbleHeight,0);
             }
             }
             if(bubbleArray[1]!=null){
             bubbleArray[1].transform.localScale = new Vector3(0.7f+speakDecrease*doubleClickDelta,0.7f+speakDecrease*doubleClickDelta,1);
-            bubbleArray[1].transform.localPosition = bubbleUnitArray[1].startPosition+new Vector3((1-speakDecrease)*70*bubbleUnitArray[1].displaySide,-(1-speakDecrease*2)*150,0);}
+            bubbleArray[1].transform.localPosition = bubbleUnitArray[1].startPosition+new Vector3((1-speakDecrease)*displaySideWidth*bubbleUnitArray[1].displaySide,-(1-speakDecrease*2)*bubbleHeight,0);}
             if(bubbleArray[0]!=null)
             bubbleArray[0].transform.localScale = new Vector3(((0.5f-speakDecrease)*2),((0.5f-speakDecrease)*2),1);
             
