@@ -83,9 +83,9 @@ public partial class COPanelList : MonoBehaviour
         int currentKnotId = (MapDataLib.storyKnots.id[GameSlot.current_mss.timeLineId - 1][GameSlot.current_mss.knotId - 1]);
         Vector3 currentKnotCord = MapDataCord.knotsCord[currentKnotId - 1];
         Debug.Log("knotCord = " + currentKnotCord);
-        float testX = Mathf.Max(-1073f, Mathf.Min(1073f, -currentKnotCord.x));
-        float testY = Mathf.Max(-1920f, Mathf.Min(1920f, -currentKnotCord.y));
-        endingTreeTargetPositionBeforeZoom = new Vector3(testX, testY, 0f);
+        float targetX = Mathf.Max(-1073f, Mathf.Min(1073f, -currentKnotCord.x));
+        float targetY = Mathf.Max(-1920f, Mathf.Min(1920f, -currentKnotCord.y));
+        endingTreeTargetPositionBeforeZoom = new Vector3(targetX, targetY, 0f);
         zoomingEndingTree.transform.localScale = new Vector3(1f, 1f, 1f);
         zoomingEndingTree.transform.localPosition = endingTreeTargetPositionBeforeZoom;
         StopCoroutine("FromPlayingToEndingListCR");
