@@ -186,7 +186,7 @@ public partial class COPanelList : MonoBehaviour
             endingList.transform.localPosition = Vector3.Lerp(endingList.transform.localPosition, new Vector3(0f, -960f, 0f), Mathf.Min(1f, 8f * Time.deltaTime));
             yield return 0;
         }
-        title.transform.localPosition = new Vector3(0f, 00f, 0f);
+        title.transform.localPosition = new Vector3(0f, 0f, 0f);
         endingList.transform.localPosition = new Vector3(0f, -960f, 0f);
         endingListTitle.transform.localScale = new Vector3(0f, 0f, 0f);
         endingListExitBtn.transform.localScale = new Vector3(0f, 0f, 0f);
