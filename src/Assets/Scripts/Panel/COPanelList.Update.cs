@@ -205,8 +205,7 @@ public partial class COPanelList : MonoBehaviour
 				if (GameSlot.ClickPerSecond >= GameSlot.MaxClickPerSecond)
 				{
 					Debug.Log("GameSlot.ClickPerSecond = " + GameSlot.ClickPerSecond);
-					SuperTextBullet item = new SuperTextBullet(SentenceBank.GetStr("click_too_fast", "", ""), 30, new Color(0.7f, 0.2f, 0.2f), this.forgeErrorPosition + new Vector3(0f, 200f, 0f), "cps", 0.5f, true, 0);
-					SuperTextBullet.superTextBulletList.Add(item);
+					SuperTextBullet.superTextBulletList.Add(new SuperTextBullet(SentenceBank.GetStr("click_too_fast", "", ""), 30, new Color(0.7f, 0.2f, 0.2f), this.forgeErrorPosition + new Vector3(0f, 200f, 0f), "cps", 0.5f, true, 0));
 					return;
 				}
 			}
@@ -400,27 +399,21 @@ public partial class COPanelList : MonoBehaviour
 		{
 			if (GameStatus.stateReadyShowCount <= 2)
 			{
-				SuperTextBulletType type = SuperTextBulletType.rise;
-				SuperTextBullet item = new SuperTextBullet(type, SentenceBank.GetStr("ready_count_down", "$n", "1"), 32, new Color(0.7f, 0.2f, 0.2f), new Vector3(0f, -150f, 0f), "", 0.5f, false, 0);
-				SuperTextBullet.superTextBulletList.Add(item);
+				SuperTextBullet.superTextBulletList.Add(new SuperTextBullet(SuperTextBulletType.rise, SentenceBank.GetStr("ready_count_down", "$n", "1"), 32, new Color(0.7f, 0.2f, 0.2f), new Vector3(0f, -150f, 0f), "", 0.5f, false, 0));
 				GameStatus.stateReadyShowCount++;
 				return;
 			}
 		}
 		else if (GameStatus.stateReadyCDTime <= 2f && GameStatus.stateReadyShowCount <= 1)
 		{
-			SuperTextBulletType type = SuperTextBulletType.rise;
-			SuperTextBullet item2 = new SuperTextBullet(type, SentenceBank.GetStr("ready_count_down", "$n", "2"), 32, new Color(0.7f, 0.2f, 0.2f), new Vector3(0f, -150f, 0f), "", 0.5f, false, 0);
-			SuperTextBullet.superTextBulletList.Add(item2);
+			SuperTextBullet.superTextBulletList.Add(new SuperTextBullet(SuperTextBulletType.rise, SentenceBank.GetStr("ready_count_down", "$n", "2"), 32, new Color(0.7f, 0.2f, 0.2f), new Vector3(0f, -150f, 0f), "", 0.5f, false, 0));
 			GameStatus.stateReadyShowCount++;
 		}
 	}
 
 	private void EndAbyssContinueCountDown()
 	{
-		SuperTextBulletType type = SuperTextBulletType.rise;
-		SuperTextBullet item = new SuperTextBullet(type, SentenceBank.GetStr("ready_start", "", ""), 32, new Color(0.7f, 0.2f, 0.2f), new Vector3(0f, -150f, 0f), "", 0.5f, false, 0);
-		SuperTextBullet.superTextBulletList.Add(item);
+		SuperTextBullet.superTextBulletList.Add(new SuperTextBullet(SuperTextBulletType.rise, SentenceBank.GetStr("ready_start", "", ""), 32, new Color(0.7f, 0.2f, 0.2f), new Vector3(0f, -150f, 0f), "", 0.5f, false, 0));
 		GameStatus.CurrentSceneState = SceneState.playing;
 		GameStatus.stateReadyShowCount = 0;
 		Debug.Log("end count down1");
