@@ -527,8 +527,7 @@ public partial class COPanelList : MonoBehaviour
 					{
 						break;
 					}
-					int firstUnliveOrderId = GameSlot.dataBag.FirstUnliveOrderId;
-					this.CreateItem(firstUnliveOrderId, firstEmptyPosition, GameSlot.dataBag.item[i - 1].GetValueByAttribute(AttributeType.copyItem)[0], 0);
+					this.CreateItem(GameSlot.dataBag.FirstUnliveOrderId, firstEmptyPosition, GameSlot.dataBag.item[i - 1].GetValueByAttribute(AttributeType.copyItem)[0], 0);
 					this.CellCoverProtect(firstEmptyPosition, 1);
 				}
 			}
