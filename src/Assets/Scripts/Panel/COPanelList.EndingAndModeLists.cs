@@ -83,9 +83,9 @@ public partial class COPanelList : MonoBehaviour
         int currentKnotId = (MapDataLib.storyKnots.id[GameSlot.current_mss.timeLineId - 1][GameSlot.current_mss.knotId - 1]);
         Vector3 currentKnotCord = MapDataCord.knotsCord[currentKnotId - 1];
         Debug.Log("knotCord = " + currentKnotCord);
-        float testX = Mathf.Max(-1073f, Mathf.Min(1073f, -currentKnotCord.x));
-        float testY = Mathf.Max(-1920f, Mathf.Min(1920f, -currentKnotCord.y));
-        endingTreeTargetPositionBeforeZoom = new Vector3(testX, testY, 0f);
+        float targetX = Mathf.Max(-1073f, Mathf.Min(1073f, -currentKnotCord.x));
+        float targetY = Mathf.Max(-1920f, Mathf.Min(1920f, -currentKnotCord.y));
+        endingTreeTargetPositionBeforeZoom = new Vector3(targetX, targetY, 0f);
         zoomingEndingTree.transform.localScale = new Vector3(1f, 1f, 1f);
         zoomingEndingTree.transform.localPosition = endingTreeTargetPositionBeforeZoom;
         StopCoroutine("FromPlayingToEndingListCR");
@@ -186,7 +186,7 @@ public partial class COPanelList : MonoBehaviour
             endingList.transform.localPosition = Vector3.Lerp(endingList.transform.localPosition, new Vector3(0f, -960f, 0f), Mathf.Min(1f, 8f * Time.deltaTime));
             yield return 0;
         }
-        title.transform.localPosition = new Vector3(0f, 00f, 0f);
+        title.transform.localPosition = new Vector3(0f, 0f, 0f);
         endingList.transform.localPosition = new Vector3(0f, -960f, 0f);
         endingListTitle.transform.localScale = new Vector3(0f, 0f, 0f);
         endingListExitBtn.transform.localScale = new Vector3(0f, 0f, 0f);

@@ -25,12 +25,12 @@ public partial class COPanelList : MonoBehaviour
     void CheckClickSpeed(){
         if(Input.GetMouseButtonDown(0)){
             GameSlot.shousu_time.Add(Time.time);
-            if(GameSlot.shousu_time.Count>10){
+            if(GameSlot.shousu_time.Count>GameSlot.ShouSuTimeListMaxCount){
             GameSlot.shousu_time.RemoveAt(0);
             
             shousuText.text="每秒点击次数="+GameSlot.ClickPerSecond;
         }
-        if(GameSlot.ClickPerSecond>=10){
+        if(GameSlot.ClickPerSecond>=GameSlot.MaxClickPerSecond){
             Debug.Log("GameSlot.ClickPerSecond = "+GameSlot.ClickPerSecond);
                 
             SuperTextBullet.superTextBulletList.Add(new SuperTextBullet(
@@ -53,9 +53,9 @@ public partial class COPanelList : MonoBehaviour
         if(!GameSlot.hasSwitchedPlayingBack && !isSwitchingPlayingBackCR){
             GameSlot.hasSwitchedPlayingBack = true;
             preSceneBackId = 0;
-            for(int test = 1; test<=playingBackLayer_list.Count;test++){
-                if(playingBackLayer_list[test-1].transform.localScale.x>0.1f){
-                    preSceneBackId = test;
+            for(int backId = 1; backId<=playingBackLayer_list.Count;backId++){
+                if(playingBackLayer_list[backId-1].transform.localScale.x>0.1f){
+                    preSceneBackId = backId;
                     break;
                 }
             }
@@ -99,8 +99,8 @@ public partial class COPanelList : MonoBehaviour
     void UpdatePlayingBack(){
         
         int switchToId = GameSlot.current_mss.scenePrefabSwitchInt[0];
-        for(int test = 1; test<=playingBackLayer_list.Count;test++){
-            playingBackLayer_list[test-1].transform.localScale = Vector3.zero;
+        for(int backId = 1; backId<=playingBackLayer_list.Count;backId++){
+            playingBackLayer_list[backId-1].transform.localScale = Vector3.zero;
         }
         playingBackLayer_list[switchToId-1].transform.localScale = Vector3.one;
 
@@ -381,12 +381,12 @@ public partial class COPanelList : MonoBehaviour
         for(int BubbleId = 5;BubbleId>=3;BubbleId--){
             if(bubbleArray[BubbleId-1]!=null){
             bubbleArray[BubbleId-1].transform.localScale = new Vector3(0.7f,0.7f,1);
-            bubbleArray[BubbleId-1].transform.localPosition = bubbleUnitArray[BubbleId-1].startPosition+new Vector3((int)(displaySideWidth*bubbleUnitArray[BubbleId-1].displaySide),-(BubbleId-2)*bubbleHeight-(1-speakDecrease*2)*150,0);
+            bubbleArray[BubbleId-1].transform.localPosition = bubbleUnitArray[BubbleId-1].startPosition+new Vector3(displaySideWidth*bubbleUnitArray[BubbleId-1].displaySide,-(BubbleId-2)*bubbleHeight-(1-speakDecrease*2)*bubbleHeight,0);
             }
             }
             if(bubbleArray[1]!=null){
             bubbleArray[1].transform.localScale = new Vector3(0.7f+speakDecrease*doubleClickDelta,0.7f+speakDecrease*doubleClickDelta,1);
-            bubbleArray[1].transform.localPosition = bubbleUnitArray[1].startPosition+new Vector3((1-speakDecrease)*70*bubbleUnitArray[1].displaySide,-(1-speakDecrease*2)*150,0);}
+            bubbleArray[1].transform.localPosition = bubbleUnitArray[1].startPosition+new Vector3((1-speakDecrease)*displaySideWidth*bubbleUnitArray[1].displaySide,-(1-speakDecrease*2)*bubbleHeight,0);}
             if(bubbleArray[0]!=null)
             bubbleArray[0].transform.localScale = new Vector3(((0.5f-speakDecrease)*2),((0.5f-speakDecrease)*2),1);
             
@@ -452,13 +452,13 @@ public partial class COPanelList : MonoBehaviour
 
     void ClearAllBubble(){
         
-        for(int fffear = newBubbleList.Count;fffear>=1;fffear--){
+        for(int bubbleId = newBubbleList.Count;bubbleId>=1;bubbleId--){
 
-        ClearBubble(fffear);
+        ClearBubble(bubbleId);
         }
-        for(int fearfear = 1;fearfear<=6;fearfear++){
-            bubbleArray[fearfear-1] = null;
-            bubbleUnitArray[fearfear-1] = null;
+        for(int bubbleId = 1;bubbleId<=6;bubbleId++){
+            bubbleArray[bubbleId-1] = null;
+            bubbleUnitArray[bubbleId-1] = null;
         }
     }
 

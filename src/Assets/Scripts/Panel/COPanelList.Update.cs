@@ -197,16 +197,15 @@ public partial class COPanelList : MonoBehaviour
 			if (Input.GetMouseButtonDown(0))
 			{
 				GameSlot.shousu_time.Add(Time.time);
-				if (GameSlot.shousu_time.Count > 10)
+				if (GameSlot.shousu_time.Count > GameSlot.ShouSuTimeListMaxCount)
 				{
 					GameSlot.shousu_time.RemoveAt(0);
 					this.shousuText.text = "每秒点击次数=" + GameSlot.ClickPerSecond;
 				}
-				if (GameSlot.ClickPerSecond >= 10f)
+				if (GameSlot.ClickPerSecond >= GameSlot.MaxClickPerSecond)
 				{
 					Debug.Log("GameSlot.ClickPerSecond = " + GameSlot.ClickPerSecond);
-					SuperTextBullet item = new SuperTextBullet(SentenceBank.GetStr("click_too_fast", "", ""), 30, new Color(0.7f, 0.2f, 0.2f), this.forgeErrorPosition + new Vector3(0f, 200f, 0f), "cps", 0.5f, true, 0);
-					SuperTextBullet.superTextBulletList.Add(item);
+					SuperTextBullet.superTextBulletList.Add(new SuperTextBullet(SentenceBank.GetStr("click_too_fast", "", ""), 30, new Color(0.7f, 0.2f, 0.2f), this.forgeErrorPosition + new Vector3(0f, 200f, 0f), "cps", 0.5f, true, 0));
 					return;
 				}
 			}
@@ -231,24 +230,24 @@ public partial class COPanelList : MonoBehaviour
 			}
 			if (GameStatus.CurrentSceneState == SceneState.playing || GameStatus.CurrentSceneState == SceneState.playing_infopanel || GameStatus.CurrentSceneState == SceneState.playing_story)
 			{
-				bool flag = false;
-				bool flag2 = false;
+				bool isShiftHeld = false;
+				bool isDragging = false;
 				if (SystemInfo.operatingSystemFamily == OperatingSystemFamily.Windows && Input.GetKey(KeyCode.LeftShift))
 				{
-					flag = true;
+					isShiftHeld = true;
 				}
 				if (GameSlot.currentPlayingDragTime >= 0.1f)
 				{
 					if (GameStatus.CurrentPlayMode == PlayMode.abyss)
 					{
-						flag2 = true;
+						isDragging = true;
 					}
 					else if (GameStatus.CurrentPlayMode == PlayMode.play && !GameSlot.current_mss.IsAllFunctionClose)
 					{
-						flag2 = true;
+						isDragging = true;
 					}
 				}
-				if (flag || flag2)
+				if (isShiftHeld || isDragging)
 				{
 					COWeather.isInSlowMotion = true;
 				}
@@ -264,7 +263,7 @@ public partial class COPanelList : MonoBehaviour
 				{
 					GameSlot.totalAbyssPlayingTime += Time.deltaTime;
 					this.UpdateAbyssTimeHint();
-					if (!COMsgbox.IsMsgBoxOn && !flag2)
+					if (!COMsgbox.IsMsgBoxOn && !isDragging)
 					{
 						GameSlot.dataBag.currentAbyssRoundTime += Time.deltaTime;
 						this.UpdateAbyssFight();
@@ -283,7 +282,7 @@ public partial class COPanelList : MonoBehaviour
 						{
 							this.CheckBagCellClick();
 						}
-						if (!flag2)
+						if (!isDragging)
 						{
 							if (GameStatus.CurrentSceneState == SceneState.playing)
 							{
@@ -400,27 +399,21 @@ public partial class COPanelList : MonoBehaviour
 		{
 			if (GameStatus.stateReadyShowCount <= 2)
 			{
-				SuperTextBulletType type = SuperTextBulletType.rise;
-				SuperTextBullet item = new SuperTextBullet(type, SentenceBank.GetStr("ready_count_down", "$n", "1"), 32, new Color(0.7f, 0.2f, 0.2f), new Vector3(0f, -150f, 0f), "", 0.5f, false, 0);
-				SuperTextBullet.superTextBulletList.Add(item);
+				SuperTextBullet.superTextBulletList.Add(new SuperTextBullet(SuperTextBulletType.rise, SentenceBank.GetStr("ready_count_down", "$n", "1"), 32, new Color(0.7f, 0.2f, 0.2f), new Vector3(0f, -150f, 0f), "", 0.5f, false, 0));
 				GameStatus.stateReadyShowCount++;
 				return;
 			}
 		}
 		else if (GameStatus.stateReadyCDTime <= 2f && GameStatus.stateReadyShowCount <= 1)
 		{
-			SuperTextBulletType type = SuperTextBulletType.rise;
-			SuperTextBullet item2 = new SuperTextBullet(type, SentenceBank.GetStr("ready_count_down", "$n", "2"), 32, new Color(0.7f, 0.2f, 0.2f), new Vector3(0f, -150f, 0f), "", 0.5f, false, 0);
-			SuperTextBullet.superTextBulletList.Add(item2);
+			SuperTextBullet.superTextBulletList.Add(new SuperTextBullet(SuperTextBulletType.rise, SentenceBank.GetStr("ready_count_down", "$n", "2"), 32, new Color(0.7f, 0.2f, 0.2f), new Vector3(0f, -150f, 0f), "", 0.5f, false, 0));
 			GameStatus.stateReadyShowCount++;
 		}
 	}
 
 	private void EndAbyssContinueCountDown()
 	{
-		SuperTextBulletType type = SuperTextBulletType.rise;
-		SuperTextBullet item = new SuperTextBullet(type, SentenceBank.GetStr("ready_start", "", ""), 32, new Color(0.7f, 0.2f, 0.2f), new Vector3(0f, -150f, 0f), "", 0.5f, false, 0);
-		SuperTextBullet.superTextBulletList.Add(item);
+		SuperTextBullet.superTextBulletList.Add(new SuperTextBullet(SuperTextBulletType.rise, SentenceBank.GetStr("ready_start", "", ""), 32, new Color(0.7f, 0.2f, 0.2f), new Vector3(0f, -150f, 0f), "", 0.5f, false, 0));
 		GameStatus.CurrentSceneState = SceneState.playing;
 		GameStatus.stateReadyShowCount = 0;
 		Debug.Log("end count down1");
@@ -428,38 +421,38 @@ public partial class COPanelList : MonoBehaviour
 
 	private void AutoCrystalForge()
 	{
-		float num = 3f;
+		float autoForgeInterval = 3f;
 		for (int i = 1; i <= 2; i++)
 		{
 			int totalAutoForge = GameSlot.dataBag.GetTotalAutoForge(i);
 			if (totalAutoForge > 0)
 			{
-				int num2 = 0;
-				int num3 = 0;
+				int positionId = 0;
+				int orderId = 0;
 				if (i == 1)
 				{
-					num2 = GameSlot.dataBag.item[0].pId;
+					positionId = GameSlot.dataBag.item[0].pId;
 				}
 				else if (i == 2)
 				{
-					num2 = GameSlot.dataBag.GetLeastLevelId();
-					if (num2 == 0)
+					positionId = GameSlot.dataBag.GetLeastLevelId();
+					if (positionId == 0)
 					{
 						this.autoForgeTitle[i - 1].transform.localPosition = new Vector3(999f, 0f, 0f);
 						continue;
 					}
 				}
-				this.autoForgeTitle[i - 1].transform.localPosition = this.bagCellBoardCanvas.cellCenterPosition[num2 - 1] + new Vector3(0f, 130f + Mathf.Cos(Time.time * 4f) * 6f, 0f);
+				this.autoForgeTitle[i - 1].transform.localPosition = this.bagCellBoardCanvas.cellCenterPosition[positionId - 1] + new Vector3(0f, 130f + Mathf.Cos(Time.time * 4f) * 6f, 0f);
 				if (GameSlot.IsRecoverByReadMode)
 				{
 					GameSlot.autoForgeCD[i - 1] += Time.deltaTime + GameSlot.RealReadRushPower;
 				}
-				if (GameSlot.autoForgeCD[i - 1] >= num)
+				if (GameSlot.autoForgeCD[i - 1] >= autoForgeInterval)
 				{
-					GameSlot.autoForgeCD[i - 1] -= num;
-					GameSlot.dataBag.GetItemId(num2);
-					num3 = GameSlot.dataBag.GetItemOrderId(num2);
-					int lv = GameSlot.dataBag.item[num3 - 1].lv;
+					GameSlot.autoForgeCD[i - 1] -= autoForgeInterval;
+					GameSlot.dataBag.GetItemId(positionId);
+					orderId = GameSlot.dataBag.GetItemOrderId(positionId);
+					int lv = GameSlot.dataBag.item[orderId - 1].lv;
 					if (GameStatus.CurrentSceneState != SceneState.playing_infopanel && GameStatus.CurrentSceneState != SceneState.playing)
 					{
 						break;
@@ -472,8 +465,8 @@ public partial class COPanelList : MonoBehaviour
 					else
 					{
 						this.autoForgeTitleText[i - 1].text = SentenceBank.GetStr("auto", "", "");
-						this.ItemAddProgress(num2, totalAutoForge, true, false, false, -1, -1);
-						GameSlot.dataBag.boardHasChanged[num2 - 1] = true;
+						this.ItemAddProgress(positionId, totalAutoForge, true, false, false, -1, -1);
+						GameSlot.dataBag.boardHasChanged[positionId - 1] = true;
 					}
 				}
 			}
@@ -501,9 +494,9 @@ public partial class COPanelList : MonoBehaviour
 				{
 					GameSlot.dataBag.item[i - 1].generateCD += Time.deltaTime + GameSlot.RealReadRushPower;
 				}
-				if (GameSlot.dataBag.item[i - 1].generateCD > (float)GameSlot.dataBag.item[i - 1].MaxGenerateCD)
+				if (GameSlot.dataBag.item[i - 1].generateCD > GameSlot.dataBag.item[i - 1].MaxGenerateCD)
 				{
-					GameSlot.dataBag.item[i - 1].generateCD -= (float)GameSlot.dataBag.item[i - 1].MaxGenerateCD;
+					GameSlot.dataBag.item[i - 1].generateCD -= GameSlot.dataBag.item[i - 1].MaxGenerateCD;
 					int firstEmptyPosition = GameSlot.dataBag.GetFirstEmptyPosition();
 					if (firstEmptyPosition <= 0)
 					{
@@ -526,16 +519,15 @@ public partial class COPanelList : MonoBehaviour
 				{
 					GameSlot.dataBag.item[i - 1].generateCD += Time.deltaTime + GameSlot.RealReadRushPower;
 				}
-				if (GameSlot.dataBag.item[i - 1].generateCD > (float)GameSlot.dataBag.item[i - 1].MaxGenerateCD)
+				if (GameSlot.dataBag.item[i - 1].generateCD > GameSlot.dataBag.item[i - 1].MaxGenerateCD)
 				{
-					GameSlot.dataBag.item[i - 1].generateCD -= (float)GameSlot.dataBag.item[i - 1].MaxGenerateCD;
+					GameSlot.dataBag.item[i - 1].generateCD -= GameSlot.dataBag.item[i - 1].MaxGenerateCD;
 					int firstEmptyPosition = GameSlot.dataBag.GetFirstEmptyPosition();
 					if (firstEmptyPosition <= 0)
 					{
 						break;
 					}
-					int firstUnliveOrderId = GameSlot.dataBag.FirstUnliveOrderId;
-					this.CreateItem(firstUnliveOrderId, firstEmptyPosition, GameSlot.dataBag.item[i - 1].GetValueByAttribute(AttributeType.copyItem)[0], 0);
+					this.CreateItem(GameSlot.dataBag.FirstUnliveOrderId, firstEmptyPosition, GameSlot.dataBag.item[i - 1].GetValueByAttribute(AttributeType.copyItem)[0], 0);
 					this.CellCoverProtect(firstEmptyPosition, 1);
 				}
 			}
@@ -552,13 +544,13 @@ public partial class COPanelList : MonoBehaviour
 				{
 					GameSlot.dataBag.item[i - 1].generateCD += Time.deltaTime + GameSlot.RealReadRushPower;
 				}
-				if (GameSlot.dataBag.item[i - 1].generateCD > (float)GameSlot.dataBag.item[i - 1].MaxGenerateCD)
+				if (GameSlot.dataBag.item[i - 1].generateCD > GameSlot.dataBag.item[i - 1].MaxGenerateCD)
 				{
-					GameSlot.dataBag.item[i - 1].generateCD -= (float)GameSlot.dataBag.item[i - 1].MaxGenerateCD;
+					GameSlot.dataBag.item[i - 1].generateCD -= GameSlot.dataBag.item[i - 1].MaxGenerateCD;
 					int firstUnattackPid = GameSlot.dataBag.FirstUnattackPid;
-					int num = -1 * GameSlot.dataBag.item[i - 1].GetValueByAttribute(AttributeType.attack_unit_atk_value)[0];
-					Debug.Log("attackPositionId = " + firstUnattackPid + ",forgeAtk=" + num);
-					this.ItemAddProgress(firstUnattackPid, num, true, false, true, -1, -1);
+					int forgeAtk = -1 * GameSlot.dataBag.item[i - 1].GetValueByAttribute(AttributeType.attack_unit_atk_value)[0];
+					Debug.Log("attackPositionId = " + firstUnattackPid + ",forgeAtk=" + forgeAtk);
+					this.ItemAddProgress(firstUnattackPid, forgeAtk, true, false, true, -1, -1);
 					GameSlot.dataBag.boardHasChanged[firstUnattackPid - 1] = true;
 				}
 			}
@@ -568,13 +560,13 @@ public partial class COPanelList : MonoBehaviour
 				{
 					GameSlot.dataBag.item[i - 1].generateCD += Time.deltaTime + GameSlot.RealReadRushPower;
 				}
-				if (GameSlot.dataBag.item[i - 1].generateCD > (float)GameSlot.dataBag.item[i - 1].MaxGenerateCD)
+				if (GameSlot.dataBag.item[i - 1].generateCD > GameSlot.dataBag.item[i - 1].MaxGenerateCD)
 				{
-					GameSlot.dataBag.item[i - 1].generateCD -= (float)GameSlot.dataBag.item[i - 1].MaxGenerateCD;
-					int num2 = GameSlot.dataBag.item[i - 1].GetValueByAttribute(AttributeType.attack_target_unit_atk_value)[1];
-					int targetAttackPid = GameSlot.dataBag.GetTargetAttackPid(num2);
-					int num = -1 * GameSlot.dataBag.item[i - 1].GetValueByAttribute(AttributeType.attack_target_unit_atk_value)[0];
-					this.ItemAddProgress(targetAttackPid, num, true, false, true, -1, -1);
+					GameSlot.dataBag.item[i - 1].generateCD -= GameSlot.dataBag.item[i - 1].MaxGenerateCD;
+					int targetId = GameSlot.dataBag.item[i - 1].GetValueByAttribute(AttributeType.attack_target_unit_atk_value)[1];
+					int targetAttackPid = GameSlot.dataBag.GetTargetAttackPid(targetId);
+					int forgeAtk = -1 * GameSlot.dataBag.item[i - 1].GetValueByAttribute(AttributeType.attack_target_unit_atk_value)[0];
+					this.ItemAddProgress(targetAttackPid, forgeAtk, true, false, true, -1, -1);
 					GameSlot.dataBag.boardHasChanged[targetAttackPid - 1] = true;
 				}
 			}
