@@ -66,7 +66,7 @@ public class MapDataBag// xml 读取
         string str = "";
         for (int i = 1; i <= maxLevel; i++)
         {
-            str += str = expNeed[i-1]+","+ maxEnergy[i - 1] + "," + expNeedSum[i - 1]+"\n";
+            str += expNeed[i-1]+","+ maxEnergy[i - 1] + "," + expNeedSum[i - 1]+"\n";
         }
         Debug.Log(str);
     }
