@@ -131,19 +131,19 @@ public class MapDataMusic
         Init();
     }
 
-    public MapDataMusic(string str1)
+    public MapDataMusic(string dataStr)
     {
         Init();
-        LoadFromXML(str1);
+        LoadFromXML(dataStr);
     }
 
-    public void LoadFromXML(string str1)
+    public void LoadFromXML(string dataStr)
     {
 
         XmlDocument xmlDoc = new XmlDocument();
         try
         {
-            xmlDoc.LoadXml(str1);
+            xmlDoc.LoadXml(dataStr);
 
             musicBoxNum = xmlDoc.GetElementsByTagName("musicBox").Count;
             volume.Add(new float[GameSound.musicCount]);
@@ -160,7 +160,7 @@ public class MapDataMusic
             {
                 errorId = i;
 
-                List<string> strListThisline = MyStrFunc.GetSplitStrByCSVFormat(xmlDoc.GetElementsByTagName("musicBox")[(i - 1)].InnerText, ',');
+                List<string> strListThisline = MyStrFunc.GetSplitStrByCSVFormat(xmlDoc.GetElementsByTagName("musicBox")[i - 1].InnerText, ',');
 
                 List<float> musicID = MyStrFunc.GetSplitFloatByChar(strListThisline[1], '#');
                 List<float> volumeThisLine = MyStrFunc.GetSplitFloatByChar(strListThisline[2], '#');
@@ -317,7 +317,7 @@ public class MapDataSurvey
             string outStr = "";
             for (int i = 1; i <= questions.Count; i++)
             {
-                outStr = outStr + questions[(i - 1)].ResultStr;
+                outStr = outStr + questions[i - 1].ResultStr;
                 if (i < questions.Count)
                 {
                     outStr = outStr + ",";
@@ -338,16 +338,16 @@ public class MapDataSurvey
 
         try
         {
-            string[] resultqestions = PlayerPrefs.GetString("survey_result").Split(',');
+            string[] resultQuestions = PlayerPrefs.GetString("survey_result").Split(',');
             
-            for (int i = 1; i <= resultqestions.Length; i++)
+            for (int i = 1; i <= resultQuestions.Length; i++)
             {
-                List<int> resultstates = MyStrFunc.GetSplitIntByChar(resultqestions[i - 1], '#');
+                List<int> resultStates = MyStrFunc.GetSplitIntByChar(resultQuestions[i - 1], '#');
                 try
                 {
-                    for (int j = 1; j <= resultstates.Count; j++)
+                    for (int j = 1; j <= resultStates.Count; j++)
                     {
-                        questions[i - 1].chooseState[j - 1] = resultstates[j - 1];
+                        questions[i - 1].chooseState[j - 1] = resultStates[j - 1];
 
 
                     }
@@ -553,7 +553,7 @@ public class MapDataSurveyQuestion
             string outStr = "";
             for (int i = 1; i <= chooseState.Count; i++)
             {
-                outStr = outStr +chooseState[(i - 1)];
+                outStr = outStr +chooseState[i - 1];
                 if (i < chooseState.Count)
                 {
                     outStr = outStr + "#";
