@@ -1154,26 +1154,26 @@ public class DataAbyssHero
         erosionDefence.Upgrade(value);
     }
     public void GetBuff(DataItem thatItem) {
-        int value1 = thatItem.GetValueByAttribute(AttributeType.add_atk_buff_exp)[0];
-        int value2 = thatItem.GetValueByAttribute(AttributeType.fix_worst_equipment)[0];
-        int value3 = thatItem.GetValueByAttribute(AttributeType.add_hp_generate_exp)[0];
-        int value4 = thatItem.GetValueByAttribute(AttributeType.add_abyss_exp_bonus_buff_exp)[0];
-        int value5 = thatItem.GetValueByAttribute(AttributeType.add_hpmax_buff_exp)[0];
-        if (value1 > 0) {
-            AddBuff(AttributeType.add_atk_buff_exp, value1);
+        int atkBuffExp = thatItem.GetValueByAttribute(AttributeType.add_atk_buff_exp)[0];
+        int fixValue = thatItem.GetValueByAttribute(AttributeType.fix_worst_equipment)[0];
+        int hpGenerateBuffExp = thatItem.GetValueByAttribute(AttributeType.add_hp_generate_exp)[0];
+        int expBonusBuffExp = thatItem.GetValueByAttribute(AttributeType.add_abyss_exp_bonus_buff_exp)[0];
+        int hpMaxBuffExp = thatItem.GetValueByAttribute(AttributeType.add_hpmax_buff_exp)[0];
+        if (atkBuffExp > 0) {
+            AddBuff(AttributeType.add_atk_buff_exp, atkBuffExp);
         }
-        if (value2 > 0) {
-            Debug.Log("side = " + side + ",fix value = " + value2);
-            FixEquipment(value2);
+        if (fixValue > 0) {
+            Debug.Log("side = " + side + ",fix value = " + fixValue);
+            FixEquipment(fixValue);
         }
-        if (value3 > 0) {
-            AddBuff(AttributeType.add_hp_generate_exp, value3);
+        if (hpGenerateBuffExp > 0) {
+            AddBuff(AttributeType.add_hp_generate_exp, hpGenerateBuffExp);
         }
-        if (value4 > 0) {
-            AddBuff(AttributeType.add_abyss_exp_bonus_buff_exp, value4);
+        if (expBonusBuffExp > 0) {
+            AddBuff(AttributeType.add_abyss_exp_bonus_buff_exp, expBonusBuffExp);
         }
-        if (value5 > 0) {
-            AddBuff(AttributeType.add_hpmax_buff_exp, value5);
+        if (hpMaxBuffExp > 0) {
+            AddBuff(AttributeType.add_hpmax_buff_exp, hpMaxBuffExp);
         }
     }
     void AddBuff(AttributeType attributeType, int exp) {
@@ -1255,16 +1255,16 @@ public class DataAbyssHero
     }
 
     public void GetPoison(DataItem thatItem) {
-        int value1 = thatItem.GetValueByAttribute(AttributeType.hot_poison_lv)[0];
-        int value2 = thatItem.GetValueByAttribute(AttributeType.cold_poison_lv)[0];
-        int value3 = thatItem.GetValueByAttribute(AttributeType.erosion_poison_exp)[0];
-        int value4 = thatItem.GetValueByAttribute(AttributeType.add_hot_exp_per_attack)[0];
-        int value5 = thatItem.GetValueByAttribute(AttributeType.add_cold_exp_per_attack)[0];
-        GetPoison(AttributeType.hot_poison_lv, value1);
-        GetPoison(AttributeType.cold_poison_lv, value2);
-        GetPoison(AttributeType.erosion_poison_exp, value3);
-        GetPoison(AttributeType.add_hot_exp_per_attack, value4);
-        GetPoison(AttributeType.add_cold_exp_per_attack, value5);
+        int hotPoisonLv = thatItem.GetValueByAttribute(AttributeType.hot_poison_lv)[0];
+        int coldPoisonLv = thatItem.GetValueByAttribute(AttributeType.cold_poison_lv)[0];
+        int erosionExp = thatItem.GetValueByAttribute(AttributeType.erosion_poison_exp)[0];
+        int hotExpPerAttack = thatItem.GetValueByAttribute(AttributeType.add_hot_exp_per_attack)[0];
+        int coldExpPerAttack = thatItem.GetValueByAttribute(AttributeType.add_cold_exp_per_attack)[0];
+        GetPoison(AttributeType.hot_poison_lv, hotPoisonLv);
+        GetPoison(AttributeType.cold_poison_lv, coldPoisonLv);
+        GetPoison(AttributeType.erosion_poison_exp, erosionExp);
+        GetPoison(AttributeType.add_hot_exp_per_attack, hotExpPerAttack);
+        GetPoison(AttributeType.add_cold_exp_per_attack, coldExpPerAttack);
     }
     public void GetPoison(AttributeType poisonType, int attackLvOrValue) {
         if (attackLvOrValue <= 0)
