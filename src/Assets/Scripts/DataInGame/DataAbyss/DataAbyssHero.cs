@@ -1271,7 +1271,7 @@ public class DataAbyssHero
         {
             return ;
         }
-        int n = UnityEngine.Random.Range(2, 6);
+        int equipPart = UnityEngine.Random.Range(2, 6);
         int avgDefenceLv = PoisonAverageDefenceLv(poisonType);
         int defenceExp = 0;
         int attackExp = 0;
@@ -1318,14 +1318,14 @@ public class DataAbyssHero
             }
             else if (poisonType == AttributeType.erosion_poison_exp) {
                 expLv = Mathf.Min(500, expLv);
-                if (equip[n - 1].lv == 0) {
+                if (equip[equipPart - 1].lv == 0) {
                     Debug.Log("side = " + side + "直接腐蚀伤害");
                     RemoveHP(MapDataLib.mdItemLib.GetThrowAtkValueByIdAndLv(16, expLv), 0 , 0, false, 1f, 21);
                     SuperTextBullet.superTextBulletList.Add(new SuperTextBullet(SentenceBank.GetStr("abyss_erosion_damage", "", ""), 28, new Color(0.7f, 0.2f, 0.2f), new Vector3(side * 135, 180, 0), "", 0.5f));
                 } else {
                     Debug.Log("side = " + side + ",erosion = " + finalExp);
-                    equip[n - 1].Fade(finalExp);
-                    if (equip[n - 1].lv == 0) {
+                    equip[equipPart - 1].Fade(finalExp);
+                    if (equip[equipPart - 1].lv == 0) {
                         if (GameSlot.dataBag.item.Count < 16 && side == -1) {
                             int cellOrder = GameSlot.dataBag.AddNewItem(16, expLv, 0);
                             GameSlot.AddSystemOrderFunction(SystemFunctionType.cellCoverProtect, new int[] { cellOrder, 1 });
