@@ -58,7 +58,7 @@ public class DataAbyssHero
             return MapDataLib.abyss.abyssHeroList[id-1].throwPower;
         }
     }
-    public int AttakRange {
+    public int AttackRange {
         get {
             return MapDataLib.abyss.abyssHeroList[id-1].attackRange;
         }
