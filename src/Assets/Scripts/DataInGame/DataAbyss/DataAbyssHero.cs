@@ -1136,7 +1136,7 @@ public class DataAbyssHero
             recoverStr = "+" + recoverValue;
             recoverStr = SentenceBank.GetStr("abyss_eat_hp_result", "$n", recoverStr);
         } else if (recoverValue < 0) {
-            recoverStr = (recoverValue).ToString();
+            recoverStr = recoverValue.ToString();
             recoverStr = SentenceBank.GetStr("abyss_eat_hp_result", "$n", recoverStr);
         } else {
             recoverStr = "";
