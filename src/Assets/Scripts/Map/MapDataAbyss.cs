@@ -56,8 +56,8 @@ public class MapDataAbyss
                 GameSlot.AbyssHeroCount = int.Parse(doc.GetElementsByTagName("heroUseCount")[0].InnerText);
 
                 doc2.LoadXml(doc.GetElementsByTagName("unlockType")[0].OuterXml);
-                int count1 = doc2.GetElementsByTagName("e").Count;
-                for (int i = 1; i <= count1; i++)
+                int unlockTypeCount = doc2.GetElementsByTagName("e").Count;
+                for (int i = 1; i <= unlockTypeCount; i++)
                 {
                     doc3.LoadXml(doc2.GetElementsByTagName("e")[i - 1].OuterXml);
                     unlockDescList.Add(new IntStringPair(int.Parse(doc3.GetElementsByTagName("id")[0].InnerText), doc3.GetElementsByTagName("desc")[0].InnerText));
@@ -66,9 +66,8 @@ public class MapDataAbyss
 
                 doc2.LoadXml(doc.GetElementsByTagName("abyssHero")[0].OuterXml);
 
-                int count2 = 0;
-                count2 = doc2.GetElementsByTagName("e").Count;
-                for (int i = 1; i <= count2; i++)
+                int abyssHeroCount = doc2.GetElementsByTagName("e").Count;
+                for (int i = 1; i <= abyssHeroCount; i++)
                 {
 
                     heroCheckPid = i;
@@ -124,9 +123,8 @@ public class MapDataAbyss
         XmlDocument doc = new XmlDocument();
         doc.XmlResolver = null;
         doc.LoadXml(stageBackupStr);
-        int count = 0;
-        count = doc.GetElementsByTagName("e").Count;
-        for (int i = 1; i <= count; i++)
+        int stageCount = doc.GetElementsByTagName("e").Count;
+        for (int i = 1; i <= stageCount; i++)
         {
             stageList.Add(new MapDataAbyssStage(doc.GetElementsByTagName("e")[i - 1].InnerText, new Vector2Int(i, 0)));
         }
