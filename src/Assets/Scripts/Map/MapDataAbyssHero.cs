@@ -126,9 +126,9 @@ public class MapDataAbyssHero
         atkDelta = float.Parse(strList[7], CultureInfo.InvariantCulture);
 
         unlockCaseStr = strList[8];
-        List<int> xyList = MyStrFunc.GetSplitIntByChar(unlockCaseStr);
-        unlockCaseType = (AbyssUnlockType)xyList[0];
-        unlockCaseValue = xyList[1];
+        List<int> typeAndValue = MyStrFunc.GetSplitIntByChar(unlockCaseStr);
+        unlockCaseType = (AbyssUnlockType)typeAndValue[0];
+        unlockCaseValue = typeAndValue[1];
 
         weaponPowerStr = strList[9];
         weaponPowerList = MyStrFunc.GetSplitFloatByChar(weaponPowerStr);
@@ -148,8 +148,8 @@ public class MapDataAbyssHero
         List<string> initItemStrList = MyStrFunc.GetSplitStrByCSVFormat( initItemStr);
         for (int i = 1; i <= initItemStrList.Count; i++)
         {
-            List<int> xyList1 = MyStrFunc.GetSplitIntByChar(initItemStrList[i-1]);
-            initItemList.Add(new Vector2Int(xyList1[0], xyList1[1]));
+            List<int> idAndChance = MyStrFunc.GetSplitIntByChar(initItemStrList[i-1]);
+            initItemList.Add(new Vector2Int(idAndChance[0], idAndChance[1]));
         }
 
         if (int.Parse( strList[17]) == 1)
