@@ -195,15 +195,15 @@ public class MapDataAbyssStage
     {
         Init();
     }
-    public MapDataAbyssStage(Vector2Int cord1)
+    public MapDataAbyssStage(Vector2Int newCord)
     {
         Init();
-        cord = cord1;
+        cord = newCord;
     }
-    public MapDataAbyssStage(string dataStr, Vector2Int cord1)
+    public MapDataAbyssStage(string dataStr, Vector2Int newCord)
     {
         Init();
-        cord = cord1;
+        cord = newCord;
         backupStr = dataStr;
         versionCode = MapDataLib.versionCode; 
         Load(dataStr);
@@ -263,10 +263,10 @@ public class MapDataAbyssStage
         cord = newCord;
         Load(backupStr);
     }
-    public void LoadOutMap(string shortCode1)
+    public void LoadOutMap(string shortCode)
     {
         Init();
-        Load(shortCode1);
+        Load(shortCode);
     }
 
     #region Generate
@@ -561,10 +561,10 @@ public class AbyssSceneAttributePair
 {
     public SceneWeatherType type;
     public int value;
-    public AbyssSceneAttributePair(SceneWeatherType type1,int value1)
+    public AbyssSceneAttributePair(SceneWeatherType newType,int newValue)
     {
-        type = type1;
-        value = value1;
+        type = newType;
+        value = newValue;
     }
     public string ShortCode
     {
