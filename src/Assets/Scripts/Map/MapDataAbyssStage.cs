@@ -102,8 +102,8 @@ public class MapDataAbyssStage
     {
         get
         {
-            Vector2 p2 = MapDataAbyss.sceneStageNamePosition[ScenePicId-1];
-            return new Vector3(p2.x,p2.y , 0);
+            Vector2 position = MapDataAbyss.sceneStageNamePosition[ScenePicId-1];
+            return new Vector3(position.x,position.y , 0);
         }            
     }
     public SceneWeatherType MainSceneAttri
@@ -215,7 +215,7 @@ public class MapDataAbyssStage
         lvList = MyStrFunc.GetSplitIntByChar(dataStrList[1]);
         waitSecondsList = MyStrFunc.GetSplitIntByChar(dataStrList[2]);
         InitStdSceneAttriList();
-        shopItemList = MyStrFunc.GetSplitIntByChar(dataStrList[3]); ;
+        shopItemList = MyStrFunc.GetSplitIntByChar(dataStrList[3]);
         if (dataStrList.Count > 4)
         {
             sceneAttriList.Clear();
@@ -459,14 +459,14 @@ public class MapDataAbyssStage
             }
             else
             {
-                int p1 = Mathf.FloorToInt(currentStageId / 5f) * 10;
-                int p2 = Mathf.CeilToInt(currentStageId / 5f);
+                int baseLv = Mathf.FloorToInt(currentStageId / 5f) * 10;
+                int lvStep = Mathf.CeilToInt(currentStageId / 5f);
 
                 monsterList.Add(GetHalfMonsterId(currentStageId));
-                lvList.Add(p1 + currentStageId % 5 * p2);
+                lvList.Add(baseLv + currentStageId % 5 * lvStep);
 
                 monsterList.Add(GetHalfMonsterId(currentStageId));
-                lvList.Add(p1 + currentStageId % 5 * p2);
+                lvList.Add(baseLv + currentStageId % 5 * lvStep);
             }
         }
         else if(currentStageId<=9999)
@@ -524,8 +524,8 @@ public class MapDataAbyssStage
         {
             if (targetId > 50)
             {
-                int p1 = Mathf.CeilToInt((currentStageId+1)/ 50f);
-                if (Mathf.CeilToInt(targetId / 50f) == p1)
+                int nextStageBlock = Mathf.CeilToInt((currentStageId+1)/ 50f);
+                if (Mathf.CeilToInt(targetId / 50f) == nextStageBlock)
                     return targetId;
                 else
                     return Mathf.FloorToInt(targetId / 50f) * 50;
