@@ -83,8 +83,7 @@ public class MapDataItemLib//item类
             expGotStep = int.Parse(docChild.GetElementsByTagName("expGotStep")[0].InnerText);
 
             docChild.LoadXml(doc.GetElementsByTagName("combineTable")[0].OuterXml);
-            int maxlen = 0;
-            maxlen = docChild.GetElementsByTagName("e").Count;
+            int maxlen = docChild.GetElementsByTagName("e").Count;
             for (int i = 1; i <= maxlen; i++)
             {
                 List<int> tempList = MyStrFunc.GetSplitIntByChar(docChild.GetElementsByTagName("e")[i - 1].InnerText, '#');
@@ -92,7 +91,6 @@ public class MapDataItemLib//item类
             }
             //read equip position
             docChild.LoadXml(doc.GetElementsByTagName("equipPositionStr")[0].OuterXml);
-            maxlen = 0; 
             maxlen = docChild.GetElementsByTagName("s").Count;
             for (int i = 1; i <= maxlen; i++)
             {
@@ -100,7 +98,6 @@ public class MapDataItemLib//item类
             }
 
             docChild.LoadXml(doc.GetElementsByTagName("equipIdRangeStr")[0].OuterXml);
-            maxlen = 0;
             maxlen = docChild.GetElementsByTagName("e").Count;
             for (int i = 1; i <= maxlen; i++)
             {
@@ -110,7 +107,6 @@ public class MapDataItemLib//item类
             }
 
             docChild.LoadXml(doc.GetElementsByTagName("weaponIdRangeStr")[0].OuterXml);
-            maxlen = 0;
             maxlen = docChild.GetElementsByTagName("e").Count;
             for (int i = 1; i <= maxlen; i++)
             {
