@@ -562,13 +562,13 @@ public struct ItemNewData
     public int getExp;
     public int getEnergy;
     public int overflow;
-    public ItemNewData(int level1, int progress1, int getExp1, int getEnergy1, int overflow1)
+    public ItemNewData(int newLevel, int newProgress, int newGetExp, int newGetEnergy, int newOverflow)
     {
-        level = level1;
-        progress = progress1;
-        getExp = getExp1;
-        getEnergy = getEnergy1;
-        overflow = overflow1;
+        level = newLevel;
+        progress = newProgress;
+        getExp = newGetExp;
+        getEnergy = newGetEnergy;
+        overflow = newOverflow;
     }
 }
 public struct CombineRule 
