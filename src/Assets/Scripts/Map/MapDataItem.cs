@@ -398,20 +398,18 @@ public class MapDataItem//item类
     public void LoadData(string dataStr)
     {
         Init();
-        List<string> splitString = new List<string>();
-        splitString = MyStrFunc.GetSplitStrByCSVFormat(dataStr, ',');
+        List<string> splitString = MyStrFunc.GetSplitStrByCSVFormat(dataStr, ',');
 
         id = int.Parse(splitString[0]);
         name = splitString[1];
         desc = splitString[2];
         attriTypeStr = splitString[3];
 
-        List<int> tempInt = new List<int>();
-        tempInt = MyStrFunc.GetSplitIntByChar(attriTypeStr, '|');
+        List<int> attriTypeIds = MyStrFunc.GetSplitIntByChar(attriTypeStr, '|');
 
-        for (int i = 1; i <= tempInt.Count; i++)
+        for (int i = 1; i <= attriTypeIds.Count; i++)
         {
-            attriTypeList.Add((AttributeType)tempInt[i - 1]);
+            attriTypeList.Add((AttributeType)attriTypeIds[i - 1]);
         }
 
         attriFuncCoefStr = splitString[4];
