@@ -155,8 +155,8 @@ public class COAbyssRankingList : MonoBehaviour
     {
         if (GameSlot.currentAbyssRankingId > 0)
         {
-            int currentIndex = (GameSlot.currentAbyssRankingId - 1) % 15 + 1;
-            int currentPage = Mathf.CeilToInt(GameSlot.currentAbyssRankingId * 1f / 15f);
+            int currentIndex = (GameSlot.currentAbyssRankingId - 1) % GameSlot.maxAbyssRankingRecordShowCount + 1;
+            int currentPage = Mathf.CeilToInt(GameSlot.currentAbyssRankingId * 1f / GameSlot.maxAbyssRankingRecordShowCount);
 
             if (pageId == currentPage && panelId == GameSlot.targetPanelId)
             {
