@@ -218,14 +218,14 @@ public class COAbyssRankingList : MonoBehaviour
                 string nameStr = MapDataLib.abyss.abyssHeroList[newRecord.heroId - 1].name + "\n";
                 string timeUsedStr = MyStrFunc.GetRecordTimeByFloat(newRecord.recordTime);
                 string stageStr = "";
-                int tmpN = newRecord.reachedStage;
-                if (tmpN > 9999)
+                int reachedStage = newRecord.reachedStage;
+                if (reachedStage > 9999)
                 {
                     stageStr = "∞";
                 }
                 else
                 {
-                    stageStr = tmpN.ToString();
+                    stageStr = reachedStage.ToString();
                 }
 
                 if (panelId > 1 && newRecord.startVersion_x1000 > 1519 && newRecord.backupStr != "")
@@ -425,14 +425,14 @@ public class COAbyssRankingList : MonoBehaviour
         string heroLvStr = SentenceBank.GetStr("lv_n", "$n", newRecord.heroLv);
         string nameStr = MapDataLib.abyss.abyssHeroList[newRecord.heroId - 1].name + "\n";
         string stageStr = "";
-        int tmpN = newRecord.reachedStage;
-        if (tmpN > 9999)
+        int reachedStage = newRecord.reachedStage;
+        if (reachedStage > 9999)
         {
             stageStr = "∞";
         }
         else
         {
-            stageStr = tmpN.ToString();
+            stageStr = reachedStage.ToString();
         }
         string timeUsedStr = MyStrFunc.GetRecordTimeByFloat(newRecord.recordTime);
         string startVersion = string.Format("{0:f3}", newRecord.startVersion_x1000 * 0.001f);
