@@ -343,14 +343,14 @@ public class COAbyssRankingList : MonoBehaviour
         rankingListHelp_helpDescStrText.text = SentenceBank.GetStr("abyss_ranking_list_help_desc");
 
 
-        if (GameSlot.AbyssBest1_50_seconds > 0f || GameSlot.AbyssEndlessBestStage >= 75)
+        if (GameSlot.AbyssBest1_50_seconds > 0f || GameSlot.AbyssEndlessBestStage >= GameSlot.EndlessModeGrailTarget)
         {
-            rankingListHelp_secretHintStrText.text = SentenceBank.GetStr("abyss_ranking_list_help_secret_display", "$n", "75");
+            rankingListHelp_secretHintStrText.text = SentenceBank.GetStr("abyss_ranking_list_help_secret_display", "$n", GameSlot.EndlessModeGrailTarget.ToString());
             rankingListHelp_secretBtn.transform.localScale = Vector3.one;
         }
         else
         {
-            rankingListHelp_secretHintStrText.text = SentenceBank.GetStr("abyss_ranking_list_help_secret_hint", "$n", "75");
+            rankingListHelp_secretHintStrText.text = SentenceBank.GetStr("abyss_ranking_list_help_secret_hint", "$n", GameSlot.EndlessModeGrailTarget.ToString());
             rankingListHelp_secretBtn.transform.localScale = Vector3.zero;
         }
 
