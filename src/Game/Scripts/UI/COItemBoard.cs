@@ -242,7 +242,7 @@ public class COItemBoard : MonoBehaviour
             }
             else if (GameStatus.CurrentPlayMode == PlayMode.none)
             {
-                if (GameSlot.current_mss.functionOpenState == 11111)
+                if (GameSlot.current_mss.functionOpenState == MapStory.lockAllFunctionNum)
                 {
                     isLockHintOn = true;
                 }
