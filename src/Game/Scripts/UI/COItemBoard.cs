@@ -222,7 +222,7 @@ public class COItemBoard : MonoBehaviour
     {
         if (cursor.transform.localScale.x > 0.99f)
         {
-            cursorImage.color = new Color(Mathf.Cos(Time.time * 8), Mathf.Cos(Time.time * 8 + 4f * 2f), Mathf.Cos(Time.time * 8 + 8f * 2f), 0.25f);
+            cursorImage.color = new Color(Mathf.Cos(Time.time * 8), Mathf.Cos(Time.time * 8 + 8f), Mathf.Cos(Time.time * 8 + 16f), 0.25f);
         }
     }
 
