@@ -66,14 +66,14 @@ public class CODayNight : MonoBehaviour
 		if (GameSlot.instantTimeChange)
 		{
 			GameSlot.instantTimeChange = false;
-			this.t = (float)GameSlot.newDayNightTime * 0.001f;
+			this.t = GameSlot.newDayNightTime * 0.001f;
 			GameSlot.newDayNightTime = 99999;
 			this.ChangeBright();
 		}
 		else if (GameSlot.newDayNightTime != 99999)
 		{
-			base.StopCoroutine("ChangeT");
-			base.StartCoroutine("ChangeT");
+			StopCoroutine("ChangeT");
+			StartCoroutine("ChangeT");
 		}
 	}
 
@@ -81,20 +81,19 @@ public class CODayNight : MonoBehaviour
 	{
 		int newTime = GameSlot.newDayNightTime;
 		GameSlot.newDayNightTime = 99999;
-		if ((float)newTime * 0.001f < this.t)
+		if (newTime * 0.001f < this.t)
 		{
 			this.t -= 24f;
 		}
-		while (this.t < (float)newTime * 0.001f)
+		while (this.t < newTime * 0.001f)
 		{
 			this.t += Time.deltaTime + GameSlot.RealReadRushPower;
-			if (this.t > (float)newTime * 0.001f)
+			if (this.t > newTime * 0.001f)
 			{
-				this.t = (float)newTime * 0.001f;
+				this.t = newTime * 0.001f;
 			}
 			yield return 0;
 		}
-		yield break;
 	}
 
 	public float T
