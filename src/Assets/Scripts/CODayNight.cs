@@ -131,8 +131,8 @@ public class CODayNight : MonoBehaviour
 		}
 		else if (this.T < 20f)
 		{
-			float num = Mathf.Sin((this.T - 4f) / 16f * 3.1415927f) * 800f;
-			float num2 = Mathf.Cos((this.T - 4f) / 16f * 3.1415927f) * 400f;
+			float num = Mathf.Sin((this.T - 4f) / 16f * Mathf.PI) * 800f;
+			float num2 = Mathf.Cos((this.T - 4f) / 16f * Mathf.PI) * 400f;
 			this.sun.transform.localPosition = new Vector3(num2, -400f + num, 0f);
 		}
 		else
@@ -141,8 +141,8 @@ public class CODayNight : MonoBehaviour
 		}
 		if (this.T < 8f)
 		{
-			float num3 = Mathf.Sin((this.T + 8f) / 16f * 3.1415927f) * 800f;
-			float num4 = Mathf.Cos((this.T + 8f) / 16f * 3.1415927f) * 400f;
+			float num3 = Mathf.Sin((this.T + 8f) / 16f * Mathf.PI) * 800f;
+			float num4 = Mathf.Cos((this.T + 8f) / 16f * Mathf.PI) * 400f;
 			this.moon.transform.localPosition = new Vector3(num4, -400f + num3, 0f);
 		}
 		else if (this.T < 16f)
@@ -151,8 +151,8 @@ public class CODayNight : MonoBehaviour
 		}
 		else
 		{
-			float num5 = Mathf.Sin((this.T - 16f) / 16f * 3.1415927f) * 800f;
-			float num6 = Mathf.Cos((this.T - 16f) / 16f * 3.1415927f) * 400f;
+			float num5 = Mathf.Sin((this.T - 16f) / 16f * Mathf.PI) * 800f;
+			float num6 = Mathf.Cos((this.T - 16f) / 16f * Mathf.PI) * 400f;
 			this.moon.transform.localPosition = new Vector3(num6, -400f + num5, 0f);
 		}
 		Color a = Color.white;
