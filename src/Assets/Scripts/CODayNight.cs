@@ -131,9 +131,9 @@ public class CODayNight : MonoBehaviour
 		}
 		else if (this.T < 20f)
 		{
-			float num = Mathf.Sin((this.T - 4f) / 16f * Mathf.PI) * 800f;
-			float num2 = Mathf.Cos((this.T - 4f) / 16f * Mathf.PI) * 400f;
-			this.sun.transform.localPosition = new Vector3(num2, -400f + num, 0f);
+			float height = Mathf.Sin((this.T - 4f) / 16f * Mathf.PI) * 800f;
+			float x = Mathf.Cos((this.T - 4f) / 16f * Mathf.PI) * 400f;
+			this.sun.transform.localPosition = new Vector3(x, -400f + height, 0f);
 		}
 		else
 		{
@@ -141,9 +141,9 @@ public class CODayNight : MonoBehaviour
 		}
 		if (this.T < 8f)
 		{
-			float num3 = Mathf.Sin((this.T + 8f) / 16f * Mathf.PI) * 800f;
-			float num4 = Mathf.Cos((this.T + 8f) / 16f * Mathf.PI) * 400f;
-			this.moon.transform.localPosition = new Vector3(num4, -400f + num3, 0f);
+			float height = Mathf.Sin((this.T + 8f) / 16f * Mathf.PI) * 800f;
+			float x = Mathf.Cos((this.T + 8f) / 16f * Mathf.PI) * 400f;
+			this.moon.transform.localPosition = new Vector3(x, -400f + height, 0f);
 		}
 		else if (this.T < 16f)
 		{
@@ -151,55 +151,55 @@ public class CODayNight : MonoBehaviour
 		}
 		else
 		{
-			float num5 = Mathf.Sin((this.T - 16f) / 16f * Mathf.PI) * 800f;
-			float num6 = Mathf.Cos((this.T - 16f) / 16f * Mathf.PI) * 400f;
-			this.moon.transform.localPosition = new Vector3(num6, -400f + num5, 0f);
+			float height = Mathf.Sin((this.T - 16f) / 16f * Mathf.PI) * 800f;
+			float x = Mathf.Cos((this.T - 16f) / 16f * Mathf.PI) * 400f;
+			this.moon.transform.localPosition = new Vector3(x, -400f + height, 0f);
 		}
-		Color a = Color.white;
+		Color tint = Color.white;
 		if (this.T < 4f)
 		{
-			a = new Color(0.2f * this.weatherDarkCoef.x, 0.2f * this.weatherDarkCoef.y, 0.2f * this.weatherDarkCoef.z);
-			this.skyImage.color = a;
+			tint = new Color(0.2f * this.weatherDarkCoef.x, 0.2f * this.weatherDarkCoef.y, 0.2f * this.weatherDarkCoef.z);
+			this.skyImage.color = tint;
 			this.starImage.color = new Color(1f, 1f, 1f, 1f);
-			this.frontImage.color = a;
-			this.cloudImage[0].color = a;
-			this.cloudImage[1].color = a;
+			this.frontImage.color = tint;
+			this.cloudImage[0].color = tint;
+			this.cloudImage[1].color = tint;
 		}
 		else if (this.T < 8f)
 		{
-			a = new Color((0.2f + (this.T - 4f) / 4f * 0.8f) * this.weatherDarkCoef.x, (0.2f + (this.T - 4f) / 4f * 0.8f) * this.weatherDarkCoef.y, (0.2f + (this.T - 4f) / 4f * 0.8f) * this.weatherDarkCoef.z);
-			this.skyImage.color = a;
+			tint = new Color((0.2f + (this.T - 4f) / 4f * 0.8f) * this.weatherDarkCoef.x, (0.2f + (this.T - 4f) / 4f * 0.8f) * this.weatherDarkCoef.y, (0.2f + (this.T - 4f) / 4f * 0.8f) * this.weatherDarkCoef.z);
+			this.skyImage.color = tint;
 			this.starImage.color = new Color(1f, 1f, 1f, 1f - (this.T - 4f) / 4f);
-			this.frontImage.color = a;
-			this.cloudImage[0].color = a;
-			this.cloudImage[1].color = a;
+			this.frontImage.color = tint;
+			this.cloudImage[0].color = tint;
+			this.cloudImage[1].color = tint;
 		}
 		else if (this.T < 16f)
 		{
-			a = new Color(1f * this.weatherDarkCoef.x, 1f * this.weatherDarkCoef.y, 1f * this.weatherDarkCoef.z);
-			this.skyImage.color = a;
+			tint = new Color(1f * this.weatherDarkCoef.x, 1f * this.weatherDarkCoef.y, 1f * this.weatherDarkCoef.z);
+			this.skyImage.color = tint;
 			this.starImage.color = new Color(1f, 1f, 1f, 0f);
-			this.frontImage.color = a;
-			this.cloudImage[0].color = a;
-			this.cloudImage[1].color = a;
+			this.frontImage.color = tint;
+			this.cloudImage[0].color = tint;
+			this.cloudImage[1].color = tint;
 		}
 		else if (this.T < 20f)
 		{
-			a = new Color((1f - (this.T - 16f) / 4f * 0.8f) * this.weatherDarkCoef.x, (1f - (this.T - 16f) / 4f * 0.8f) * this.weatherDarkCoef.y, (1f - (this.T - 16f) / 4f * 0.8f) * this.weatherDarkCoef.z);
-			this.skyImage.color = a;
+			tint = new Color((1f - (this.T - 16f) / 4f * 0.8f) * this.weatherDarkCoef.x, (1f - (this.T - 16f) / 4f * 0.8f) * this.weatherDarkCoef.y, (1f - (this.T - 16f) / 4f * 0.8f) * this.weatherDarkCoef.z);
+			this.skyImage.color = tint;
 			this.starImage.color = new Color(1f, 1f, 1f, (this.T - 16f) / 4f);
-			this.frontImage.color = a;
-			this.cloudImage[0].color = a;
-			this.cloudImage[1].color = a;
+			this.frontImage.color = tint;
+			this.cloudImage[0].color = tint;
+			this.cloudImage[1].color = tint;
 		}
 		else
 		{
-			a = new Color(0.2f * this.weatherDarkCoef.x, 0.2f * this.weatherDarkCoef.y, 0.2f * this.weatherDarkCoef.z);
-			this.skyImage.color = a;
+			tint = new Color(0.2f * this.weatherDarkCoef.x, 0.2f * this.weatherDarkCoef.y, 0.2f * this.weatherDarkCoef.z);
+			this.skyImage.color = tint;
 			this.starImage.color = new Color(1f, 1f, 1f, 1f);
-			this.frontImage.color = a;
-			this.cloudImage[0].color = a;
-			this.cloudImage[1].color = a;
+			this.frontImage.color = tint;
+			this.cloudImage[0].color = tint;
+			this.cloudImage[1].color = tint;
 		}
 	}
 
