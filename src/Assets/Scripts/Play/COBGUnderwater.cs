@@ -71,7 +71,7 @@ public class COBGUnderwater : MonoBehaviour
         {
             for(int j=0;j<lightBubbleSize;j++)
             {
-                float distanceToCenter = Vector2.Distance(new Vector2((float)i,(float)j),new Vector2((float)lightBubbleSize*0.5f,(float)lightBubbleSize*0.5f));
+                float distanceToCenter = Vector2.Distance(new Vector2(i,j),new Vector2(lightBubbleSize*0.5f,lightBubbleSize*0.5f));
 
                 if(distanceToCenter<lightBubbleSize*0.25f)
                 {
@@ -97,7 +97,7 @@ public class COBGUnderwater : MonoBehaviour
         if(isInitType)
         {
             int initRow = (newMenuCount-1)%4;
-            int initColumn = Mathf.CeilToInt((float)newMenuCount/4.0f)-1;
+            int initColumn = Mathf.CeilToInt(newMenuCount/4.0f)-1;
             lightBubbleList[newMenuCount-1].transform.localPosition = new Vector3(-270+initRow*135+Random.Range(-10,10)+lightBubbleSize*0.5f,-480+initColumn*240+Random.Range(-10,10)+lightBubbleSize*0.5f,0.0f);
         }
         else
