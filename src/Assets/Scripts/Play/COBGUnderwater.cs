@@ -91,24 +91,24 @@ public class COBGUnderwater : MonoBehaviour
         tempTex.Apply();
 
         lightBubbleList.Add(new GameObject("lightbubble"));
-        int newMenuCount = lightBubbleList.Count;
-        lightBubbleList[newMenuCount-1].transform.parent = seaBack.transform;
-        lightBubbleList[newMenuCount-1].transform.localScale = Vector3.one;
+        int bubbleCount = lightBubbleList.Count;
+        lightBubbleList[bubbleCount-1].transform.parent = seaBack.transform;
+        lightBubbleList[bubbleCount-1].transform.localScale = Vector3.one;
         if(isInitType)
         {
-            int initRow = (newMenuCount-1)%4;
-            int initColumn = Mathf.CeilToInt(newMenuCount/4.0f)-1;
-            lightBubbleList[newMenuCount-1].transform.localPosition = new Vector3(-270+initRow*135+Random.Range(-10,10)+lightBubbleSize*0.5f,-480+initColumn*240+Random.Range(-10,10)+lightBubbleSize*0.5f,0.0f);
+            int initRow = (bubbleCount-1)%4;
+            int initColumn = Mathf.CeilToInt(bubbleCount/4.0f)-1;
+            lightBubbleList[bubbleCount-1].transform.localPosition = new Vector3(-270+initRow*135+Random.Range(-10,10)+lightBubbleSize*0.5f,-480+initColumn*240+Random.Range(-10,10)+lightBubbleSize*0.5f,0.0f);
         }
         else
         {
-            lightBubbleList[newMenuCount-1].transform.localPosition = new Vector3(Random.Range(-270,270),-480-lightBubbleSize*0.5f,0.0f);
+            lightBubbleList[bubbleCount-1].transform.localPosition = new Vector3(Random.Range(-270,270),-480-lightBubbleSize*0.5f,0.0f);
         }
         
-        lightBubbleList[newMenuCount-1].AddComponent<RectTransform>();
-        lightBubbleList[newMenuCount-1].AddComponent<Image>();
-        lightBubbleList[newMenuCount-1].GetComponent<RectTransform>().sizeDelta=new Vector2(lightBubbleSize,lightBubbleSize);
-        lightBubbleList[newMenuCount-1].GetComponent<Image>().sprite= Sprite.Create(tempTex,new Rect(0.0f,0.0f,lightBubbleSize,lightBubbleSize),new Vector2(0.5f, 0.5f));
+        lightBubbleList[bubbleCount-1].AddComponent<RectTransform>();
+        lightBubbleList[bubbleCount-1].AddComponent<Image>();
+        lightBubbleList[bubbleCount-1].GetComponent<RectTransform>().sizeDelta=new Vector2(lightBubbleSize,lightBubbleSize);
+        lightBubbleList[bubbleCount-1].GetComponent<Image>().sprite= Sprite.Create(tempTex,new Rect(0.0f,0.0f,lightBubbleSize,lightBubbleSize),new Vector2(0.5f, 0.5f));
 
         lightBubbleSizeList.Add(lightBubbleSize);
         lightBubbleSpeedList.Add(new Vector3(0, lightBubbleSize*1.2f, 0));
