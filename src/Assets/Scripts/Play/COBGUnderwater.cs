@@ -96,9 +96,9 @@ public class COBGUnderwater : MonoBehaviour
         lightBubbleList[bubbleCount-1].transform.localScale = Vector3.one;
         if(isInitType)
         {
-            int initRow = (bubbleCount-1)%4;
-            int initColumn = Mathf.CeilToInt(bubbleCount/4.0f)-1;
-            lightBubbleList[bubbleCount-1].transform.localPosition = new Vector3(-270+initRow*135+Random.Range(-10,10)+lightBubbleSize*0.5f,-480+initColumn*240+Random.Range(-10,10)+lightBubbleSize*0.5f,0.0f);
+            int initColumn = (bubbleCount-1)%4;
+            int initRow = Mathf.CeilToInt(bubbleCount/4.0f)-1;
+            lightBubbleList[bubbleCount-1].transform.localPosition = new Vector3(-270+initColumn*135+Random.Range(-10,10)+lightBubbleSize*0.5f,-480+initRow*240+Random.Range(-10,10)+lightBubbleSize*0.5f,0.0f);
         }
         else
         {
