@@ -110,16 +110,16 @@ public class COWeather : MonoBehaviour
 	protected void CreateHotBubble()
 	{
 		int maxCount = hotMaxCount;
-		int nose = 0;
+		int extraDepth = 0;
 		if (GameStatus.CurrentPlayMode == PlayMode.abyss && GameSlot.dataBag.CurrentIsAbyssBossStage)//深渊boss战时加重
 		{
 			maxCount *= 3;
-			nose = 300;
+			extraDepth = 300;
 		}
 		if (hotEffects.Count < maxCount)
 		{
 			hotEffects.Add(Instantiate(hotPrefab[UnityEngine.Random.Range(0, 2)], transform));
-			hotEffects[hotEffects.Count - 1].transform.localPosition = new Vector3(UnityEngine.Random.Range(-300, 300), UnityEngine.Random.Range(-600 - nose, -560), 0);
+			hotEffects[hotEffects.Count - 1].transform.localPosition = new Vector3(UnityEngine.Random.Range(-300, 300), UnityEngine.Random.Range(-600 - extraDepth, -560), 0);
 			hotEffectsImage.Add(hotEffects[hotEffects.Count - 1].GetComponent<Image>());
 		}
 	}
