@@ -263,20 +263,20 @@ public class COWeather : MonoBehaviour
 
 	protected void CreateWindItem()
 	{
-		int maxCount1 = windTrailCount;
-		int maxCount2 = windLeafCount;
-		int maxCount3 = windStoneCount;
+		int trailMaxCount = windTrailCount;
+		int leafMaxCount = windLeafCount;
+		int stoneMaxCount = windStoneCount;
 		if (GameStatus.CurrentPlayMode == PlayMode.abyss && GameSlot.dataBag.CurrentIsAbyssBossStage)//深渊boss战时加重
 		{
-			maxCount3 *= 3;
+			stoneMaxCount *= 3;
 		}
-		while (windTrailEffects.Count < maxCount1)
+		while (windTrailEffects.Count < trailMaxCount)
 		{
 			windTrailEffects.Add(Instantiate(stoneWindPrefab[0], transform));
 			//右侧竖边放
 			windTrailEffects[windTrailEffects.Count - 1].transform.localPosition = new Vector3(UnityEngine.Random.Range(370, 810), UnityEngine.Random.Range(-480, 480), 0);
 		}
-		while (windLeafEffects.Count < maxCount2)
+		while (windLeafEffects.Count < leafMaxCount)
 		{
 			int type = UnityEngine.Random.Range(1, 3);
 			windLeafEffects.Add(Instantiate(stoneWindPrefab[type], transform));
@@ -288,7 +288,7 @@ public class COWeather : MonoBehaviour
 
 		if (IsToAddWindStone)
 		{
-			while (windStoneEffects.Count < maxCount3)
+			while (windStoneEffects.Count < stoneMaxCount)
 			{
 				windStoneEffects.Add(Instantiate(stoneWindPrefab[3], transform));
 				//顶端放
