@@ -303,10 +303,10 @@ public class COWeather : MonoBehaviour
 	{
 		if (Input.GetMouseButtonDown(0))//用OnMouseDown是3D碰撞体
 		{
-			Vector3 vec = new Vector3(Input.mousePosition.x - 270, Input.mousePosition.y - 480, 0);
+			Vector3 clickPosition = new Vector3(Input.mousePosition.x - 270, Input.mousePosition.y - 480, 0);
 			for (int i = windStoneEffects.Count; i >= 1; i--)
 			{
-				if (Vector3.Distance(windStoneEffects[i - 1].transform.localPosition, vec) < 50)//用unity Ui的2D Raycaster没成功
+				if (Vector3.Distance(windStoneEffects[i - 1].transform.localPosition, clickPosition) < 50)//用unity Ui的2D Raycaster没成功
 				{
 					if (GameSlot.dataBag.item.Count < 16)
 					{
@@ -447,11 +447,11 @@ public class COWeather : MonoBehaviour
 			float change = UnityEngine.Random.Range(0.8f, 1);
 			rainEffects[rainEffects.Count - 1].transform.localScale = new Vector3(change, change, 1);
 			//倾斜角度
-			Vector3 vec = new Vector3(0, 0, UnityEngine.Random.Range(59f, 62f));
-			rainEffects[rainEffects.Count - 1].transform.localRotation = Quaternion.Euler(vec);
+			Vector3 tilt = new Vector3(0, 0, UnityEngine.Random.Range(59f, 62f));
+			rainEffects[rainEffects.Count - 1].transform.localRotation = Quaternion.Euler(tilt);
 			float rainSpeed = 1101.45f;//z:50=1342.73 z:59=1101.45f z:60=1091.9 z:62=1048.8 1038.1
-			float x = -rainSpeed * Mathf.Cos(vec.z / 180 * 3.1415926f);
-			float y = -rainSpeed * Mathf.Sin(vec.z / 180 * 3.1415926f);
+			float x = -rainSpeed * Mathf.Cos(tilt.z / 180 * 3.1415926f);
+			float y = -rainSpeed * Mathf.Sin(tilt.z / 180 * 3.1415926f);
 			rainSpeedVector3.Add(new Vector3(x, y, 0));
 		}
 	}
