@@ -96,7 +96,7 @@ public class CODragHint : MonoBehaviour
                     int itemId = GameSlot.dataBag.GetItemId(COPanelList.startPositionId);
                     if (itemId > 0)
                     {
-                        bool isAvaible = true;
+                        bool isAvailable = true;
                         dragHintBack[0].transform.localScale = Vector3.one;
                         dragHintBack[1].transform.localScale = Vector3.one;
                         dragHintBack[2].transform.localScale = Vector3.one;
@@ -117,14 +117,14 @@ public class CODragHint : MonoBehaviour
                         }
                         else
                         {
-                            isAvaible = false;
+                            isAvailable = false;
                             dragHintBack[0].transform.localScale = Vector3.zero;
                             dragHintBack[1].transform.localScale = Vector3.zero;
                         }
 
                         if (COPanelList.endPositionId == 0)
                         {
-                            if (isAvaible)
+                            if (isAvailable)
                             {
                                 if (Input.mousePosition.y < 480)//down area
                                 {
