@@ -23,10 +23,10 @@ public class COEconomyFlowEffect : MonoBehaviour
             GameObject newUnit = Instantiate(eFlowPrefab,transform);
 	        newUnit.transform.localPosition = GameStatus.economyFlowEffectList[0].startPosition;
 	        newUnit.GetComponent<Image>().color = GameStatus.economyFlowEffectList[0].color;
-	        EconomyFlowUnit tempUnit = newUnit.GetComponent<EconomyFlowUnit>();
-	        tempUnit.targetPosition1 =  GameStatus.economyFlowEffectList[0].targetPosition1;
-            tempUnit.targetPosition2 = GameStatus.economyFlowEffectList[0].targetPosition2;
-            tempUnit.StartAnimation();
+	        EconomyFlowUnit flowUnit = newUnit.GetComponent<EconomyFlowUnit>();
+	        flowUnit.targetPosition1 =  GameStatus.economyFlowEffectList[0].targetPosition1;
+            flowUnit.targetPosition2 = GameStatus.economyFlowEffectList[0].targetPosition2;
+            flowUnit.StartAnimation();
 	        GameStatus.economyFlowEffectList.RemoveAt(0);
         }
     }
