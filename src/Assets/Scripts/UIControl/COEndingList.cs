@@ -165,14 +165,14 @@ public class COEndingList : MonoBehaviour
     {
         if (fish.Count < 12)
         {
-            int a = Random.Range(0, 3);
-            fish.Add(Instantiate(fishPrefab[a], contentBackLayer.transform));
+            int fishType = Random.Range(0, 3);
+            fish.Add(Instantiate(fishPrefab[fishType], contentBackLayer.transform));
             float direction = Random.Range(0, Mathf.PI);
             float size = Random.Range(0.2f, 1f);
             fish[fish.Count-1].transform.localScale = new Vector3(size, size, 1);
             fish[fish.Count - 1].transform.localRotation = Quaternion.Euler(0, 0, (direction / Mathf.PI) * 180);
             fish[fish.Count - 1].GetComponent<Image>().color = new Color(0.8f + Random.Range(0f, 0.2f), 0.8f + Random.Range(0f, 0.2f), 0.8f + Random.Range(0f, 0.2f));
-            float speedValue = (125-25*a)/size;
+            float speedValue = (125-25*fishType)/size;
             fishSpeed.Add(new Vector3(speedValue * Mathf.Cos(direction), speedValue * Mathf.Sin(direction), 0));
             fishLength.Add(Mathf.RoundToInt(fish[fish.Count - 1].GetComponent<RectTransform>().sizeDelta.x*size));
             if (direction < Mathf.PI * 0.33f)//在螢幕左方進入
