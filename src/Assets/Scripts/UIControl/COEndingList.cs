@@ -283,11 +283,11 @@ public class COEndingList : MonoBehaviour
         string resultStrSay = "";
         GameStatus.CurrentSceneState = SceneState.endinglist_searching;
         InSearchingHint.transform.localScale = Vector3.one;
-        List<int> clc = GameSlot.storyCompleteState.completeListCount;
-        for (int i = 1; i <= clc.Count; i++)
+        List<int> completeListCount = GameSlot.storyCompleteState.completeListCount;
+        for (int i = 1; i <= completeListCount.Count; i++)
         {
-            int clcSlot = clc[i - 1];
-            for (int j = 1; j <= clcSlot; j++)
+            int knotCount = completeListCount[i - 1];
+            for (int j = 1; j <= knotCount; j++)
             {
                 if (GameSlot.storyCompleteState.GetCompleteValue(i,j) > 0)
                 {
