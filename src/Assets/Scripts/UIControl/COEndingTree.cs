@@ -14,8 +14,8 @@ public class COEndingTree : MonoBehaviour
         for (int i = 1; i <= folder.Count; i++)
         {
             knots.Add(new List<GameObject>());
-            int c = folder[i - 1].transform.childCount;
-            for (int j = 1; j <= c; j++)
+            int knotCount = folder[i - 1].transform.childCount;
+            for (int j = 1; j <= knotCount; j++)
             {
                 knots[i - 1].Add(folder[i - 1].transform.GetChild(j - 1).gameObject);
                 MapDataCord.knotsCord.Add(knots[i - 1][j - 1].transform.localPosition);
