@@ -129,8 +129,8 @@ public class HeroBar : MonoBehaviour
 
     public void LoadTextsAndPics()
     {
-        int p = MapDataLib.abyss.abyssHeroList[id - 1].panelType;
-        barBackPicImage.sprite = Sprite.Create(MapDataAbyss.abyssHeroPanel[p - 1], new Rect(0, 0, MapDataAbyss.abyssHeroPanel[p - 1].width, MapDataAbyss.abyssHeroPanel[p - 1].height), new Vector2(0.5f, 0.5f));
+        int panelType = MapDataLib.abyss.abyssHeroList[id - 1].panelType;
+        barBackPicImage.sprite = Sprite.Create(MapDataAbyss.abyssHeroPanel[panelType - 1], new Rect(0, 0, MapDataAbyss.abyssHeroPanel[panelType - 1].width, MapDataAbyss.abyssHeroPanel[panelType - 1].height), new Vector2(0.5f, 0.5f));
         heroPicImage.sprite = Sprite.Create(MapDataAbyss.abyssHeroPic[id - 1], new Rect(0, 0, MapDataAbyss.abyssHeroPic[id - 1].width, MapDataAbyss.abyssHeroPic[id - 1].height), new Vector2(0.5f, 0.5f));
         Rect r = MapDataLib.abyss.abyssHeroList[id - 1].chooseUIRect;
         heroPic.transform.localPosition = new Vector3(r.x, r.y, 0);
