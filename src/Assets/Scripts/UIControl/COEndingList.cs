@@ -319,14 +319,14 @@ public class COEndingList : MonoBehaviour
         else
         {
             resultStrSay = SentenceBank.GetStr("search_count_desc", "$n", count);
-            int containerHigh = count * 100;
-            searchScrollContent.GetComponent<RectTransform>().sizeDelta = new Vector2(488, containerHigh);
-            Vector3 startPosition = new Vector3(0, containerHigh * 0.5f - 50, 0);
+            int containerHeight = count * 100;
+            searchScrollContent.GetComponent<RectTransform>().sizeDelta = new Vector2(488, containerHeight);
+            Vector3 startPosition = new Vector3(0, containerHeight * 0.5f - 50, 0);
             for(int i =1; i <= count; i++)
             {
                 searchResultList[i-1].transform.localPosition = startPosition - new Vector3(0,100,0)*(i-1);
             }
-            searchScrollContent.transform.localPosition = new Vector3(0, containerHigh * 0.5f - searchScrollArea.GetComponent<RectTransform>().sizeDelta.y * 0.5f, 0);
+            searchScrollContent.transform.localPosition = new Vector3(0, containerHeight * 0.5f - searchScrollArea.GetComponent<RectTransform>().sizeDelta.y * 0.5f, 0);
             searchScroll_vertical_scroll.value = 1;
         }
 
