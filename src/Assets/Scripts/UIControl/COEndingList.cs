@@ -298,7 +298,7 @@ public class COEndingList : MonoBehaviour
                         {
                             searchResultList.Add(Instantiate(searchResultPrefab, searchScrollContent_back.transform));
                             int m = searchResultList.Count;
-                            searchResultList[m - 1].transform.localPosition = new Vector3(-9,300-m*100,0);
+                            searchResultList[m - 1].transform.localPosition = new Vector3(-9,300-m*SearchResultUnit.height,0);
                             searchResultUnitList.Add(searchResultList[m-1].GetComponent<SearchResultUnit>());
                             searchResultUnitList[m - 1].indexText = searchResultUnitList[m - 1].index.GetComponent<Text>();
                             searchResultUnitList[m - 1].sentenceText = searchResultUnitList[m - 1].sentence.GetComponent<Text>();
@@ -319,12 +319,12 @@ public class COEndingList : MonoBehaviour
         else
         {
             resultStrSay = SentenceBank.GetStr("search_count_desc", "$n", count);
-            int containerHeight = count * 100;
-            searchScrollContent.GetComponent<RectTransform>().sizeDelta = new Vector2(488, containerHeight);
+            int containerHeight = count * SearchResultUnit.height;
+            searchScrollContent.GetComponent<RectTransform>().sizeDelta = new Vector2(SearchResultUnit.width, containerHeight);
             Vector3 startPosition = new Vector3(0, containerHeight * 0.5f - 50, 0);
             for(int i =1; i <= count; i++)
             {
-                searchResultList[i-1].transform.localPosition = startPosition - new Vector3(0,100,0)*(i-1);
+                searchResultList[i-1].transform.localPosition = startPosition - new Vector3(0,SearchResultUnit.height,0)*(i-1);
             }
             searchScrollContent.transform.localPosition = new Vector3(0, containerHeight * 0.5f - searchScrollArea.GetComponent<RectTransform>().sizeDelta.y * 0.5f, 0);
             searchScroll_vertical_scroll.value = 1;
