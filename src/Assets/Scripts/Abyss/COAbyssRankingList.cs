@@ -155,8 +155,8 @@ public class COAbyssRankingList : MonoBehaviour
     {
         if (GameSlot.currentAbyssRankingId > 0)
         {
-            int currentIndex = (GameSlot.currentAbyssRankingId - 1) % 15 + 1;
-            int currentPage = Mathf.CeilToInt(GameSlot.currentAbyssRankingId * 1f / 15f);
+            int currentIndex = (GameSlot.currentAbyssRankingId - 1) % GameSlot.maxAbyssRankingRecordShowCount + 1;
+            int currentPage = Mathf.CeilToInt(GameSlot.currentAbyssRankingId * 1f / GameSlot.maxAbyssRankingRecordShowCount);
 
             if (pageId == currentPage && panelId == GameSlot.targetPanelId)
             {
@@ -218,14 +218,14 @@ public class COAbyssRankingList : MonoBehaviour
                 string nameStr = MapDataLib.abyss.abyssHeroList[newRecord.heroId - 1].name + "\n";
                 string timeUsedStr = MyStrFunc.GetRecordTimeByFloat(newRecord.recordTime);
                 string stageStr = "";
-                int tmpN = newRecord.reachedStage;
-                if (tmpN > 9999)
+                int reachedStage = newRecord.reachedStage;
+                if (reachedStage > 9999)
                 {
                     stageStr = "∞";
                 }
                 else
                 {
-                    stageStr = tmpN.ToString();
+                    stageStr = reachedStage.ToString();
                 }
 
                 if (panelId > 1 && newRecord.startVersion_x1000 > 1519 && newRecord.backupStr != "")
@@ -343,14 +343,14 @@ public class COAbyssRankingList : MonoBehaviour
         rankingListHelp_helpDescStrText.text = SentenceBank.GetStr("abyss_ranking_list_help_desc");
 
 
-        if (GameSlot.AbyssBest1_50_seconds > 0f || GameSlot.AbyssEndlessBestStage >= 75)
+        if (GameSlot.AbyssBest1_50_seconds > 0f || GameSlot.AbyssEndlessBestStage >= GameSlot.EndlessModeGrailTarget)
         {
-            rankingListHelp_secretHintStrText.text = SentenceBank.GetStr("abyss_ranking_list_help_secret_display", "$n", "75");
+            rankingListHelp_secretHintStrText.text = SentenceBank.GetStr("abyss_ranking_list_help_secret_display", "$n", GameSlot.EndlessModeGrailTarget.ToString());
             rankingListHelp_secretBtn.transform.localScale = Vector3.one;
         }
         else
         {
-            rankingListHelp_secretHintStrText.text = SentenceBank.GetStr("abyss_ranking_list_help_secret_hint", "$n", "75");
+            rankingListHelp_secretHintStrText.text = SentenceBank.GetStr("abyss_ranking_list_help_secret_hint", "$n", GameSlot.EndlessModeGrailTarget.ToString());
             rankingListHelp_secretBtn.transform.localScale = Vector3.zero;
         }
 
@@ -425,14 +425,14 @@ public class COAbyssRankingList : MonoBehaviour
         string heroLvStr = SentenceBank.GetStr("lv_n", "$n", newRecord.heroLv);
         string nameStr = MapDataLib.abyss.abyssHeroList[newRecord.heroId - 1].name + "\n";
         string stageStr = "";
-        int tmpN = newRecord.reachedStage;
-        if (tmpN > 9999)
+        int reachedStage = newRecord.reachedStage;
+        if (reachedStage > 9999)
         {
             stageStr = "∞";
         }
         else
         {
-            stageStr = tmpN.ToString();
+            stageStr = reachedStage.ToString();
         }
         string timeUsedStr = MyStrFunc.GetRecordTimeByFloat(newRecord.recordTime);
         string startVersion = string.Format("{0:f3}", newRecord.startVersion_x1000 * 0.001f);

@@ -165,14 +165,14 @@ public class COEndingList : MonoBehaviour
     {
         if (fish.Count < 12)
         {
-            int a = Random.Range(0, 3);
-            fish.Add(Instantiate(fishPrefab[a], contentBackLayer.transform));
+            int fishType = Random.Range(0, 3);
+            fish.Add(Instantiate(fishPrefab[fishType], contentBackLayer.transform));
             float direction = Random.Range(0, Mathf.PI);
             float size = Random.Range(0.2f, 1f);
             fish[fish.Count-1].transform.localScale = new Vector3(size, size, 1);
             fish[fish.Count - 1].transform.localRotation = Quaternion.Euler(0, 0, (direction / Mathf.PI) * 180);
             fish[fish.Count - 1].GetComponent<Image>().color = new Color(0.8f + Random.Range(0f, 0.2f), 0.8f + Random.Range(0f, 0.2f), 0.8f + Random.Range(0f, 0.2f));
-            float speedValue = (125-25*a)/size;
+            float speedValue = (125-25*fishType)/size;
             fishSpeed.Add(new Vector3(speedValue * Mathf.Cos(direction), speedValue * Mathf.Sin(direction), 0));
             fishLength.Add(Mathf.RoundToInt(fish[fish.Count - 1].GetComponent<RectTransform>().sizeDelta.x*size));
             if (direction < Mathf.PI * 0.33f)//在螢幕左方進入
@@ -283,11 +283,11 @@ public class COEndingList : MonoBehaviour
         string resultStrSay = "";
         GameStatus.CurrentSceneState = SceneState.endinglist_searching;
         InSearchingHint.transform.localScale = Vector3.one;
-        List<int> clc = GameSlot.storyCompleteState.completeListCount;
-        for (int i = 1; i <= clc.Count; i++)
+        List<int> completeListCount = GameSlot.storyCompleteState.completeListCount;
+        for (int i = 1; i <= completeListCount.Count; i++)
         {
-            int clcSlot = clc[i - 1];
-            for (int j = 1; j <= clcSlot; j++)
+            int knotCount = completeListCount[i - 1];
+            for (int j = 1; j <= knotCount; j++)
             {
                 if (GameSlot.storyCompleteState.GetCompleteValue(i,j) > 0)
                 {
@@ -298,7 +298,7 @@ public class COEndingList : MonoBehaviour
                         {
                             searchResultList.Add(Instantiate(searchResultPrefab, searchScrollContent_back.transform));
                             int m = searchResultList.Count;
-                            searchResultList[m - 1].transform.localPosition = new Vector3(-9,300-m*100,0);
+                            searchResultList[m - 1].transform.localPosition = new Vector3(-9,300-m*SearchResultUnit.height,0);
                             searchResultUnitList.Add(searchResultList[m-1].GetComponent<SearchResultUnit>());
                             searchResultUnitList[m - 1].indexText = searchResultUnitList[m - 1].index.GetComponent<Text>();
                             searchResultUnitList[m - 1].sentenceText = searchResultUnitList[m - 1].sentence.GetComponent<Text>();
@@ -319,14 +319,14 @@ public class COEndingList : MonoBehaviour
         else
         {
             resultStrSay = SentenceBank.GetStr("search_count_desc", "$n", count);
-            int containerHigh = count * 100;
-            searchScrollContent.GetComponent<RectTransform>().sizeDelta = new Vector2(488, containerHigh);
-            Vector3 startPosition = new Vector3(0, containerHigh * 0.5f - 50, 0);
+            int containerHeight = count * SearchResultUnit.height;
+            searchScrollContent.GetComponent<RectTransform>().sizeDelta = new Vector2(SearchResultUnit.width, containerHeight);
+            Vector3 startPosition = new Vector3(0, containerHeight * 0.5f - 50, 0);
             for(int i =1; i <= count; i++)
             {
-                searchResultList[i-1].transform.localPosition = startPosition - new Vector3(0,100,0)*(i-1);
+                searchResultList[i-1].transform.localPosition = startPosition - new Vector3(0,SearchResultUnit.height,0)*(i-1);
             }
-            searchScrollContent.transform.localPosition = new Vector3(0, containerHigh * 0.5f - searchScrollArea.GetComponent<RectTransform>().sizeDelta.y * 0.5f, 0);
+            searchScrollContent.transform.localPosition = new Vector3(0, containerHeight * 0.5f - searchScrollArea.GetComponent<RectTransform>().sizeDelta.y * 0.5f, 0);
             searchScroll_vertical_scroll.value = 1;
         }
 

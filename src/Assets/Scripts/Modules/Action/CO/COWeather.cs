@@ -110,16 +110,16 @@ public class COWeather : MonoBehaviour
 	protected void CreateHotBubble()
 	{
 		int maxCount = hotMaxCount;
-		int nose = 0;
+		int extraDepth = 0;
 		if (GameStatus.CurrentPlayMode == PlayMode.abyss && GameSlot.dataBag.CurrentIsAbyssBossStage)//深渊boss战时加重
 		{
 			maxCount *= 3;
-			nose = 300;
+			extraDepth = 300;
 		}
 		if (hotEffects.Count < maxCount)
 		{
 			hotEffects.Add(Instantiate(hotPrefab[UnityEngine.Random.Range(0, 2)], transform));
-			hotEffects[hotEffects.Count - 1].transform.localPosition = new Vector3(UnityEngine.Random.Range(-300, 300), UnityEngine.Random.Range(-600 - nose, -560), 0);
+			hotEffects[hotEffects.Count - 1].transform.localPosition = new Vector3(UnityEngine.Random.Range(-300, 300), UnityEngine.Random.Range(-600 - extraDepth, -560), 0);
 			hotEffectsImage.Add(hotEffects[hotEffects.Count - 1].GetComponent<Image>());
 		}
 	}
@@ -263,20 +263,20 @@ public class COWeather : MonoBehaviour
 
 	protected void CreateWindItem()
 	{
-		int maxCount1 = windTrailCount;
-		int maxCount2 = windLeafCount;
-		int maxCount3 = windStoneCount;
+		int trailMaxCount = windTrailCount;
+		int leafMaxCount = windLeafCount;
+		int stoneMaxCount = windStoneCount;
 		if (GameStatus.CurrentPlayMode == PlayMode.abyss && GameSlot.dataBag.CurrentIsAbyssBossStage)//深渊boss战时加重
 		{
-			maxCount3 *= 3;
+			stoneMaxCount *= 3;
 		}
-		while (windTrailEffects.Count < maxCount1)
+		while (windTrailEffects.Count < trailMaxCount)
 		{
 			windTrailEffects.Add(Instantiate(stoneWindPrefab[0], transform));
 			//右侧竖边放
 			windTrailEffects[windTrailEffects.Count - 1].transform.localPosition = new Vector3(UnityEngine.Random.Range(370, 810), UnityEngine.Random.Range(-480, 480), 0);
 		}
-		while (windLeafEffects.Count < maxCount2)
+		while (windLeafEffects.Count < leafMaxCount)
 		{
 			int type = UnityEngine.Random.Range(1, 3);
 			windLeafEffects.Add(Instantiate(stoneWindPrefab[type], transform));
@@ -288,7 +288,7 @@ public class COWeather : MonoBehaviour
 
 		if (IsToAddWindStone)
 		{
-			while (windStoneEffects.Count < maxCount3)
+			while (windStoneEffects.Count < stoneMaxCount)
 			{
 				windStoneEffects.Add(Instantiate(stoneWindPrefab[3], transform));
 				//顶端放
@@ -303,10 +303,10 @@ public class COWeather : MonoBehaviour
 	{
 		if (Input.GetMouseButtonDown(0))//用OnMouseDown是3D碰撞体
 		{
-			Vector3 vec = new Vector3(Input.mousePosition.x - 270, Input.mousePosition.y - 480, 0);
+			Vector3 clickPosition = new Vector3(Input.mousePosition.x - 270, Input.mousePosition.y - 480, 0);
 			for (int i = windStoneEffects.Count; i >= 1; i--)
 			{
-				if (Vector3.Distance(windStoneEffects[i - 1].transform.localPosition, vec) < 50)//用unity Ui的2D Raycaster没成功
+				if (Vector3.Distance(windStoneEffects[i - 1].transform.localPosition, clickPosition) < 50)//用unity Ui的2D Raycaster没成功
 				{
 					if (GameSlot.dataBag.item.Count < 16)
 					{
@@ -447,11 +447,11 @@ public class COWeather : MonoBehaviour
 			float change = UnityEngine.Random.Range(0.8f, 1);
 			rainEffects[rainEffects.Count - 1].transform.localScale = new Vector3(change, change, 1);
 			//倾斜角度
-			Vector3 vec = new Vector3(0, 0, UnityEngine.Random.Range(59f, 62f));
-			rainEffects[rainEffects.Count - 1].transform.localRotation = Quaternion.Euler(vec);
+			Vector3 tilt = new Vector3(0, 0, UnityEngine.Random.Range(59f, 62f));
+			rainEffects[rainEffects.Count - 1].transform.localRotation = Quaternion.Euler(tilt);
 			float rainSpeed = 1101.45f;//z:50=1342.73 z:59=1101.45f z:60=1091.9 z:62=1048.8 1038.1
-			float x = -rainSpeed * Mathf.Cos(vec.z / 180 * 3.1415926f);
-			float y = -rainSpeed * Mathf.Sin(vec.z / 180 * 3.1415926f);
+			float x = -rainSpeed * Mathf.Cos(tilt.z / 180 * 3.1415926f);
+			float y = -rainSpeed * Mathf.Sin(tilt.z / 180 * 3.1415926f);
 			rainSpeedVector3.Add(new Vector3(x, y, 0));
 		}
 	}
