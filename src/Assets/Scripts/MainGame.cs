@@ -46,13 +46,13 @@ public class MainGame : MonoBehaviour
 	{
 	    if (TextBullet.textBulletList.Count <= 0) return;
 	    this.fontBullet.normal.textColor = new Color(0.2f + Mathf.Cos(Time.time * 32f + 1.56f) * 0.8f, 0.2f + Mathf.Cos(Time.time * 32f + 2.34f) * 0.8f, 0.2f + Mathf.Cos(Time.time * 32f) * 0.8f, 0.8f);
-	    for (int num = TextBullet.textBulletList.Count; num >= 1; num--)
+	    for (int i = TextBullet.textBulletList.Count; i >= 1; i--)
 	    {
-	        GUI.Label(TextBullet.textBulletList[num - 1].position, TextBullet.textBulletList[num - 1].text, this.fontBullet);
-	        if (Event.current.type == EventType.Repaint) TextBullet.textBulletList[num - 1].position.x -= TextBullet.textBulletList[num - 1].speed * Time.deltaTime;
-	        if (TextBullet.textBulletList[num - 1].position.x + (float)TextBullet.textBulletList[num - 1].text.Length * 24f <= 0f)
+	        GUI.Label(TextBullet.textBulletList[i - 1].position, TextBullet.textBulletList[i - 1].text, this.fontBullet);
+	        if (Event.current.type == EventType.Repaint) TextBullet.textBulletList[i - 1].position.x -= TextBullet.textBulletList[i - 1].speed * Time.deltaTime;
+	        if (TextBullet.textBulletList[i - 1].position.x + TextBullet.textBulletList[i - 1].text.Length * 24f <= 0f)
 	        {
-	            TextBullet.textBulletList.RemoveAt(num - 1);
+	            TextBullet.textBulletList.RemoveAt(i - 1);
 	        }
 	    }
 	}
