@@ -41,23 +41,23 @@ public class COSuperTextBullet : MonoBehaviour
             GameObject newSuperBullet = Instantiate(STBPrefab,transform);
             newSuperBullet.transform.localPosition=SuperTextBullet.superTextBulletList[0].position;
 
-            Text tempText = newSuperBullet.GetComponent<Text>();
-            tempText.color=SuperTextBullet.superTextBulletList[0].color;
-            tempText.text=SuperTextBullet.superTextBulletList[0].text;
-            tempText.fontSize=SuperTextBullet.superTextBulletList[0].size;
+            Text bulletText = newSuperBullet.GetComponent<Text>();
+            bulletText.color=SuperTextBullet.superTextBulletList[0].color;
+            bulletText.text=SuperTextBullet.superTextBulletList[0].text;
+            bulletText.fontSize=SuperTextBullet.superTextBulletList[0].size;
 
             SuperTextBulletUnit superTextBulletUnit = newSuperBullet.GetComponent<SuperTextBulletUnit>();
             superTextBulletUnit.basicColor=SuperTextBullet.superTextBulletList[0].color;
             superTextBulletUnit.bType=SuperTextBullet.superTextBulletList[0].bType;
             superTextBulletUnit.startPosition=SuperTextBullet.superTextBulletList[0].position;
-            superTextBulletUnit.width=Mathf.CeilToInt(tempText.preferredWidth);
-            newSuperBullet.GetComponent<RectTransform>().sizeDelta=new Vector2(superTextBulletUnit.width,tempText.preferredHeight);
+            superTextBulletUnit.width=Mathf.CeilToInt(bulletText.preferredWidth);
+            newSuperBullet.GetComponent<RectTransform>().sizeDelta=new Vector2(superTextBulletUnit.width,bulletText.preferredHeight);
 
-            int ii = SuperTextBullet.superTextBulletList[0].iconId;
+            int iconId = SuperTextBullet.superTextBulletList[0].iconId;
 
-            if(ii>0)
+            if(iconId>0)
             {
-                superTextBulletUnit.iconId=ii;
+                superTextBulletUnit.iconId=iconId;
 
                 superTextBulletUnit.iconImage =superTextBulletUnit.icon.GetComponent<Image>();
                 superTextBulletUnit.iconImage.sprite = Sprite.Create(
@@ -67,8 +67,8 @@ public class COSuperTextBullet : MonoBehaviour
                 );
             }
                 
-            int superIconSize = Mathf.RoundToInt((float)tempText.fontSize*1.5f);
-            if(ii>0)
+            int superIconSize = Mathf.RoundToInt(bulletText.fontSize*1.5f);
+            if(iconId>0)
             {
                 superTextBulletUnit.icon.transform.localScale = Vector3.one;
                 superTextBulletUnit.icon.GetComponent<RectTransform>().sizeDelta = new Vector2(superIconSize,superIconSize);
