@@ -13,10 +13,10 @@ public class COEndingKnotUnit : MonoBehaviour
         });
     }
 
-    List<int> v = new List<int>();
+    List<int> storyKnotId = new List<int>();
     public void InitData()
     {
-        v = MyStrFunc.GetSplitIntByChar(name, '#');
+        storyKnotId = MyStrFunc.GetSplitIntByChar(name, '#');
     }
 
     // Update is called once per frame
@@ -27,8 +27,8 @@ public class COEndingKnotUnit : MonoBehaviour
 
     public void TryStartGameFromKnot()
     {
-        int storyId = v[0];
-        int knotId = v[1];
+        int storyId = storyKnotId[0];
+        int knotId = storyKnotId[1];
         if (GameStatus.CurrentSceneState == SceneState.endinglist && !COZoomingEndingTree.IsEndingListZoomOut)
         {
             if (MapDataLib.mdTestSetting.isTestMode && !MapDataLib.mdTestSetting.openStoryKnotList.Contains(new Vector2Int(storyId, knotId)))
