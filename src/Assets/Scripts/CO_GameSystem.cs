@@ -382,16 +382,16 @@ public class GameSound
     }
     public static void PlayForgeSoundByMode(int mode, int tone = 1)
     {
-        int modeCount = modeLists[mode - 1].Count;
-        int index = UnityEngine.Random.Range(1, modeCount + 1);
+        int soundCountInMode = modeLists[mode - 1].Count;
+        int index = UnityEngine.Random.Range(1, soundCountInMode + 1);
         int id = modeLists[mode - 1][index - 1];
         //1-8一种音色，9-16一种音色
         isSoundStart_forge[((tone - 1) * 8) + (id - 1)] = true;
     }
     public static void PlaySystemSoundByMode(int mode)
     {
-        int modeCount = modeLists[mode - 1].Count;
-        int index = UnityEngine.Random.Range(1, modeCount + 1);
+        int soundCountInMode = modeLists[mode - 1].Count;
+        int index = UnityEngine.Random.Range(1, soundCountInMode + 1);
         int id = modeLists[mode - 1][index - 1];
         isSoundStart_system[id - 1] = true;
     }
