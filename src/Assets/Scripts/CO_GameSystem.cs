@@ -82,24 +82,24 @@ public class StoryCompleteState
     {
         get
         {
-            List<int> L = new List<int>();
+            List<int> counts = new List<int>();
             for (int i = 1; i <= reach.Count; i++)
             {
-                L.Add(reach[i - 1].Count);
+                counts.Add(reach[i - 1].Count);
             }
-            return L;
+            return counts;
         }
     }
     public List<int> completeListCount
     {
         get
         {
-            List<int> L = new List<int>();
+            List<int> counts = new List<int>();
             for (int i = 1; i <= complete.Count; i++)
             {
-                L.Add(complete[i - 1].Count);
+                counts.Add(complete[i - 1].Count);
             }
-            return L;
+            return counts;
         }
     }
     //完全初始化
@@ -548,15 +548,15 @@ public class GameStatus
     {
         get
         {
-            int i = 0;
+            int count = 0;
             for (int j = 1; j <= SuperTextBullet.superTextBulletList.Count; j++)
             {
                 if (SuperTextBullet.superTextBulletList[j - 1].text == SentenceBank.GetStr("abyss_bag_absorb_hot", "", "") || SuperTextBullet.superTextBulletList[j - 1].text == SentenceBank.GetStr("abyss_bag_absorb_cold", "", ""))
                 {
-                    i++;
+                    count++;
                 }
             }
-            return i;
+            return count;
         }
     }
     public static bool hasLoadMapData = false;
