@@ -19,7 +19,7 @@ public class SpeakBubbleUnit : MonoBehaviour
     public string fullStr;
 
     public int speed; // in ms
-    private int speed2; //要算出逐字顯示說話者名字的每一字元間隔
+    private int speakerSpeed; //要算出逐字顯示說話者名字的每一字元間隔
     private int waitMS; // in ms
     public int sentenceType;
     public float textFlowTime;
@@ -82,7 +82,7 @@ public class SpeakBubbleUnit : MonoBehaviour
         {
             speakerText.text = "";
             t = -1.5f;//1.5是框框從右往左跑需要時間
-            speed2 = Mathf.RoundToInt( textFlowTime * 1000/ fullSpeakerStr.Length);
+            speakerSpeed = Mathf.RoundToInt( textFlowTime * 1000/ fullSpeakerStr.Length);
         }
         isManualSentence = GameSlot.IsRealManualRead; //如果玩家當前已選擇快進
 
@@ -137,7 +137,7 @@ public class SpeakBubbleUnit : MonoBehaviour
             {
                 transform.localPosition = new Vector3(0, 0, 0);
                 //這邊調整t 即可以做「快進」的調整！（每一幀都檢查是否已經允許快進了？）
-                speakerText.text = fullSpeakerStr.Substring(0, Mathf.Min( fullSpeakerStr.Length, Mathf.CeilToInt( t / (speed2 * 0.001f))));
+                speakerText.text = fullSpeakerStr.Substring(0, Mathf.Min( fullSpeakerStr.Length, Mathf.CeilToInt( t / (speakerSpeed * 0.001f))));
                 sentenceText.text = fullStr.Substring(0, Mathf.Min(fullStr.Length, Mathf.CeilToInt(t / (speed * 0.001f))));
 
                 return;
