@@ -347,12 +347,12 @@ public class LoadManager : MonoBehaviour
 
         if (www != null && string.IsNullOrEmpty(www.error))
         {
-            string analyzeStr1 = "";
-            analyzeStr1 = www.text;
+            string mapDataText = "";
+            mapDataText = www.text;
 
             try
             {
-                MapDataLib.Load(analyzeStr1);
+                MapDataLib.Load(mapDataText);
 
 
 
@@ -375,7 +375,7 @@ public class LoadManager : MonoBehaviour
 
                 try
                 {
-                    MapDataLib.Load(analyzeStr1.Remove(0,1));
+                    MapDataLib.Load(mapDataText.Remove(0,1));
                     print("map 2nd success");
                     if (MapDataLib.errorId > 0)
                     {
@@ -432,12 +432,12 @@ public class LoadManager : MonoBehaviour
 
         if (www != null && string.IsNullOrEmpty(www.error))
         {
-            string analyzeStr1 = "";
-            analyzeStr1 = www.text;
+            string storyText = "";
+            storyText = www.text;
 
             try
             {
-                MapStory.Load(analyzeStr1);
+                MapStory.Load(storyText);
 
 
                 if (MapStory.errorId > 0)
