@@ -303,60 +303,60 @@ public class COTitle : MonoBehaviour
             moon.transform.localPosition = new Vector3(x, -400 + y);
         }
 
-        Color color0 = new Color(1, 1, 1);
-        Color color1 = new Color(1, 1, 1, 1);
-        Color color2 = new Color(0, 0, 0);
-        Color color3 = new Color(0.2f, 0.2f, 0.2f);
+        Color dayColor = new Color(1, 1, 1);
+        Color opaqueWhite = new Color(1, 1, 1, 1);
+        Color dayNightDifference = new Color(0, 0, 0);
+        Color nightColor = new Color(0.2f, 0.2f, 0.2f);
         if (day == 2 || day == 4)
         {
-            color0 = new Color(0.5f, 0.5f, 0.6f);
+            dayColor = new Color(0.5f, 0.5f, 0.6f);
         }
-        color2 = color0 - color3;
+        dayNightDifference = dayColor - nightColor;
 
         if (titleT < 4)
         {
-            skyImage.color = color3;
-            starImage.color = color1;
-            for (int i = 1; i <= 3; ++i) fireflyImage[i - 1].color = color1;
-            for (int i = 1; i <= front.Count; ++i) frontImage[i - 1].color = color3;
-            cloudImage[0].color = color3;
-            cloudImage[1].color = color3;
+            skyImage.color = nightColor;
+            starImage.color = opaqueWhite;
+            for (int i = 1; i <= 3; ++i) fireflyImage[i - 1].color = opaqueWhite;
+            for (int i = 1; i <= front.Count; ++i) frontImage[i - 1].color = nightColor;
+            cloudImage[0].color = nightColor;
+            cloudImage[1].color = nightColor;
         }
         else if (titleT < 8)
         {
-            skyImage.color = color3 + (titleT - 4) / 4 * color2;
+            skyImage.color = nightColor + (titleT - 4) / 4 * dayNightDifference;
             starImage.color = new Color(1, 1, 1, 1 - (titleT - 4) / 4);
             for (int i = 1; i <= 3; ++i) fireflyImage[i - 1].color = new Color(1, 1, 1, 1 - (titleT - 4) / 4);
-            for (int i = 1; i <= front.Count; ++i) frontImage[i - 1].color = color3 + (titleT - 4) / 4 * color2;
-            cloudImage[0].color = color3 + (titleT - 4) / 4 * color2;
-            cloudImage[1].color = color3 + (titleT - 4) / 4 * color2;
+            for (int i = 1; i <= front.Count; ++i) frontImage[i - 1].color = nightColor + (titleT - 4) / 4 * dayNightDifference;
+            cloudImage[0].color = nightColor + (titleT - 4) / 4 * dayNightDifference;
+            cloudImage[1].color = nightColor + (titleT - 4) / 4 * dayNightDifference;
         }
         else if (titleT < 16)
         {
-            skyImage.color = color0;
+            skyImage.color = dayColor;
             starImage.color = new Color(1, 1, 1, 0);
             for (int i = 1; i <= 3; ++i) fireflyImage[i - 1].color = new Color(1, 1, 1, 0);
-            for (int i = 1; i <= front.Count; ++i) frontImage[i - 1].color = color0;
-            cloudImage[0].color = color0;
-            cloudImage[1].color = color0;
+            for (int i = 1; i <= front.Count; ++i) frontImage[i - 1].color = dayColor;
+            cloudImage[0].color = dayColor;
+            cloudImage[1].color = dayColor;
         }
         else if (titleT < 20)
         {
-            skyImage.color = color0 - (titleT - 16) / 4 * color2;
+            skyImage.color = dayColor - (titleT - 16) / 4 * dayNightDifference;
             starImage.color = new Color(1, 1, 1, (titleT - 16) / 4);
             for (int i = 1; i <= 3; ++i) fireflyImage[i - 1].color = new Color(1, 1, 1, (titleT - 16) / 4);
-            for (int i = 1; i <= front.Count; ++i) frontImage[i - 1].color = color0 - (titleT - 16) / 4 * color2;
-            cloudImage[0].color = color0 - (titleT - 16) / 4 * color2;
-            cloudImage[1].color = color0 - (titleT - 16) / 4 * color2;
+            for (int i = 1; i <= front.Count; ++i) frontImage[i - 1].color = dayColor - (titleT - 16) / 4 * dayNightDifference;
+            cloudImage[0].color = dayColor - (titleT - 16) / 4 * dayNightDifference;
+            cloudImage[1].color = dayColor - (titleT - 16) / 4 * dayNightDifference;
         }
         else
         {
-            skyImage.color = color3;
-            starImage.color = color1;
-            for (int i = 1; i <= 3; ++i) fireflyImage[i - 1].color = color1;
-            for (int i = 1; i <= front.Count; ++i) frontImage[i - 1].color = color3;
-            cloudImage[0].color = color3;
-            cloudImage[1].color = color3;
+            skyImage.color = nightColor;
+            starImage.color = opaqueWhite;
+            for (int i = 1; i <= 3; ++i) fireflyImage[i - 1].color = opaqueWhite;
+            for (int i = 1; i <= front.Count; ++i) frontImage[i - 1].color = nightColor;
+            cloudImage[0].color = nightColor;
+            cloudImage[1].color = nightColor;
         }
     }
 }
