@@ -75,7 +75,7 @@ public class SuperTextBullet
         iconId = 0;
     }
 
-    public SuperTextBullet(string text1, int size1, Color color1, Vector3 position1, string party1 = "", float collision1 = 0.5f, bool isCollisionRemove1 = false, int i_id = 0)
+    public SuperTextBullet(string text1, int size1, Color color1, Vector3 position1, string party1 = "", float collision1 = 0.5f, bool isCollisionRemove1 = false, int iconId1 = 0)
     {
         bType = SuperTextBulletType.rise;
         text = text1;
@@ -85,10 +85,10 @@ public class SuperTextBullet
         party = party1;
         collision = collision1;
         isCollisionRemove = isCollisionRemove1;
-        iconId = i_id;
+        iconId = iconId1;
     }
 
-    public SuperTextBullet(SuperTextBulletType bType1, string text1, int size1, Color color1, Vector3 position1, string party1 = "", float collision1 = 0.5f, bool isCollisionRemove1 = false, int i_id = 0)
+    public SuperTextBullet(SuperTextBulletType bType1, string text1, int size1, Color color1, Vector3 position1, string party1 = "", float collision1 = 0.5f, bool isCollisionRemove1 = false, int iconId1 = 0)
     {
         bType = bType1;
         text = text1;
@@ -98,7 +98,7 @@ public class SuperTextBullet
         party = party1;
         collision = collision1;
         isCollisionRemove = isCollisionRemove1;
-        iconId = i_id;
+        iconId = iconId1;
     }
 
     public SuperTextBullet(SuperTextBullet stb)
