@@ -385,7 +385,7 @@ public partial class COPanelList : MonoBehaviour
             }
             }
             if(bubbleArray[1]!=null){
-            bubbleArray[1].transform.localScale = new Vector3(0.7f+speakDecrease*doubleClickDelta,0.7f+speakDecrease*doubleClickDelta,1);
+            bubbleArray[1].transform.localScale = new Vector3(0.7f+speakDecrease*0.3f,0.7f+speakDecrease*0.3f,1);
             bubbleArray[1].transform.localPosition = bubbleUnitArray[1].startPosition+new Vector3((1-speakDecrease)*displaySideWidth*bubbleUnitArray[1].displaySide,-(1-speakDecrease*2)*bubbleHeight,0);}
             if(bubbleArray[0]!=null)
             bubbleArray[0].transform.localScale = new Vector3(((0.5f-speakDecrease)*2),((0.5f-speakDecrease)*2),1);
