@@ -1784,7 +1784,7 @@ public class DataBag
 
 
     //不活着的
-    public int FirstUnliveOrderId
+    public int LastUnliveItemId
     {
         get
         {

@@ -266,7 +266,7 @@ public class GameSlot {
 			if (shousu_time.Count < ShouSuTimeListMaxCount) {
 				return 1f;
 			}
-			return 1f / MyMathf.AverageDelat(shousu_time);
+			return 1f / MyMathf.AverageDelta(shousu_time);
 		}
 	}
 

@@ -527,7 +527,7 @@ public partial class COPanelList : MonoBehaviour
 					{
 						break;
 					}
-					this.CreateItem(GameSlot.dataBag.FirstUnliveOrderId, firstEmptyPosition, GameSlot.dataBag.item[i - 1].GetValueByAttribute(AttributeType.copyItem)[0], 0);
+					this.CreateItem(GameSlot.dataBag.LastUnliveItemId, firstEmptyPosition, GameSlot.dataBag.item[i - 1].GetValueByAttribute(AttributeType.copyItem)[0], 0);
 					this.CellCoverProtect(firstEmptyPosition, 1);
 				}
 			}

@@ -35,7 +35,7 @@ public static class MyMathf
     }
 
     // mean gap between successive times
-    public static float AverageDelat(List<float> times)
+    public static float AverageDelta(List<float> times)
     {
         return (times[times.Count - 1] - times[0]) / (times.Count - 1);
     }
