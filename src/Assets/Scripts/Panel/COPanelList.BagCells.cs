@@ -7,7 +7,7 @@ public partial class COPanelList : MonoBehaviour
         var result = 0;
         if (cp.x > 30f && cp.x < 510f && cp.y > 150f && cp.y < 630f)
         {
-            var yInCell = ((Mathf.RoundToInt(cp.y) - bubbleHeight) % 120);
+            var yInCell = ((Mathf.RoundToInt(cp.y) - 150) % 120);
 
             if (yInCell >= 1 && yInCell <= 60)
                 result = 2; //up
@@ -42,7 +42,7 @@ public partial class COPanelList : MonoBehaviour
         if (cp.x > 30f && cp.x < 510f && cp.y > 150f && cp.y < 630f)
         {
             var x = (Mathf.CeilToInt(cp.x) - 30) % 120 - 60;
-            var y = (Mathf.CeilToInt(cp.y) - bubbleHeight) % 120 - 60;
+            var y = (Mathf.CeilToInt(cp.y) - 150) % 120 - 60;
             return new Vector3(x, y, 0);
         }
 

@@ -553,7 +553,7 @@ public partial class COPanelList : MonoBehaviour
 			GameSlot.shousu_time.RemoveAt(0);
 			this.shousuText.text = "每秒点击次数=" + GameSlot.ClickPerSecond;
 		}
-		if (GameSlot.ClickPerSecond >= 10f)
+		if (GameSlot.ClickPerSecond >= GameSlot.MaxClickPerSecond)
 		{
 			Debug.Log("GameSlot.ClickPerSecond = " + GameSlot.ClickPerSecond);
 			SuperTextBullet.superTextBulletList.Add(new SuperTextBullet(SentenceBank.GetStr("click_too_fast", "", ""), 30, new Color(0.7f, 0.2f, 0.2f), this.forgeErrorPosition + new Vector3(0f, 200f, 0f), "cps", 0.5f, true, 0));
@@ -643,7 +643,7 @@ public partial class COPanelList : MonoBehaviour
 			GameSlot.shousu_time.RemoveAt(0);
 			this.shousuText.text = "每秒点击次数=" + GameSlot.ClickPerSecond;
 		}
-		if (GameSlot.ClickPerSecond >= 10f)
+		if (GameSlot.ClickPerSecond >= GameSlot.MaxClickPerSecond)
 		{
 			Debug.Log("GameSlot.ClickPerSecond = " + GameSlot.ClickPerSecond);
 			SuperTextBullet.superTextBulletList.Add(new SuperTextBullet(SentenceBank.GetStr("click_too_fast", "", ""), 30, new Color(0.7f, 0.2f, 0.2f), this.forgeErrorPosition + new Vector3(0f, 200f, 0f), "cps", 0.5f, true, 0));

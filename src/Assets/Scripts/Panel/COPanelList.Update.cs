@@ -450,7 +450,6 @@ public partial class COPanelList : MonoBehaviour
 				if (GameSlot.autoForgeCD[i - 1] >= autoForgeInterval)
 				{
 					GameSlot.autoForgeCD[i - 1] -= autoForgeInterval;
-					GameSlot.dataBag.GetItemId(positionId);
 					orderId = GameSlot.dataBag.GetItemOrderId(positionId);
 					int lv = GameSlot.dataBag.item[orderId - 1].lv;
 					if (GameStatus.CurrentSceneState != SceneState.playing_infopanel && GameStatus.CurrentSceneState != SceneState.playing)
