@@ -1088,17 +1088,7 @@ public class DataBag
             outputStr += ("</item>");
             if (GameStatus.CurrentPlayMode == PlayMode.abyss)
             {
-                int abyssCheating = 0;//0没有作弊，1作弊，2小作弊
-                if (GameSlot.abyssHasCheat)
-                {
-                    abyssCheating = 1;
-                }else if (GameSlot.abyssHasCheat2)
-                {
-                    abyssCheating = 2;
-                }
-                outputStr += ("<abyssBasic>" + currentAbyssStageId + "#" + currentAbyssStageId_virtual + "#" + currentMonsterId + "#" + monsterWaitCD.ToString(CultureInfo.InvariantCulture) + "#" + money + "#" + currentExpGot
-                    + "#" + currentAbyssRoundTime.ToString(CultureInfo.InvariantCulture) + "#" + COWeather.rainPoolTargetLevel.ToString(CultureInfo.InvariantCulture) + "#" + environmentCD.ToString(CultureInfo.InvariantCulture) + "#" + abyssCheating + "#" + GameSlot.currentAbyssRoundResultTime.ToString(CultureInfo.InvariantCulture) + "#" +
-                    preAbyssStageCord.x + "#" + preAbyssStageCord.y + "</abyssBasic>");
+                outputStr += ("<abyssBasic>" + AbyssBasicStr + "</abyssBasic>");
                 outputStr += ("<abyssMode>" + (int)GameStatus.CurrentAbyssPlayMode + "</abyssMode>");
 
                 outputStr += ("<abyssHero>" + hero.DataStr + "</abyssHero>");
@@ -1114,6 +1104,26 @@ public class DataBag
 			return outputStr;
 		}
 	}
+
+    //abyssBasic：DataStr与ShortCode共用
+    private string AbyssBasicStr
+    {
+        get
+        {
+            int abyssCheating = 0;//0没有作弊，1作弊，2小作弊
+            if (GameSlot.abyssHasCheat)
+            {
+                abyssCheating = 1;
+            }
+            else if (GameSlot.abyssHasCheat2)
+            {
+                abyssCheating = 2;
+            }
+            return currentAbyssStageId + "#" + currentAbyssStageId_virtual + "#" + currentMonsterId + "#" + monsterWaitCD.ToString(CultureInfo.InvariantCulture) + "#" + money + "#" + currentExpGot + "#" +
+                currentAbyssRoundTime.ToString(CultureInfo.InvariantCulture) + "#" + COWeather.rainPoolTargetLevel.ToString(CultureInfo.InvariantCulture) + "#" + environmentCD.ToString(CultureInfo.InvariantCulture) + "#" + abyssCheating + "#" + GameSlot.currentAbyssRoundResultTime.ToString(CultureInfo.InvariantCulture) + "#" +
+                preAbyssStageCord.x + "#" + preAbyssStageCord.y;
+        }
+    }
 
     //2021-4-13更新，增加了根据虚拟坐标生成
     public string ShortCode(bool forceAbyss=false)
@@ -1133,23 +1143,12 @@ public class DataBag
         if (GameStatus.CurrentPlayMode == PlayMode.abyss | forceAbyss)
         {
             outputStr += "$";
-            int abyssCheating = 0;//0没有作弊，1作弊，2小作弊
-            if (GameSlot.abyssHasCheat)
-            {
-                abyssCheating = 1;
-            }
-            else if (GameSlot.abyssHasCheat2)
-            {
-                abyssCheating = 2;
-            }
             int isDelicateForShare = 0;
             if (isInRecordSameStage)
             {
                 isDelicateForShare = 1;
             }
-            outputStr += (currentAbyssStageId + "#" + currentAbyssStageId_virtual + "#" + currentMonsterId + "#" + monsterWaitCD.ToString(CultureInfo.InvariantCulture) + "#" + money + "#" + currentExpGot + "#" + 
-                currentAbyssRoundTime.ToString(CultureInfo.InvariantCulture) + "#" + COWeather.rainPoolTargetLevel.ToString(CultureInfo.InvariantCulture) + "#" + environmentCD.ToString(CultureInfo.InvariantCulture) + "#" + abyssCheating + "#" + GameSlot.currentAbyssRoundResultTime.ToString(CultureInfo.InvariantCulture) + "#" +
-                preAbyssStageCord.x + "#" + preAbyssStageCord.y + "#"+ isDelicateForShare + "$");
+            outputStr += (AbyssBasicStr + "#"+ isDelicateForShare + "$");
             outputStr += ((int)GameStatus.CurrentAbyssPlayMode + "$");
             outputStr += (hero.DataStr+"$");
             outputStr += (CurrentAbyssStage.ShortCodeWithSceneAttri);
